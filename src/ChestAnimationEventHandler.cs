@@ -1,0 +1,15 @@
+public class ChestAnimationEventHandler : AnimationEventHandler {
+
+	public string soundId = "ChestFell";
+
+	/// <summary>
+	/// Only SFX events play the sound; other event types are ignored.
+	/// </summary>
+	protected override void DefaultOnAnimationEvent( AnimationEventHandler.EventParameters eventParameters )
+	{
+		if ( eventParameters.type == EventType.SFX ){
+			SoundManager.PlaySound(soundId);
+		}
+	}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component; carries no data.
+/// </summary>
+public class DungeonGridPivot : MonoBehaviour
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode too; all logic comes from AnimatedDummies.
+/// </summary>
+[ExecuteInEditMode]
+public class RoomViewController : AnimatedDummies
+{
+
+}

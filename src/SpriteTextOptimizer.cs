@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SpriteTextOptimizer : MonoBehaviour
+{
+    void Start()
+    {
+        // ReorderZ has an empty body.
+        ReorderZ();
+    }
+
+    public void ReorderZ()
+    {
+    }
+}
