@@ -18,7 +18,7 @@ public class ActionAccord : GameAction
         actions = new List<GameAction>();
     }
     
-    public ActionAccord(GameAction[] actions) 
+    public ActionAccord(params GameAction[] actions) 
     { 
         this.actions = new List<GameAction>(actions); 
     }

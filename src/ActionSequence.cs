@@ -14,7 +14,7 @@ public class ActionSequence : GameAction
         actions = new List<GameAction>();
     }
     
-    public ActionSequence(GameAction[] actions) { this.actions = new List<GameAction>(actions); }
+    public ActionSequence(params GameAction[] actions) { this.actions = new List<GameAction>(actions); }
     public ActionSequence(List<GameAction> actions)
     {
         this.actions = actions;

@@ -1,4 +1,4 @@
-using Vertex;
+using static Vertex;
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;

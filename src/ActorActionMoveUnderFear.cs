@@ -1,4 +1,4 @@
-using Vertex;
+using static Vertex;
 using System;
 using System.Collections.Generic;
 #if NETFX_CORE

@@ -1,4 +1,4 @@
-using Vertex;
+using static Vertex;
 using System;
 using System.Linq;
 #if NETFX_CORE

@@ -1,4 +1,4 @@
-using Vertex;
+using static Vertex;
 using System;
 #if NETFX_CORE
 #endif
@@ -58,7 +58,7 @@ public class ActorActionStunResurrect : ActorActionSequence
         }
 
         _resolver.abilityResolver.StartAction(
-            new ActorFX(_resolver.ctx.app.conf.globalEffects.resurrectOneEffectName.LoadFXPrefab(), 
+            new ActorFX(DungeonUtils.LoadFXPrefab(_resolver.ctx.app.conf.globalEffects.resurrectOneEffectName), 
                 _actor.GetView().GetPositionOnGroundByPosition2D(_freePosition)));
 
         _actor.GetView().MoveTo(_freePosition);

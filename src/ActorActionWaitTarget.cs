@@ -1,4 +1,4 @@
-using Vertex;
+using static Vertex;
 using System;
 #if NETFX_CORE
 #endif

@@ -13,6 +13,14 @@ public class ActorStunProfile
         UNDEF
     }
 
+    /// <summary>
+    /// Values of withEffect; -1 leaves it unset.
+    /// </summary>
+    public static class OnOff
+    {
+        public const int OFF = 0;
+    }
+
     public ActorAnimationProfile animProfile;
     public ActorTimeEffect effect;
     public float rate           = float.NaN;

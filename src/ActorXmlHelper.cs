@@ -3,7 +3,7 @@ using System.Xml;
 using UnityEngine;
 using Zenmetor.RuntimeDataProtection;
 using Zenmetor.Localization;
-using Actor.State;
+using static Actor.State;
 
 public static class ActorXmlHelper {
   public static float LockInOnTargetProbability(XmlNode data)

@@ -180,7 +180,7 @@ public class ActorsResolver : GameProcess
 	private void Handle_ActorViewStarted(Actor actor)
 	{
 		// A view that finishes starting after termination is destroyed rather than added.
-		if (ActionState.Termineted == this.actionState)
+		if (ActionState.Terminated == this.actionState)
 		{
 			actor.Destroy();
 			return;

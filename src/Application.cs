@@ -89,6 +89,12 @@ public class Application
         }
     }
 
+    public static int targetFrameRate
+    {
+        get { return UnityEngine.Application.targetFrameRate; }
+        set { UnityEngine.Application.targetFrameRate = value; }
+    }
+
     public static string loadedLevelName
     {
         get

@@ -1,7 +1,7 @@
 using UnityEngine;
-using App.Configuration.Events;
+using static App.Configuration.Events;
 using UnityEngine.SocialPlatforms;
-using SocialHandler;
+using static SocialHandler;
 using Zenmetor.Localization;
 using System.Collections.Generic;
 using System;

@@ -7,7 +7,7 @@ public class ChestAnimationEventHandler : AnimationEventHandler {
 	/// </summary>
 	protected override void DefaultOnAnimationEvent( AnimationEventHandler.EventParameters eventParameters )
 	{
-		if ( eventParameters.type == EventType.SFX ){
+		if ( eventParameters.type == AnimEventType.SFX ){
 			SoundManager.PlaySound(soundId);
 		}
 	}

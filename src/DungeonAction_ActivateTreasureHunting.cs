@@ -99,7 +99,7 @@ public class DungeonAction_ActivateTreasureHunting : GameAction
             DungeonLoot.Currency curr = lootResolver.currenciesForTransition[lootResolver.currenciesForTransition.Count - 1];
             lootResolver.currenciesForTransition.RemoveAt(lootResolver.currenciesForTransition.Count - 1);
 
-            DungeonLoot.Currency currencyLoot = lootResolver.AddCurrencyLoot(curr, true);
+            DungeonLoot currencyLoot = lootResolver.AddCurrencyLoot(curr, true);
             CreateToken(lootResolver, spawn, currencyLoot);
         }
     }

@@ -33,7 +33,7 @@ public class DungeonAction_OutroShowDialog : GameAction
         }
         else
         {
-            WinLoseDialog.ShowDialog(ctx.app.coreCtx, ctx.isInMission, BattleResult.Win, _reward.heroesResults, _reward.lootItems, _reward.currencyReward,
+            WinLoseDialog.ShowDialog(ctx.app.coreCtx, ctx.isInMission, (int)BattleResult.Win, _reward.heroesResults, _reward.lootItems, _reward.currencyReward,
                 _reward.totalSoft, _reward.totalHard, delegate(WinLoseDialog.Result result)
                 {
                     LangUtils.InvokeEvent(_actionResult, result);

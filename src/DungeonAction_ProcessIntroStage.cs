@@ -59,7 +59,7 @@ public class DungeonAction_ProcessIntroStage : ActionSequence
 			enterFormation = (isShortEnter ? flow.GetCurrentEnterFormationForSpecifiedRoom(introStage.GetCfg().prevRoomId) : flow.GetCurrentEnterFormationByTag("Short"));
 			Add(new DungeonAction_SpawnHeroesAtFormation(ctx, enterFormation));
 			Add(new ActionWait1Frame());
-			Add(new DungeonAction_MoveHeroesToFormation(ctx, entryFormation, onlyForRetreating: true));
+			Add(new DungeonAction_MoveHeroesToFormation(ctx, entryFormation, force: true));
 		}
 		else
 		{
@@ -87,7 +87,7 @@ public class DungeonAction_ProcessIntroStage : ActionSequence
 				Add(new ActionAccord(new ActionCall(delegate
 				{
 					camera.SetFarClippingPlane(300f);
-				}), flow.GetRoomCameraAnimationAction(flow.GetCurrentRoom(), DungeonAction_AnimateRoomCamera.Direction.FromIntroCorridor), new DungeonAction_MoveHeroesToFormation(ctx, entryFormation, onlyForRetreating: true)));
+				}), flow.GetRoomCameraAnimationAction(flow.GetCurrentRoom(), DungeonAction_AnimateRoomCamera.Direction.FromIntroCorridor), new DungeonAction_MoveHeroesToFormation(ctx, entryFormation, force: true)));
 			}
 		}
 		// Heroes are handed back and hp immunity is lifted only after this delay and the

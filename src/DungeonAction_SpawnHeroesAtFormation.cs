@@ -12,7 +12,7 @@ public class DungeonAction_SpawnHeroesAtFormation : GameAction
 	private Spawn[] _formation;
 	private float _resurrectionTime;
 
-	public DungeonAction_SpawnHeroesAtFormation(DungeonContext ctx, Spawn[] formation, float resurrectionTime)
+	public DungeonAction_SpawnHeroesAtFormation(DungeonContext ctx, Spawn[] formation, float resurrectionTime = 0f)
 	{
 		this.ctx = ctx;
 		_formation = formation;

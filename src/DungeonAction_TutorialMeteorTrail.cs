@@ -31,12 +31,12 @@ public class DungeonAction_TutorialMeteorTrail : GameAction
         public override void Start()
         {
             Add(new ActorFX(_prefab, _position));
-            Add(new ActionSequence(){
+            Add(new ActionSequence(
                 new ActionDelaySec(1.0f), 
                 new ActionCall(delegate {
                     CamShaker.ShakeIfExist(0.7f, 0.5f);
                 })
-            });
+            ));
             base.Start();
         }
     }

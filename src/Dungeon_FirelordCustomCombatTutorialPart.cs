@@ -1,5 +1,5 @@
 using UnityEngine;
-using Tutorial;
+using static Tutorial;
 using Zenmetor.Localization;
 
 public partial class Dungeon_FirelordCustomCombat : ActionCreator, DungeonSpawnResolver.ICustomCombat

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Zenmetor.CoreComponentsLib;
 using Zenmetor.Localization;
 using UnityEngine;
-using PlayerData;
+using static PlayerData;
 
 /// <summary>
 /// Event shop: lists event rewards priced in event currency, previews the selected one and lets the

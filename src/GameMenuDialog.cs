@@ -7,7 +7,7 @@ using Zenmetor.Plugins.AZenmetor;
 using LitJson;
 using UnityEngine;
 using AchievementStuff;
-using PlayerData;
+using static PlayerData;
 using Zenmetor.Plugins.AAds;
 using Zenmetor.Plugins.ASocial;
 using Zenmetor.UnityBuildSystem;

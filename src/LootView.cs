@@ -31,7 +31,7 @@ public class LootView : UIFloating
 
 		captionText = props.GetFullItemNameLocalized(false);
 
-		SetRarity(itemRef.rarity);
+		SetRarity((int)itemRef.rarity);
 	}
 
 	public void SetCurrency(PlayerData.Currency currency)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Zenmetor.Plugins.ApplicationData;
-using GameNotifications;
+using static GameNotifications;
 
 
 /// <summary>
@@ -81,9 +81,9 @@ public class MissionManager
         {
 			Mission mission = null;
 			// The category picks the Mission subclass; every other category gets a plain Mission.
-			if (mRef.category == Zenmetor.Plugins.ApplicationData.MissionCategory.DAILY)
+			if (mRef.category == MissionCategory.DAILY)
 				mission = new DailyMission(mRef, this);
-			else if (mRef.category == Zenmetor.Plugins.ApplicationData.MissionCategory.HHEVENT)
+			else if (mRef.category == MissionCategory.HHEVENT)
 				mission = new HeadHunterEventMission(mRef, this);
 			else
 				mission = new Mission(mRef, this);
@@ -212,7 +212,7 @@ public class MissionManager
 		// a zero rating.
 		list.RemoveAll((x) => { return (null == x) || (!string.IsNullOrEmpty(x.requiredHeroId_) && x.isCompleted)
 										|| (x.isCityMission && x.isCompleted)
-										|| (x.completedDifficulty == MissionDifficulty.VeryHard || x.completedDifficulty+1 == x.battlesCount || false == CanPlayMission(x)) 
+										|| (x.completedDifficulty == MissionDifficulty.VeryHard || (int)x.completedDifficulty+1 == x.battlesCount || false == CanPlayMission(x)) 
 										|| x.difficultyRating == 0.0f; } );	// exclude missions requires certain hero and not done yet, story mission(that cannot be started by long-press on map), mission that has played through "VeryHard" battle difficulty, mission that cannot be played yet (for example, Arena is not ready to start), mission without difficulty rating value)
 
 		// select mission with min difficultyRating (which will be really the easiest for the player), that should be played first until hero level up

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Runs in edit mode too; all logic comes from AnimatedDummiesChain.
 /// </summary>

@@ -1,0 +1,579 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A hero or a monster in a dungeon combat. The actor itself only holds its parts: the state (team,
+/// hp, configuration, profiles), the view (the model in the scene) and the autopilot (what it does
+/// on its own). The spawner adds the state, the resolver adds the view and, once the view has
+/// started, the autopilot.
+/// </summary>
+public class Actor : Entity, IActorHandler
+{
+	/// <summary>
+	/// Everything the combat knows about an actor: team, hp, configuration, attack profiles, target
+	/// and the flags the actions and the resolvers set on it.
+	/// </summary>
+	public class State
+	{
+		public static readonly string IDLE_ANIMATION_NAME = "idle1";
+		public static readonly string IDLE_RANDOM_ANIMATION_NAME = "idle_random1";
+		public static readonly string WALK_ANIMATION_NAME = "walk1";
+		public static readonly string RUN_ANIMATION_NAME = "run1";
+
+		/// <summary>
+		/// How a monster picks its targets, from the monster's data. The reference keeps the
+		/// probabilities; each spawned monster gets its own raffled copy.
+		/// </summary>
+		public class AggroListConf
+		{
+			public float lookInOnTargetProbability;
+			public Dictionary<string, float> preferTargetsConf;
+			public bool lookInOnTarget;
+			public List<string> preferTargets;
+			public bool randomTarget;
+		}
+
+		/// <summary>
+		/// Chances, in percent, that the resolver adds to the block, dodge, miss and crit rolls;
+		/// each grows after a failed roll and drops to 0 after a successful one.
+		/// </summary>
+		public class Recovery
+		{
+			public float block;
+			public float dodge;
+			public float miss;
+			public float crit;
+		}
+
+		public ActorConfMgr confMgr;
+		public ActorImmunity immunity;
+		public ClassRef reference;
+		public ObstaclePS obstacle;
+		public Recovery recovery = new Recovery();
+
+		public Team team;
+		public Team originTeam;
+		public ActorTargets targets;
+		public bool healer;
+		public int slot;
+
+		public float hp;
+		public float shieldHp;
+		public bool isAlive = true;
+		public bool godMode;
+
+		public float autoAttackCooldownSec;
+		public float autoAttackDistance;
+
+		public ActorApproachProfile approachProfile;
+		public ActorApproachProfile approachProfile2;
+		public ActorHitProfile hitProfile;
+		public ActorHitProfile hitProfile2;
+		public ActorStunProfile stunProfile;
+		public AggroListConf aggroListConf;
+		public ChangePositionConf changePositionConf;
+		public Spawn bossSpawn;
+
+		public Actor target;
+		public Vector2 targetPosition;
+		public bool targetPositionActual;
+		public bool isTargetPositionUnreachable;
+		public bool isTargetUnreachable;
+
+		public bool isControllable;
+		public bool underControl;
+		public bool underResolverControl;
+		public bool movingToVisibleArea;
+		public bool movingToTransitionPoint;
+		public bool invisibleForAggroList;
+		public bool isMoving;
+
+		public float changingPositionTime;
+		private float _timeBeforeChangingPosition;
+
+		public string idleAnimationName = string.Empty;
+		public string moveAnimationName = string.Empty;
+		public bool playRandomAnimation = true;
+
+		public State(ActorsResolver resolver, Actor actor)
+		{
+			confMgr = new ActorConfMgr(resolver, actor);
+		}
+
+		/// <summary>
+		/// The configuration with all modifications applied.
+		/// </summary>
+		public ActorConf conf
+		{
+			get { return confMgr.conf; }
+		}
+
+		/// <summary>
+		/// Hp as a part of max hp, 1 when unhurt.
+		/// </summary>
+		public float partHp
+		{
+			get { return hp / conf.maxHP; }
+		}
+
+		/// <summary>
+		/// Damage per second the actor deals, used to rank it in the aggro list.
+		/// </summary>
+		public float DPS
+		{
+			get { throw new System.NotImplementedException(); }
+		}
+
+		/// <summary>
+		/// True when the autopilot may pick targets and attack on its own.
+		/// </summary>
+		public bool autopilotAvailable
+		{
+			get { throw new System.NotImplementedException(); }
+		}
+
+		/// <summary>
+		/// True while the actor plays for the other team.
+		/// </summary>
+		public bool isTurnedToEvil
+		{
+			get { return team != originTeam; }
+		}
+
+		public bool lockInOnTarget
+		{
+			get { return null != aggroListConf && aggroListConf.lookInOnTarget; }
+		}
+
+		public bool randomTarget
+		{
+			get { return null != aggroListConf && aggroListConf.randomTarget; }
+		}
+
+		/// <summary>
+		/// True when the monster's aggro list names the target's class among the preferred ones.
+		/// </summary>
+		public bool isPreferingTarget(State targetState)
+		{
+			return null != aggroListConf && null != aggroListConf.preferTargets && null != targetState.reference &&
+				aggroListConf.preferTargets.Contains(targetState.reference.id);
+		}
+
+		public bool isTargetLost
+		{
+			get { return IsTargetLost(target); }
+		}
+
+		/// <summary>
+		/// A target is lost when there is none or it is dead.
+		/// </summary>
+		public bool IsTargetLost(Actor target)
+		{
+			return null == target || !target.isAlive;
+		}
+
+		public void RemoveTarget(Actor actor)
+		{
+			if (target == actor)
+			{
+				target = null;
+			}
+		}
+
+		/// <summary>
+		/// True while a position change still has time left.
+		/// </summary>
+		public bool underChangingPosition
+		{
+			get { return changingPositionTime > 0; }
+		}
+
+		/// <summary>
+		/// True when the actor may change its position and the period since the last change has
+		/// passed.
+		/// </summary>
+		public bool readyChangePosition
+		{
+			get { return null != changePositionConf && _timeBeforeChangingPosition <= 0; }
+		}
+
+		public void resetTimeBeforeChangingPosition()
+		{
+			_timeBeforeChangingPosition = null != changePositionConf ? changePositionConf.period : 0;
+		}
+
+		public void Update()
+		{
+			confMgr.Update();
+			_timeBeforeChangingPosition -= Time.deltaTime;
+		}
+	}
+
+	/// <summary>
+	/// The actor's model in the scene: position and facing, animations, dummies, effects, the
+	/// health bar and the selection marks.
+	/// </summary>
+	public class View
+	{
+		private DungeonContext _ctx;
+		private Actor _actor;
+
+		public GameObject go { get; private set; }
+		public DummyMgr dummies { get; private set; }
+		public bool iconsEnabled = true;
+
+		public View(DungeonContext ctx, Actor actor, GameObject go)
+		{
+			_ctx = ctx;
+			_actor = actor;
+			this.go = go;
+			dummies = new DummyMgr(go.transform);
+			UnityUtils.GetComponent<ActorIdentifier>(go).actor = actor;
+		}
+
+		public Transform transform
+		{
+			get { return go.transform; }
+		}
+
+		/// <summary>
+		/// World position of the model; setting it also moves the actor's obstacle there.
+		/// </summary>
+		public Vector3 position
+		{
+			get { return go.transform.position; }
+			set
+			{
+				go.transform.position = value;
+				_actor.GetState().obstacle.position = new Vector2(value.x, value.z);
+			}
+		}
+
+		/// <summary>
+		/// Facing on the ground plane.
+		/// </summary>
+		public Vector2 forward2D
+		{
+			get
+			{
+				Vector3 forward = go.transform.forward;
+				return new Vector2(forward.x, forward.z).normalized;
+			}
+		}
+
+		/// <summary>
+		/// Where floating texts over the actor start.
+		/// </summary>
+		public Vector3 textPosition
+		{
+			get { throw new System.NotImplementedException(); }
+		}
+
+		/// <summary>
+		/// Steps the model to a point on the ground plane, facing the way it goes.
+		/// </summary>
+		public void MoveTo(Vector2 pos)
+		{
+			MoveTo(pos, true);
+		}
+
+		/// <summary>
+		/// Steps the model to a point on the ground plane; with lookAt false it keeps its facing
+		/// (pushed back rather than walking).
+		/// </summary>
+		public void MoveTo(Vector2 pos, bool lookAt)
+		{
+			if (lookAt && pos != _actor.GetState().obstacle.position)
+			{
+				LookAt2DPosition(pos);
+			}
+			position = new Vector3(pos.x, go.transform.position.y, pos.y);
+		}
+
+		public void LookAt2DPosition(Vector2 pos)
+		{
+			LookAt3DPosition(new Vector3(pos.x, 0, pos.y));
+		}
+
+		/// <summary>
+		/// Turns the model towards the point, upright, whatever the point's height.
+		/// </summary>
+		public void LookAt3DPosition(Vector3 pos)
+		{
+			Vector3 own = go.transform.position;
+			go.transform.LookAt(new Vector3(pos.x, own.y, pos.z));
+		}
+
+		public void RotateAround(float angle)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public Vector3 GetPositionByPosition2D(Vector2 pos)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public Vector3 GetPositionOnGroundByPosition2D(Vector2 pos)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void PlayAnimation(string name)
+		{
+			go.animation.Play(name);
+		}
+
+		public void PlayAnimation(string name, bool restart)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void StopAnimation()
+		{
+			go.animation.Stop();
+		}
+
+		public bool IsAnimationPlaying(string name)
+		{
+			return go.animation.IsPlaying(name);
+		}
+
+		public bool IsThereAnimation(string name)
+		{
+			return null != go.animation[name];
+		}
+
+		public float GetAnimationTime(string name)
+		{
+			return go.animation[name].length;
+		}
+
+		public void SetMovingSpeed(float speed)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void SetModel(GameObject prefab, DummyMgr.Type dummyType, VFXRef vfxRef)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void AddVFX(GameObject prefab, DummyMgr.Type dummyType)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void UpdateMeshSetup()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void CreateHealthBar(DungeonContext ctx)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void CreateHealthBar(DungeonContext ctx, HealthBar.Type type)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void ForceHealthBar(HealthBar.ForcingMode mode)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>
+		/// Switches the model's collider, which taps on the actor hit, on or off.
+		/// </summary>
+		public void ForceCollider(bool enabled)
+		{
+			var collider = go.GetComponent<Collider>();
+			if (null != collider)
+			{
+				collider.enabled = enabled;
+			}
+		}
+
+		public void SetVisibility(bool visible, bool selected)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void HideUnderGround(bool hide)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Resurrect(float time)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void SetConstantHighlight(Color color, int priority)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void SetSelfSelection(ActorAlignment alignment)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>
+		/// Marks the actor as the target that instigator was sent to.
+		/// </summary>
+		public void OnTarget(Actor instigator)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Bleed()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Update()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Destroy()
+		{
+			Object.Destroy(go);
+		}
+	}
+
+	/// <summary>
+	/// What the actor does on its own: moving, attacking its target, casting, being stunned and
+	/// dying, each run as actor actions.
+	/// </summary>
+	public class Autopilot
+	{
+		private Actor _actor;
+		private ActorsResolver _resolver;
+
+		public Autopilot(Actor actor, ActorsResolver resolver)
+		{
+			_actor = actor;
+			_resolver = resolver;
+		}
+
+		public bool canCastAbility
+		{
+			get { throw new System.NotImplementedException(); }
+		}
+
+		public void Attack(Actor target)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Move(Vector3 point)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Move2D(Vector2 point)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void ForceMove(List<Vector2> path)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public bool StartAbility(ActorAbilityProfile ability)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Stun(ActorStunProfile profile)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Die()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Update()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		public void Destroy()
+		{
+			throw new System.NotImplementedException();
+		}
+	}
+
+	private State _state;
+	private View _view;
+	private Autopilot _autopilot;
+
+	public int idInt { get; private set; }
+
+	public Actor(int id)
+	{
+		idInt = id;
+	}
+
+	public bool isAlive
+	{
+		get { return null != _state && _state.isAlive; }
+	}
+
+	public void Add(State state)
+	{
+		_state = state;
+	}
+
+	public void Add(View view)
+	{
+		_view = view;
+	}
+
+	public void Add(Autopilot autopilot)
+	{
+		_autopilot = autopilot;
+	}
+
+	public State GetState()
+	{
+		return _state;
+	}
+
+	public View GetView()
+	{
+		return _view;
+	}
+
+	public Autopilot GetAutopilot()
+	{
+		return _autopilot;
+	}
+
+	public Actor GetActor()
+	{
+		return this;
+	}
+
+	/// <summary>
+	/// Stops the autopilot and removes the model from the scene.
+	/// </summary>
+	public void Destroy()
+	{
+		if (null != _autopilot)
+		{
+			_autopilot.Destroy();
+		}
+		if (null != _view)
+		{
+			_view.Destroy();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Animated dummies of a transition corridor.
+/// </summary>
+public class AnimatedDummiesChain : AnimatedDummies
+{
+}

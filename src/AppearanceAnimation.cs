@@ -1,0 +1,8 @@
+/// <summary>
+/// How a map object shows up: at once, or with the appear animation.
+/// </summary>
+public enum AppearanceAnimation
+{
+    None,
+    Attractive
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Objects of the game's campaigns.
+/// </summary>
+namespace CampaignObjects.Valterix
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Buttons of a DialogPopup.
+/// </summary>
+public enum DialogPopupButton
+{
+    Left,
+    Right,
+    Close,
+}

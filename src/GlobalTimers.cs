@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Named countdown timers on the trusted clock (App.GetTrustedCurrentTime), kept in the save:
+/// hero training, mine grab and overtake, mission cooldowns. A callback added for a timer is
+/// called once, on the first frame after the timer has run out.
+/// </summary>
+public class GlobalTimers : MonoBehaviour
+{
+    public enum TimeFormat
+    {
+        DD_HH_MM_SS,
+        XX_UNITS
+    }
+
+    /// <summary>
+    /// One timer: it runs from start for durationSeconds.
+    /// </summary>
+    [Serializable]
+    public class TimerData
+    {
+        public string id;
+        public long startTicks;
+        public long durationSeconds;
+
+        public DateTime end
+        {
+            get { return new DateTime(startTicks).AddSeconds(durationSeconds); }
+        }
+    }
+
+    [Serializable]
+    public class SaveData
+    {
+        public List<TimerData> timers = new List<TimerData>();
+    }
+
+    private Dictionary<string, TimerData> _timers = new Dictionary<string, TimerData>();
+    private Dictionary<string, Action<string>> _callbacks = new Dictionary<string, Action<string>>();
+
+    /// <summary>
+    /// Starts with no timers and no callbacks.
+    /// </summary>
+    public void Init()
+    {
+        _timers.Clear();
+        _callbacks.Clear();
+    }
+
+    public DateTime CurrentTime()
+    {
+        return App.GetTrustedCurrentTime();
+    }
+
+    /// <summary>
+    /// Starts (or restarts) the timer to run out the given seconds from now.
+    /// </summary>
+    public void RegisterTimerDurationFromNow(string id, int seconds)
+    {
+        _timers[id] = new TimerData { id = id, startTicks = CurrentTime().Ticks, durationSeconds = seconds };
+    }
+
+    public void UnregisterTimer(string id)
+    {
+        _timers.Remove(id);
+        _callbacks.Remove(id);
+    }
+
+    public void AddTimerCallback(string id, Action<string> callback)
+    {
+        Action<string> existing;
+        _callbacks.TryGetValue(id, out existing);
+        _callbacks[id] = existing + callback;
+    }
+
+    /// <summary>
+    /// finished tells whether a present timer has run out; it is false otherwise.
+    /// </summary>
+    public TimerState CheckTimer(string id, out bool finished)
+    {
+        finished = false;
+        TimerData timer;
+        if (id == null || !_timers.TryGetValue(id, out timer))
+            return TimerState.NotPresent;
+
+        if (!App.IsServerTimeAvailable())
+            return TimerState.PresentButUnavailable;
+
+        finished = CurrentTime() >= timer.end;
+        return TimerState.Present;
+    }
+
+    /// <summary>
+    /// Time until the timer runs out, zero once it has or when there is no timer.
+    /// </summary>
+    public TimeSpan TimeLeft(string id)
+    {
+        TimerData timer;
+        if (id == null || !_timers.TryGetValue(id, out timer))
+            return TimeSpan.Zero;
+
+        TimeSpan left = timer.end - CurrentTime();
+        return left > TimeSpan.Zero ? left : TimeSpan.Zero;
+    }
+
+    /// <summary>
+    /// The whole length the timer was started with; zero when there is no timer.
+    /// </summary>
+    public TimeSpan GetTimerDuration(string id)
+    {
+        TimerData timer;
+        if (id == null || !_timers.TryGetValue(id, out timer))
+            return TimeSpan.Zero;
+
+        return TimeSpan.FromSeconds(timer.durationSeconds);
+    }
+
+    /// <summary>
+    /// Brings the timer's end nearer by time. free only tells whether the player paid for it.
+    /// </summary>
+    public void SpeedupTimer(string id, TimeSpan time, bool free)
+    {
+        TimerData timer;
+        if (_timers.TryGetValue(id, out timer))
+            timer.startTicks -= time.Ticks;
+    }
+
+    /// <summary>
+    /// Makes every timer run out now.
+    /// </summary>
+    public void FinishAllTimers()
+    {
+        long now = CurrentTime().Ticks;
+        foreach (var timer in _timers.Values)
+            timer.startTicks = now - TimeSpan.FromSeconds(timer.durationSeconds).Ticks;
+    }
+
+    public void FlushTimersToLog()
+    {
+        foreach (var timer in _timers.Values)
+            Debug.Log(string.Format("Timer {0}: ends {1}, left {2}", timer.id, timer.end, TimeLeft(timer.id)));
+    }
+
+    public SaveData Serialize()
+    {
+        var data = new SaveData();
+        data.timers.AddRange(_timers.Values);
+        return data;
+    }
+
+    /// <summary>
+    /// Replaces the timers with the saved ones; false when there is nothing saved.
+    /// </summary>
+    public bool Deserialize(SaveData data)
+    {
+        if (data == null || data.timers == null)
+            return false;
+
+        _timers.Clear();
+        data.timers.ForEach(t => _timers[t.id] = t);
+        return true;
+    }
+
+    public static string GetStringByTimeSpan(TimeSpan time, TimeFormat format)
+    {
+        throw new NotImplementedException();
+    }
+
+    public static string GetStringForUnavailableTime()
+    {
+        throw new NotImplementedException();
+    }
+
+    private void Update()
+    {
+        if (_callbacks.Count == 0 || !App.IsServerTimeAvailable())
+            return;
+
+        DateTime now = CurrentTime();
+        var due = new List<string>();
+        foreach (var pair in _callbacks)
+        {
+            TimerData timer;
+            if (_timers.TryGetValue(pair.Key, out timer) && now >= timer.end)
+                due.Add(pair.Key);
+        }
+
+        foreach (var id in due)
+        {
+            Action<string> callback = _callbacks[id];
+            _callbacks.Remove(id);
+            callback(id);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a handler that gives a position in the world.
+/// </summary>
+public interface IPosition3DHandler
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a handler that gives a position.
+/// </summary>
+public interface IPositionHandler
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A finger put down; OnRelease when it lifts.
+/// </summary>
+public class TouchDown : AppInput
+{
+}

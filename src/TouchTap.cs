@@ -1,0 +1,6 @@
+/// <summary>
+/// A short touch that lifted where it started.
+/// </summary>
+public class TouchTap : AppInput
+{
+}

@@ -1,0 +1,137 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The application object of the boot scene: the one place that hands out engine ticks to plain
+/// classes (every frame, every 100 ms and 300 ms of game time, every 300 ms of real time), tells
+/// about pauses and restarts, and finds the global components.
+/// </summary>
+public class UnityApplication : MonoBehaviour
+{
+    private const float TICK_100MS = 0.1f;
+    private const float TICK_300MS = 0.3f;
+
+    private static UnityApplication _instance;
+
+    /// <summary>
+    /// Set by LoadICloudResult when a cloud load has ended, with or without an error.
+    /// </summary>
+    public static bool loadingFromCloudDone;
+    public static bool cloudLoadError;
+
+    /// <summary>
+    /// Near clip plane of the map camera.
+    /// </summary>
+    public float Android_CameraNearPlane = 0.3f;
+
+    public event Action OnUpdate;
+    public event Action OnUpdate100Ms;
+    public event Action OnUpdate300Ms;
+    public event Action OnRealtimeUpdate300Ms;
+
+    /// <summary>
+    /// Occurs with true when the application goes to the background and false when it is back.
+    /// </summary>
+    public event Action<bool> OnAppPause;
+
+    /// <summary>
+    /// Occurs when the game restarts from the boot scene.
+    /// </summary>
+    public event Action OnAppRestart;
+
+    private float _time100Ms;
+    private float _time300Ms;
+    private float _realtime300Ms;
+
+    public static UnityApplication Instance()
+    {
+        return _instance;
+    }
+
+    public static bool IsInitialized()
+    {
+        return _instance != null;
+    }
+
+    /// <summary>
+    /// The scene's component of this type (such as the UI manager), or null.
+    /// </summary>
+    public static T GetGlobalComponent<T>() where T : Component
+    {
+        if (_instance != null)
+        {
+            T own = _instance.GetComponent<T>();
+            if (own != null)
+            {
+                return own;
+            }
+        }
+        return UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
+    }
+
+    /// <summary>
+    /// Tells the restart to the listeners, then forgets every listener of the old session.
+    /// </summary>
+    public void Restart()
+    {
+        LangUtils.InvokeEvent(OnAppRestart);
+        OnUpdate = null;
+        OnUpdate100Ms = null;
+        OnUpdate300Ms = null;
+        OnRealtimeUpdate300Ms = null;
+        OnAppPause = null;
+        OnAppRestart = null;
+    }
+
+    /// <summary>
+    /// Loads the save from the cloud, giving up after the timeout; the result goes to the
+    /// handler.
+    /// </summary>
+    public void LoadFromICloud(float timeout, Action<bool> onResult)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    /// <summary>
+    /// Notes the end of a cloud load.
+    /// </summary>
+    public void LoadICloudResult(bool success)
+    {
+        cloudLoadError = !success;
+        loadingFromCloudDone = true;
+    }
+
+    void Awake()
+    {
+        _instance = this;
+        _realtime300Ms = Time.realtimeSinceStartup;
+    }
+
+    void Update()
+    {
+        LangUtils.InvokeEvent(OnUpdate);
+
+        _time100Ms += Time.deltaTime;
+        if (_time100Ms >= TICK_100MS)
+        {
+            _time100Ms -= TICK_100MS;
+            LangUtils.InvokeEvent(OnUpdate100Ms);
+        }
+        _time300Ms += Time.deltaTime;
+        if (_time300Ms >= TICK_300MS)
+        {
+            _time300Ms -= TICK_300MS;
+            LangUtils.InvokeEvent(OnUpdate300Ms);
+        }
+        if (Time.realtimeSinceStartup - _realtime300Ms >= TICK_300MS)
+        {
+            _realtime300Ms = Time.realtimeSinceStartup;
+            LangUtils.InvokeEvent(OnRealtimeUpdate300Ms);
+        }
+    }
+
+    void OnApplicationPause(bool pause)
+    {
+        LangUtils.InvokeEvent(OnAppPause, pause);
+    }
+}

@@ -1,0 +1,40 @@
+// Stands in for the phone's game services (sign-in, achievements, leaderboards, cloud save): the
+// user is never signed in; sign-in is refused (SignInFinished with false), and what needs an
+// account is refused too.
+using System;
+using Zenmetor.Plugins.AZenmetor;
+
+namespace Zenmetor.Plugins.ASocial
+{
+    public static class PlayGameServices
+    {
+        /// <summary>Raised when a sign-in attempt ends; its argument is whether the user is signed in.</summary>
+        public static event Action<bool> SignInFinished;
+
+        public static bool IsSignedIn
+        {
+            get { return false; }
+        }
+
+        public static void SignIn()
+        {
+            PluginLog.Log("GameServices", "sign-in refused: no game services on this machine");
+            SignInFinished?.Invoke(false);
+        }
+
+        public static void ShowAchievements()
+        {
+            PluginLog.Log("GameServices", "achievements not shown: not signed in");
+        }
+
+        public static void ShowLeaderboards()
+        {
+            PluginLog.Log("GameServices", "leaderboards not shown: not signed in");
+        }
+
+        public static void SaveToCloud(byte[] data)
+        {
+            PluginLog.Log("GameServices", "cloud save refused: not signed in");
+        }
+    }
+}

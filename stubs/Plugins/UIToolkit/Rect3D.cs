@@ -1,0 +1,28 @@
+// Stands in for the UI toolkit's 3D rectangle (Rect3D) used as a clipping area: four corners in space.
+using UnityEngine;
+
+public struct Rect3D
+{
+	Vector3 _tl, _tr, _bl;
+
+	public Vector3 topLeft { get { return _tl; } }
+	public Vector3 topRight { get { return _tr; } }
+	public Vector3 bottomLeft { get { return _bl; } }
+	public Vector3 bottomRight { get { return _tr + _bl - _tl; } }
+
+	/// <summary>Sets the rect from its top-left, top-right and bottom-left corners.</summary>
+	public void FromPoints(Vector3 tl, Vector3 tr, Vector3 bl)
+	{
+		_tl = tl;
+		_tr = tr;
+		_bl = bl;
+	}
+
+	/// <summary>Transforms the corners by matrix (position, rotation, scale; no projection).</summary>
+	public void MultFast(Matrix4x4 matrix)
+	{
+		_tl = matrix.MultiplyPoint3x4(_tl);
+		_tr = matrix.MultiplyPoint3x4(_tr);
+		_bl = matrix.MultiplyPoint3x4(_bl);
+	}
+}

@@ -1,0 +1,50 @@
+// Stands in for the UI toolkit's input manager (UIManager): the one instance (found, or made on an object
+// named "UIManager"), the input block, and whether a pointer hit a control this frame.
+using UnityEngine;
+
+public class UIManager : MonoBehaviour
+{
+	static UIManager _instance;
+
+	/// <summary>While true, no control takes input.</summary>
+	public bool blockInput;
+
+	int _hitFrame = -1;
+	IUIObject _lastHit;
+
+	public static UIManager instance
+	{
+		get
+		{
+			if (_instance == null) _instance = FindObjectOfType(typeof(UIManager)) as UIManager;
+			if (_instance == null) _instance = new GameObject("UIManager").AddComponent<UIManager>();
+			return _instance;
+		}
+	}
+
+	protected virtual void Awake()
+	{
+		if (_instance == null) _instance = this;
+	}
+
+	protected virtual void OnDestroy()
+	{
+		if (_instance == this) _instance = null;
+	}
+
+	/// <summary>The control the last pointer went to.</summary>
+	public IUIObject lastHitControl { get { return _lastHit; } }
+
+	/// <summary>Whether a pointer went to a control in this frame (so the game world shouldn't take it).</summary>
+	public bool DidAnyPointerHitUI()
+	{
+		return _hitFrame == Time.frameCount;
+	}
+
+	/// <summary>Notes that a pointer went to control in this frame (called by the controls' simulated touches).</summary>
+	public void RecordPointerHit(IUIObject control)
+	{
+		_lastHit = control;
+		_hitFrame = Time.frameCount;
+	}
+}

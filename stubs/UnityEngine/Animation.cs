@@ -1,0 +1,238 @@
+// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip: states play for their clip's length in game time; nothing moves.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimationPlayMode { Stop = 0, Queue = 1, Mix = 2 }
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+
+    public class AnimationClip : Object
+    {
+        internal sealed class Binding
+        {
+            public string path;
+            public Type type;
+            public string property;
+            public AnimationCurve curve;
+        }
+
+        internal List<Binding> _bindings = new List<Binding>();
+
+        public AnimationClip() { name = ""; }
+
+        /// <summary>The time of the last key of its curves.</summary>
+        public float length
+        {
+            get
+            {
+                float l = 0f;
+                foreach (Binding b in _bindings) if (b.curve.length > 0) l = Math.Max(l, b.curve[b.curve.length - 1].time);
+                return l;
+            }
+        }
+
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            _bindings.RemoveAll(b => b.path == relativePath && b.type == type && b.property == propertyName);
+            if (curve != null) _bindings.Add(new Binding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
+        }
+
+        public void ClearCurves() => _bindings.Clear();
+
+        internal override void OnCloned() { _bindings = new List<Binding>(_bindings); }
+
+        /// <summary>Puts the transform curves (local position and scale) at the given time onto the objects under root.</summary>
+        internal void Sample(Transform root, float time)
+        {
+            foreach (Binding b in _bindings)
+            {
+                if (b.type != typeof(Transform)) continue;
+                Transform t = b.path.Length == 0 ? root : root.Find(b.path);
+                if ((object)t == null) continue;
+                int dot = b.property.LastIndexOf('.');
+                if (dot < 0) continue;
+                int axis = "xyz".IndexOf(b.property[dot + 1]);
+                if (axis < 0) continue;
+                float v = b.curve.Evaluate(time);
+                string prop = b.property.Substring(0, dot);
+                if (prop == "m_LocalPosition") { Vector3 p = t.localPosition; p[axis] = v; t.localPosition = p; }
+                else if (prop == "m_LocalScale") { Vector3 s = t.localScale; s[axis] = v; t.localScale = s; }
+            }
+        }
+        public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; } = true;
+    }
+
+    public class AnimationState
+    {
+        internal Animation _owner;
+        internal bool _queued;
+
+        public string name { get; set; }
+        public AnimationClip clip { get; internal set; }
+        public bool enabled { get; set; }
+        public float time { get; set; }
+        public float speed { get; set; } = 1f;
+        public float weight { get; set; }
+        public int layer { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public AnimationBlendMode blendMode { get; set; }
+        public float length => clip != null ? clip.length : 0f;
+        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
+        public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
+
+        public void AddMixingTransform(Transform mix) { }
+        public void AddMixingTransform(Transform mix, bool recursive) { }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        private List<AnimationState> _states = new List<AnimationState>();
+        private List<AnimationState> _queue = new List<AnimationState>();
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+        public bool animatePhysics { get; set; }
+
+        public AnimationState this[string name] => Find(name);
+
+        private AnimationState Find(string name)
+        {
+            foreach (AnimationState s in _states) if (s.name == name) return s;
+            return null;
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            AnimationState s = Find(newName);
+            if (s == null) { s = new AnimationState { _owner = this, name = newName }; _states.Add(s); }
+            s.clip = clip;
+            s.wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
+        }
+
+        public void RemoveClip(string clipName)
+        {
+            AnimationState s = Find(clipName);
+            if (s != null) _states.Remove(s);
+        }
+
+        public void RemoveClip(AnimationClip clip) => _states.RemoveAll(s => s.clip == clip);
+        public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s != null ? s.clip : null; }
+        public int GetClipCount() => _states.Count;
+
+        public bool isPlaying
+        {
+            get { foreach (AnimationState s in _states) if (s.enabled) return true; return false; }
+        }
+
+        public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.enabled; }
+
+        public bool Play() => clip != null ? Play(clip.name) : false;
+        public bool Play(PlayMode mode) => Play();
+        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
+        public bool Play(string animation, PlayMode mode)
+        {
+            AnimationState s = Find(animation);
+            if (s == null) return false;
+            foreach (AnimationState o in _states) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) Stop(o);
+            Start(s);
+            return true;
+        }
+
+        /// <summary>The old call: Stop plays it alone, Queue plays it when the others end, Mix plays it beside them.</summary>
+        public bool Play(string animation, AnimationPlayMode mode)
+        {
+            switch (mode)
+            {
+                case AnimationPlayMode.Queue: return PlayQueued(animation) != null;
+                case AnimationPlayMode.Mix:
+                    AnimationState s = Find(animation);
+                    if (s == null) return false;
+                    Start(s);
+                    return true;
+                default: return Play(animation, PlayMode.StopAll);
+            }
+        }
+
+        public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer);
+        public AnimationState PlayQueued(string animation, QueueMode queue) => PlayQueued(animation, queue, PlayMode.StopSameLayer);
+        public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode)
+        {
+            AnimationState s = Find(animation);
+            if (s == null) return null;
+            if (queue == QueueMode.PlayNow || !isPlaying) { Play(animation, mode); return s; }
+            _queue.Add(s);
+            return s;
+        }
+
+        public void CrossFade(string animation) => Play(animation);
+        public void CrossFade(string animation, float fadeLength) => Play(animation);
+        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
+        public AnimationState CrossFadeQueued(string animation) => PlayQueued(animation);
+        public AnimationState CrossFadeQueued(string animation, float fadeLength) => PlayQueued(animation);
+        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) => PlayQueued(animation, queue);
+        public void Blend(string animation) { AnimationState s = Find(animation); if (s != null) Start(s); }
+        public void Blend(string animation, float targetWeight) => Blend(animation);
+        public void Blend(string animation, float targetWeight, float fadeLength) => Blend(animation);
+
+        public void Stop() { foreach (AnimationState s in _states) Stop(s); _queue.Clear(); }
+        public void Stop(string name) { AnimationState s = Find(name); if (s != null) Stop(s); }
+        public void Rewind() { foreach (AnimationState s in _states) s.time = 0f; }
+        public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
+        public void Sample() { }
+
+        private static void Start(AnimationState s) { s.enabled = true; s.time = 0f; s.weight = 1f; }
+        private static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
+
+        /// <summary>Moves the playing states on by the frame's game time; a state that isn't looping stops at its end, then the queue goes on.</summary>
+        internal void Advance(float dt)
+        {
+            if (!enabled) return;
+            foreach (AnimationState s in _states)
+            {
+                if (!s.enabled) continue;
+                s.time += dt * s.speed;
+                WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+                float len = s.length;
+                float at = mode == WrapMode.Loop ? (len > 0f ? Mathf.Repeat(s.time, len) : 0f)
+                    : mode == WrapMode.PingPong ? (len > 0f ? Mathf.PingPong(s.time, len) : 0f)
+                    : Math.Min(s.time, len);
+                if (s.clip != null) s.clip.Sample(transform, at);
+                if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever) continue;
+                if (s.time >= len) Stop(s);
+            }
+            if (_queue.Count > 0 && !isPlaying)
+            {
+                AnimationState next = _queue[0];
+                _queue.RemoveAt(0);
+                Start(next);
+            }
+        }
+
+        internal static void AdvanceAll(float dt)
+        {
+            foreach (GameObject g in Engine.LiveObjects())
+            {
+                if (!g.activeInHierarchy) continue;
+                foreach (Component c in g._components.ToArray()) if (c is Animation a && !a._destroyed) a.Advance(dt);
+            }
+        }
+
+        internal override void OnCloned()
+        {
+            AnimationState[] states = _states.ToArray();
+            _states.Clear();
+            _queue.Clear();
+            foreach (AnimationState s in states)
+                _states.Add(new AnimationState { _owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer, blendMode = s.blendMode });
+        }
+
+        public IEnumerator GetEnumerator() => _states.ToArray().GetEnumerator();
+    }
+}

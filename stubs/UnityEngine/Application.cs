@@ -1,0 +1,178 @@
+// Stand-in for the engine's Application: paths on this machine, settings from environment variables, level loading (scenes load empty), log callbacks.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
+        Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
+        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
+        Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
+        Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
+        SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
+        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        private static readonly List<LogCallback> s_logCallbacks = new List<LogCallback>();
+        private static string s_contentRoot;
+        private static string s_pendingLevel;
+        private static int s_pendingIndex = -1;
+        private static AsyncOperation s_pendingOperation;
+
+        public static event LogCallback logMessageReceived
+        {
+            add { s_logCallbacks.Add(value); }
+            remove { s_logCallbacks.Remove(value); }
+        }
+
+        /// <summary>Replaces the log handler, as the engine's old call did (null removes it).</summary>
+        public static void RegisterLogCallback(LogCallback handler)
+        {
+            s_logCallbacks.Clear();
+            if (handler != null) s_logCallbacks.Add(handler);
+        }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            foreach (LogCallback cb in s_logCallbacks.ToArray()) cb(condition, stackTrace, type);
+        }
+
+        // ---- paths ----
+
+        /// <summary>The folder holding Assets/: env GAME_CONTENT_ROOT, else the first folder up from the program or the current directory that has Assets/.</summary>
+        internal static string ContentRoot
+        {
+            get
+            {
+                string env = Environment.GetEnvironmentVariable("GAME_CONTENT_ROOT");
+                if (!string.IsNullOrEmpty(env)) return Path.GetFullPath(env);
+                if (s_contentRoot != null) return s_contentRoot;
+                foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                {
+                    for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                        if (Directory.Exists(Path.Combine(d.FullName, "Assets"))) return s_contentRoot = d.FullName;
+                }
+                return s_contentRoot = Directory.GetCurrentDirectory();
+            }
+        }
+
+        public static string dataPath => Path.Combine(ContentRoot, "Assets");
+        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
+
+        /// <summary>env GAME_DATA_PATH, else a folder under the user's local application data; created on demand.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+                if (string.IsNullOrEmpty(path))
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "GameData");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        public static string temporaryCachePath
+        {
+            get
+            {
+                string path = Path.Combine(persistentDataPath, "cache");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        // ---- settings ----
+
+        /// <summary>env GAME_PLATFORM (a RuntimePlatform name), else Android.</summary>
+        public static RuntimePlatform platform => ParseEnv("GAME_PLATFORM", RuntimePlatform.Android);
+
+        /// <summary>env GAME_SYSTEM_LANGUAGE (a SystemLanguage name), else English.</summary>
+        public static SystemLanguage systemLanguage => ParseEnv("GAME_SYSTEM_LANGUAGE", SystemLanguage.English);
+
+        private static T ParseEnv<T>(string name, T fallback) where T : struct
+        {
+            string v = Environment.GetEnvironmentVariable(name);
+            T r;
+            return !string.IsNullOrEmpty(v) && Enum.TryParse(v, true, out r) ? r : fallback;
+        }
+
+        public static bool isEditor => false;
+        public static bool isPlaying => true;
+        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static string unityVersion => "4.6.0f3";
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+
+        public static void Quit() => Debug.Log("Application.Quit");
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+
+        /// <summary>Nothing is drawn, so there is nothing to capture; the request is logged.</summary>
+        public static void CaptureScreenshot(string filename, int superSize = 0) => Debug.Log("Application.CaptureScreenshot: " + filename);
+
+        // ---- levels: scenes are not written, so a loaded level is empty ----
+        public static string loadedLevelName { get; private set; } = "";
+        public static int loadedLevel { get; private set; }
+        public static bool isLoadingLevel => s_pendingLevel != null || s_pendingIndex >= 0;
+
+        /// <summary>Loads at the end of the frame: every root object not marked DontDestroyOnLoad is destroyed, then OnLevelWasLoaded(index) is sent.</summary>
+        public static void LoadLevel(string name) { s_pendingLevel = name ?? ""; s_pendingIndex = -1; }
+        public static void LoadLevel(int index) { s_pendingLevel = null; s_pendingIndex = index; }
+        public static AsyncOperation LoadLevelAsync(string name)
+        {
+            LoadLevel(name);
+            return s_pendingOperation = new AsyncOperation();
+        }
+        public static AsyncOperation LoadLevelAsync(int index)
+        {
+            LoadLevel(index);
+            return s_pendingOperation = new AsyncOperation();
+        }
+
+        /// <summary>Additive loads add the scene's objects; the scenes are empty here, so nothing changes.</summary>
+        public static void LoadLevelAdditive(string name) { }
+        public static void LoadLevelAdditive(int index) { }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation LoadLevelAdditiveAsync(int index) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
+
+        internal static void ProcessLevelLoad()
+        {
+            if (!isLoadingLevel) return;
+            string name = s_pendingLevel;
+            int index = s_pendingIndex;
+            AsyncOperation op = s_pendingOperation;
+            s_pendingLevel = null;
+            s_pendingIndex = -1;
+            s_pendingOperation = null;
+            Engine.UnloadScene();
+            loadedLevelName = name ?? "";
+            loadedLevel = index >= 0 ? index : 0;
+            Time.LevelLoadTime = Time.time;
+            if (op != null) op.Complete();
+            Engine.SendToAll("OnLevelWasLoaded", loadedLevel);
+        }
+
+        internal static void ResetLevel()
+        {
+            s_pendingLevel = null;
+            s_pendingIndex = -1;
+            s_pendingOperation = null;
+            loadedLevelName = "";
+            loadedLevel = 0;
+            targetFrameRate = -1;
+        }
+    }
+}
