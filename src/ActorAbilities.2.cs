@@ -553,7 +553,7 @@ public class StunMode : ActorItemEffectProfile
 
     protected override void Init(ItemEffectRef conf, float[] values)
     {
-        _stunProfile = AbilityXmlHelper.StunProfile(conf.params_);
+        _stunProfile = AbilityXmlHelper.StunProfile(conf.params_, new List<String>());
 
         // A zero rate keeps the profile's value. A nonzero rate is a percentage, so 25 becomes
         // 0.25. A time of zero or less keeps the profile's time.
@@ -707,7 +707,7 @@ public class AOE_Bomb : ActorAbilityProfile
             distance = _knockBackRadius,
             aoeType = ActorFormProfile.AOEType.CIRCLE,
         };
-        knockBackAOE.doDelegate = new AOEKnockBack(_knockBackProfile);
+        knockBackAOE.doDelegate = new AOEKnockBack(_knockBackProfile, null);
 
         // The knock-back AOE starts before the resurrect AOE, and both use the same start
         // parameters.
@@ -719,7 +719,7 @@ public class AOE_Bomb : ActorAbilityProfile
             distance = Single.PositiveInfinity,
             aoeType = ActorFormProfile.AOEType.CIRCLE,
         };
-        resurrectAOE.doDelegate = new AOEResurrectBomb();
+        resurrectAOE.doDelegate = new AOEResurrectBomb(null);
 
         resolver.abilityResolver.StartAction(resurrectAOE, aoeParams);
     }

@@ -372,7 +372,7 @@ public class App : MonoBehaviour
     /// </summary>
     void Save()
     {
-        if (saveMgr.saveTypes.Get() != SaveManager.SaveType.NoSave)
+        if (saveMgr.saveTypes.Get() != SaveManager.SaveType.None)
         {
             _saveResult = saveMgr.Save();
         }
@@ -557,10 +557,10 @@ public class App : MonoBehaviour
             // for example STAGE_2_UI becomes STAGE_3_MAP.
             coreCtx.tutorial.stage = (Tutorial.Stage)((int)coreCtx.tutorial.stage + 1);
 
-            // STAGE_AMOUNT marks the end. Once it is reached, the tutorial is removed and saved
+            // NUM_STAGES marks the end. Once it is reached, the tutorial is removed and saved
             // before the normal first screen starts, so a crash at that point does not replay the
             // tutorial.
-            if ((int)Tutorial.Stage.STAGE_AMOUNT <= (int)coreCtx.tutorial.stage)
+            if ((int)Tutorial.Stage.NUM_STAGES <= (int)coreCtx.tutorial.stage)
             {
                 coreCtx.RemoveTutorial();
                 SaveAll();

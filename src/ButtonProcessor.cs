@@ -132,7 +132,10 @@ public class ButtonProcessor : MonoBehaviour
 
     protected virtual void Awake()
     {
-        uiButton.AddInputDelegate(ButtonInput);
+        if (uiButton != null)
+        {
+            uiButton.AddInputDelegate(ButtonInput);
+        }
     }
 
     private void ButtonInput(ref POINTER_INFO ptr)

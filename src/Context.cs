@@ -41,6 +41,14 @@ public abstract class Context
 
     public abstract void Initialize();
 
+    /// <summary>
+    /// Destroys a scene object the context holds, as a component would.
+    /// </summary>
+    protected static void Destroy(Object obj)
+    {
+        Object.Destroy(obj);
+    }
+
     public virtual void StartUp(object inputData)
     {
         _started = true;

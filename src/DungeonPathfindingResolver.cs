@@ -448,7 +448,7 @@ public class DungeonPathfindingResolver : GameProcess
 
         if (0 < _aoePositions.Length)
         {
-            return RandomUtils.GetUniqueElement(_actorsResolver.statistics.GetAOEBuffer(actor, useRandom: true),
+            return RandomUtils.GetUniqueElement(_actorsResolver.statistics.GetAOEBuffer(actor, random: true),
                                                 _aoePositions);
         }
 

@@ -194,7 +194,7 @@ public class DungeonPrecacheResolver : GameProcess
 		// precached ahead of time.
 		if (_ctx.app.coreCtx.isTutorial)
 		{
-			if (_ctx.app.coreCtx.tutorial.stage == Tutorial.Stage.STAGE_0_HEROES)
+			if (_ctx.app.coreCtx.tutorial.stage == Tutorial.Stage.STAGE_1_DUNGEON)
 			{
 				Hero hero = new Hero();
 				hero.Configure(_ctx.app.coreCtx.tutorial.GetCfg().heroForRescue);

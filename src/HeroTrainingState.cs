@@ -25,7 +25,7 @@ public class HeroTrainingState
     public State GetState()
     {
         // The hero's own training flag takes precedence over the timer results.
-        if (this._hero.training == Hero.TrainingState.NONE)
+        if (this._hero.training == Hero.TrainingState.UNDEF)
         {
             return State.UNDEFINED;
         }

@@ -287,7 +287,7 @@ public class ItemsToFuse : MonoBehaviour
 		{
 			if (data.item != null)
 			{
-				xp += data.item.item.GetFuseReturnXP();
+				xp += ItemStateCalculator.GetItemXp(data.item.item);
 			}
 		}
 		RunicItem.UpgradeResult res = runic.GetUpgradeResult(_coreContext, xp);

@@ -54,7 +54,7 @@ public class NotApplicableItemDialog : AbstractClosableButtonsDialog
         messageText.Text = string.Format(
                Zenmetor.Localization.Strings.GetString("IDS_NOT_APPLICABLE_ITEM_DIALOG_MESSAGE"),
               ItemStateCalculator.GetEZColorCode(_app, item.rarity),
-              item.itemProperties.GetFullItemNameLocalized()
+              item.itemProperties.GetFullItemNameLocalized(false)
               );
     }
 

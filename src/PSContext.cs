@@ -47,13 +47,14 @@ public class PSContext
 	}
 
 	/// <summary>
-	/// Field of a room for an agent of the given radius: the box of the room's border area, with
-	/// walls where the agent would overlap the border or a static obstacle.
+	/// Field of a room for an agent of the given radius: the square around the room's border area
+	/// (its location's scale is the area's radius), with walls where the agent would overlap the
+	/// border or a static obstacle.
 	/// </summary>
-	public PSField CalculateField(Vector2 borderPosition, Vector3 borderScale, float radius, float size, List<ObstaclePS> staticObstacles)
+	public PSField CalculateField(Vector2 borderPosition, float borderScale, float radius, float size, List<ObstaclePS> staticObstacles)
 	{
-		float halfWidth = borderScale.x / 2f;
-		float halfHeight = borderScale.z / 2f;
+		float halfWidth = borderScale;
+		float halfHeight = borderScale;
 		var field = new PSField(borderPosition.x - halfWidth, borderPosition.x + halfWidth,
 			borderPosition.y - halfHeight, borderPosition.y + halfHeight, size, this);
 

@@ -67,7 +67,9 @@ public class ReferenceView : MonoBehaviour
 
     public static ReferenceView CreateCurrency(PlayerData.Currency currency)
     {
-        throw new System.NotImplementedException();
+        ReferenceView view = Create();
+        view.SetReference(Reference.Get<BaseCurrencyRef>(currency.refId), currency.amount);
+        return view;
     }
 
     public static ReferenceView CreateMoney(bool hard, int amount, Transform parent = null)
@@ -77,9 +79,30 @@ public class ReferenceView : MonoBehaviour
         return view;
     }
 
+    /// <summary>
+    /// The tile of a daily bonus: money, a box (the random box shows "box_2"), a currency
+    /// element with its amount, a hero pack or an item.
+    /// </summary>
     public static ReferenceView CreateReward(DailyBonusReward reward, Transform parent)
     {
-        throw new System.NotImplementedException();
+        switch (reward.type)
+        {
+            case DailyBonusReward.Type.SoftCurrency:
+            case DailyBonusReward.Type.HardCurrency:
+                return CreateMoney(reward.type == DailyBonusReward.Type.HardCurrency, reward.amount, parent);
+            case DailyBonusReward.Type.MysteryBox:
+                return Create(Reference.Find<BoxRef>(reward.id), parent);
+            case DailyBonusReward.Type.RandomMysteryBox:
+                return Create(Reference.Get<BoxRef>("box_2"), parent);
+            case DailyBonusReward.Type.Element:
+                ReferenceView view = Create(parent);
+                view.SetReference(Reference.Find<BaseCurrencyRef>(reward.id), reward.amount);
+                return view;
+            case DailyBonusReward.Type.HeroPack:
+                return Create(Reference.Find<HeroPackRef>(reward.id), parent);
+            default:
+                return CreateItem(Reference.FindIItemRef(reward.id), parent);
+        }
     }
 
     public void SetReference(ReferenceItem reference)

@@ -195,7 +195,7 @@ public class SaveManager
             MapBuilder.SetDefaultMapEntities(_map);
             _core.missionManager.GetSavingData(out _data.missionsData);
             //completing tutorial
-            if (_core.isTutorial == false || (int)_core.tutorial.stageCompleted >= (int)Tutorial.Stage.Mission4)
+            if (_core.isTutorial == false || (int)_core.tutorial.stageCompleted >= (int)Tutorial.Stage.STAGE_4_DUNGEON)
             {
                 Mission m = _core.missionManager.FindMissionByBattleId(_core.app.conf.tutorial.secondBattleId);
                 BattleRef ref_b = Reference.Get<BattleRef>(_core.app.conf.tutorial.secondBattleId);

@@ -59,6 +59,7 @@ public class UIAnimationCurves : MonoBehaviour
     public Action OnFinish;
 
     private bool _baseCollected;
+    private bool _elementsCollected;
     private Vector3 _baseScale;
     private Vector3 _basePosition;
     private readonly List<SpriteRoot> _sprites = new List<SpriteRoot>();
@@ -92,6 +93,7 @@ public class UIAnimationCurves : MonoBehaviour
     public void CollectElements()
     {
         CollectBase();
+        _elementsCollected = true;
         _sprites.Clear();
         _spriteColors.Clear();
         _texts.Clear();
@@ -119,10 +121,15 @@ public class UIAnimationCurves : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays forwards (1) from the start, or backwards (-1) from the end to the start.
+    /// Plays forwards (1) from the start, or backwards (-1) from the end to the start; the
+    /// elements are gathered first if CollectElements was never called.
     /// </summary>
     public void Play(int way)
     {
+        if (!_elementsCollected)
+        {
+            CollectElements();
+        }
         CalculateAnimationTime();
         direction = way < 0 ? -1 : 1;
         _playing = true;

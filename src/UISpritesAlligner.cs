@@ -15,11 +15,19 @@ public class UISpritesAlligner : MonoBehaviour
     public List<SpriteRoot> sprites = new List<SpriteRoot>();
 
     /// <summary>
-    /// Adds the object by the sprite on it.
+    /// Adds the object by the sprite on it; an object without a sprite only becomes a child.
     /// </summary>
     public void AddObject(GameObject go)
     {
-        AddSprite(go.GetComponent<SpriteRoot>());
+        SpriteRoot sprite = go.GetComponent<SpriteRoot>();
+        if (sprite != null)
+        {
+            AddSprite(sprite);
+            return;
+        }
+        Vector3 scale = go.transform.localScale;
+        go.transform.parent = transform;
+        go.transform.localScale = scale;
     }
 
     public void AddSprite(SpriteRoot sprite)

@@ -84,6 +84,15 @@ public class UnityApplication : MonoBehaviour
     }
 
     /// <summary>
+    /// Logs how many listeners each tick has, to spot the ones a finished context left behind.
+    /// </summary>
+    public void LogUpdates()
+    {
+        Debug.Log(string.Format("UnityApplication listeners: update {0}, 100 ms {1}, 300 ms {2}, realtime 300 ms {3}, pause {4}, restart {5}",
+            Count(OnUpdate), Count(OnUpdate100Ms), Count(OnUpdate300Ms), Count(OnRealtimeUpdate300Ms), Count(OnAppPause), Count(OnAppRestart)));
+    }
+
+    /// <summary>
     /// Loads the save from the cloud, giving up after the timeout; the result goes to the
     /// handler.
     /// </summary>
@@ -99,6 +108,11 @@ public class UnityApplication : MonoBehaviour
     {
         cloudLoadError = !success;
         loadingFromCloudDone = true;
+    }
+
+    private static int Count(Delegate listeners)
+    {
+        return listeners != null ? listeners.GetInvocationList().Length : 0;
     }
 
     void Awake()

@@ -476,7 +476,7 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 
 				StandardDialog dlg = StandardDialog.ShowDialog(_app, btnData, Strings.GetString("Are you sure?"),
 				Strings.GetString("If you leave now, you will lose all of the items and coins you've collected!"),
-				fullText: false);
+				showCloseButton: false);
 				dlg.ButtonPressed += Handle_InventoryLeaveStay;
 			}
 			else if (buttonID == "RightBtn")
@@ -487,7 +487,7 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 
 				StandardDialog dlg = StandardDialog.ShowDialog(_app, btnData, Strings.GetString("Are you sure?"),
 				Strings.GetString("If you leave now, you will lose all of the items and coins you've collected!"),
-				fullText: false);
+				showCloseButton: false);
 				dlg.ButtonPressed += Handle_RestartLeaveStay;
 			}
 			else if (buttonID == "ReviveNow")
