@@ -148,6 +148,9 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
         public static AsyncOperation LoadLevelAdditiveAsync(int index) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 
+        /// <summary>The host's part of opening a level: builds the scene's objects by the level's name (the Player sets it; the scenes themselves are not written).</summary>
+        public static Action<string> sceneBuilder;
+
         internal static void ProcessLevelLoad()
         {
             if (!isLoadingLevel) return;
@@ -161,6 +164,7 @@ namespace UnityEngine
             loadedLevelName = name ?? "";
             loadedLevel = index >= 0 ? index : 0;
             Time.LevelLoadTime = Time.time;
+            if (sceneBuilder != null) sceneBuilder(loadedLevelName);
             if (op != null) op.Complete();
             Engine.SendToAll("OnLevelWasLoaded", loadedLevel);
         }

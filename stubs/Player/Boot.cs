@@ -1,0 +1,38 @@
+// Stand-in for the host's part of the Boot scene: the objects the engine would create when it opens
+// the scene, with the components the game's code looks up. Nothing else of the scene is written.
+using UnityEngine;
+
+public static class Boot
+{
+    /// <summary>Makes the host build the Boot scene's objects whenever the Boot level opens, then opens it.</summary>
+    public static void Open()
+    {
+        UnityEngine.Application.sceneBuilder = name => { if (name == "Boot") CreateBootObjects(); };
+        UnityEngine.Application.LoadLevel("Boot");
+        EngineLoop.RunFrame();
+    }
+
+    /// <summary>The Boot scene's objects: the UI camera, the UI manager and the App object.</summary>
+    public static void CreateBootObjects()
+    {
+        GameObject uiCamera = new GameObject("UICamera");
+        uiCamera.AddComponent<Camera>().orthographic = true;
+        uiCamera.AddComponent<Resident>();
+
+        GameObject uiManager = new GameObject("UIManager");
+        uiManager.AddComponent<UIManager>();
+        uiManager.AddComponent<Resident>();
+
+        GameObject app = new GameObject("App");
+        app.AddComponent<Resident>();
+        app.AddComponent<UnityApplication>();
+        app.AddComponent<SoundManager>();
+        app.AddComponent<InputAdapter>();
+        app.AddComponent<GlobalTimers>();
+        app.AddComponent<TipWindowQueue>();
+        app.AddComponent<DialogsQueue>();
+        app.AddComponent<OnScreenLog>();
+        app.AddComponent<FpsCounter>();
+        app.AddComponent<App>();
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the host program: opens the Boot scene as the engine does at launch, then runs
+// the given number of frames of the engine stand-in's loop. The engine's log goes to the console.
+using System;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
+        Boot.Open();
+        EngineLoop.RunFrames(frames - 1);
+        App app = App.Instance();
+        Console.WriteLine("Frames run: " + frames + ", game time " + Time.time.ToString("0.00") + " s");
+        Console.WriteLine("Started context: " + DescribeContext(app));
+        return 0;
+    }
+
+    static string DescribeContext(App app)
+    {
+        if (app == null) return "none (App did not initialize)";
+        if (app.coreCtx.isTutorial) return "tutorial stage " + app.coreCtx.tutorial.stage + StartedContexts(app);
+        return app.coreCtx.player.firstContext + StartedContexts(app);
+    }
+
+    static string StartedContexts(App app)
+    {
+        return " (map " + app.mapCtx.started + ", dungeon " + app.dungeonCtx.started + ", ui " + app.uiCtx.started + ")";
+    }
+}
