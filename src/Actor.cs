@@ -125,11 +125,12 @@ public class Actor : Entity, IActorHandler
 		}
 
 		/// <summary>
-		/// True when the autopilot may pick targets and attack on its own.
+		/// True when the autopilot may pick targets and attack on its own: the actor lives and is
+		/// neither held by a resolver nor on its way to the visible area or a transition point.
 		/// </summary>
 		public bool autopilotAvailable
 		{
-			get { throw new System.NotImplementedException(); }
+			get { return isAlive && !underResolverControl && !movingToVisibleArea && !movingToTransitionPoint; }
 		}
 
 		/// <summary>
@@ -221,6 +222,9 @@ public class Actor : Entity, IActorHandler
 		public GameObject go { get; private set; }
 		public DummyMgr dummies { get; private set; }
 		public bool iconsEnabled = true;
+
+		private HealthBarController _healthBar;
+		private HealthBar.ForcingMode _healthBarForcing = HealthBar.ForcingMode.DONT_FORCE;
 
 		public View(DungeonContext ctx, Actor actor, GameObject go)
 		{
@@ -324,9 +328,16 @@ public class Actor : Entity, IActorHandler
 			go.animation.Play(name);
 		}
 
+		/// <summary>
+		/// Plays the clip; one already playing starts over only when restart is set.
+		/// </summary>
 		public void PlayAnimation(string name, bool restart)
 		{
-			throw new System.NotImplementedException();
+			if (restart || !go.animation.IsPlaying(name))
+			{
+				go.animation.Stop(name);
+				go.animation.Play(name);
+			}
 		}
 
 		public void StopAnimation()
@@ -369,19 +380,57 @@ public class Actor : Entity, IActorHandler
 			throw new System.NotImplementedException();
 		}
 
+		/// <summary>
+		/// The bar of the kind the actor's class names.
+		/// </summary>
 		public void CreateHealthBar(DungeonContext ctx)
 		{
-			throw new System.NotImplementedException();
+			CreateHealthBar(ctx, _actor.GetState().reference.healthBar);
 		}
 
+		/// <summary>
+		/// Puts a bar of the kind over the model (in place of the one it had), placed and sized by
+		/// the model's mesh setup; it keeps the forcing mode set on the view.
+		/// </summary>
 		public void CreateHealthBar(DungeonContext ctx, HealthBar.Type type)
 		{
-			throw new System.NotImplementedException();
+			RemoveHealthBar();
+
+			GameObject bar = GameObjectCache.Instantiate(AssetBundlesUtils.LoadPrefab(App.dungeonPath + HealthBar.PrefabNameByType(type)));
+			_healthBar = bar.GetComponent<HealthBarController>();
+			if (_healthBar == null)
+			{
+				return;
+			}
+
+			CharacterMeshSetup setup = go.GetComponentInChildren<CharacterMeshSetup>();
+			_healthBar.target = go.transform;
+			if (setup != null)
+			{
+				_healthBar.offset = setup.healthBarOffset;
+				_healthBar.SetScale(setup.healthBarScale);
+			}
+			_healthBar.SetCameras(ctx.mainCamera, ctx.app.uiCamera);
+			_healthBar.SetValue(_actor.GetState().partHp);
+			_healthBar.ForceShow(_healthBarForcing);
 		}
 
 		public void ForceHealthBar(HealthBar.ForcingMode mode)
 		{
-			throw new System.NotImplementedException();
+			_healthBarForcing = mode;
+			if (_healthBar != null)
+			{
+				_healthBar.ForceShow(mode);
+			}
+		}
+
+		private void RemoveHealthBar()
+		{
+			if (_healthBar != null)
+			{
+				GameObjectCache.Destroy(_healthBar.gameObject);
+				_healthBar = null;
+			}
 		}
 
 		/// <summary>
@@ -434,25 +483,37 @@ public class Actor : Entity, IActorHandler
 			throw new System.NotImplementedException();
 		}
 
+		/// <summary>
+		/// Keeps the health bar showing the actor's hp.
+		/// </summary>
 		public void Update()
 		{
-			throw new System.NotImplementedException();
+			if (_healthBar != null)
+			{
+				_healthBar.SetValue(_actor.GetState().partHp);
+			}
 		}
 
 		public void Destroy()
 		{
+			RemoveHealthBar();
 			Object.Destroy(go);
 		}
 	}
 
 	/// <summary>
 	/// What the actor does on its own: moving, attacking its target, casting, being stunned and
-	/// dying, each run as actor actions.
+	/// dying, each run as actor actions. One action runs at a time; when it ends the autopilot picks
+	/// the next: held actors idle, monsters on their way walk to the visible area, an actor with a
+	/// target hits it when it is in reach and else walks to it, one sent to a point walks there,
+	/// and any other idles (idle raises the auto attacks that give it targets).
 	/// </summary>
 	public class Autopilot
 	{
 		private Actor _actor;
 		private ActorsResolver _resolver;
+		private GameAction _action;
+		private bool _chasing;
 
 		public Autopilot(Actor actor, ActorsResolver resolver)
 		{
@@ -465,24 +526,60 @@ public class Actor : Entity, IActorHandler
 			get { throw new System.NotImplementedException(); }
 		}
 
+		/// <summary>
+		/// Makes the target the actor's own and goes for it at once (a null target changes nothing).
+		/// </summary>
 		public void Attack(Actor target)
 		{
-			throw new System.NotImplementedException();
+			if (null == target || !_actor.isAlive)
+			{
+				return;
+			}
+
+			State state = _actor.GetState();
+			state.target = target;
+			state.isTargetUnreachable = false;
+			state.targetPositionActual = false;
+			if (!IsUninterrupted())
+			{
+				Stop();
+				Update();
+			}
 		}
 
 		public void Move(Vector3 point)
 		{
-			throw new System.NotImplementedException();
+			Move2D(new Vector2(point.x, point.z));
 		}
 
+		/// <summary>
+		/// Walks to the point, leaving the target.
+		/// </summary>
 		public void Move2D(Vector2 point)
 		{
-			throw new System.NotImplementedException();
+			if (!_actor.isAlive)
+			{
+				return;
+			}
+
+			State state = _actor.GetState();
+			state.target = null;
+			state.targetPosition = point;
+			state.targetPositionActual = true;
+			state.isTargetPositionUnreachable = false;
+			Stop();
+			StartMove(false);
 		}
 
+		/// <summary>
+		/// Walks to the end of the path whatever the actor is doing.
+		/// </summary>
 		public void ForceMove(List<Vector2> path)
 		{
-			throw new System.NotImplementedException();
+			if (path.Count > 0)
+			{
+				Move2D(path[path.Count - 1]);
+			}
 		}
 
 		public bool StartAbility(ActorAbilityProfile ability)
@@ -502,12 +599,109 @@ public class Actor : Entity, IActorHandler
 
 		public void Update()
 		{
-			throw new System.NotImplementedException();
+			if (!_actor.isAlive)
+			{
+				return;
+			}
+
+			State state = _actor.GetState();
+			if (IsRunning())
+			{
+				if (_chasing)
+				{
+					if (state.isTargetLost || _resolver.IsTargetReachableInNotMissZone(_actor, state.target, state.approachProfile))
+					{
+						// The chase ends once the target is in reach (or gone); the hit follows.
+						Stop();
+					}
+					else
+					{
+						state.targetPosition = state.target.GetState().obstacle.position;
+					}
+				}
+
+				if (IsRunning())
+				{
+					return;
+				}
+			}
+
+			if (state.underResolverControl)
+			{
+				Run(new ActorActionIdle(_resolver, _actor));
+			}
+			else if (state.movingToVisibleArea && state.team == Team.MONSTERS)
+			{
+				Run(new ActorActionMoveToVisibleArea(_resolver, _actor));
+			}
+			else if (!state.isTargetLost && !state.isTargetUnreachable)
+			{
+				if (_resolver.IsTargetReachableInNotMissZone(_actor, state.target, state.approachProfile))
+				{
+					Run(new ActorActionHit(_resolver, _actor, null));
+				}
+				else
+				{
+					state.targetPosition = state.target.GetState().obstacle.position;
+					StartMove(true);
+				}
+			}
+			else if (state.targetPositionActual && !state.isTargetPositionUnreachable)
+			{
+				StartMove(false);
+			}
+			else
+			{
+				Run(new ActorActionIdle(_resolver, _actor));
+			}
 		}
 
+		/// <summary>
+		/// Stops what the actor does; nothing new starts.
+		/// </summary>
 		public void Destroy()
 		{
-			throw new System.NotImplementedException();
+			Stop();
+		}
+
+		private bool IsRunning()
+		{
+			return null != _action && _action.actionState == ActionState.Started;
+		}
+
+		private bool IsUninterrupted()
+		{
+			ActorAction action = _action as ActorAction;
+			return IsRunning() && null != action && action.isUninterrupted;
+		}
+
+		private void StartMove(bool chasing)
+		{
+			State state = _actor.GetState();
+			state.isMoving = true;
+			var move = new ActorActionMove(_resolver, _actor);
+			move.OnFinish += (a) => state.isMoving = false;
+			move.OnTerminate += (a) => state.isMoving = false;
+			Run(move);
+			_chasing = chasing;
+		}
+
+		private void Run(GameAction action)
+		{
+			_chasing = false;
+			_action = action;
+			action.Start();
+		}
+
+		private void Stop()
+		{
+			GameAction action = _action;
+			_action = null;
+			_chasing = false;
+			if (null != action)
+			{
+				action.Terminate();
+			}
 		}
 	}
 

@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// Waits until an actor's view has started in the scene and then reports the actor through
-/// OnActorViewStarted.
+/// OnActorViewStarted. The model's components start on the frame after it is placed, so the actor
+/// is reported one frame later.
 /// </summary>
 public class ActorViewStarter
 {
@@ -17,6 +18,8 @@ public class ActorViewStarter
 
 	public void Start()
 	{
-		throw new NotImplementedException();
+		var wait = new ActionWait1Frame();
+		wait.OnFinish += (a) => LangUtils.InvokeEvent(OnActorViewStarted, _actor);
+		wait.Start();
 	}
 }

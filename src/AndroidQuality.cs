@@ -4,4 +4,5 @@
 public enum AndroidQuality
 {
     QualityLowEnd,
+    QualityHighEnd,
 }

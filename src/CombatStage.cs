@@ -13,6 +13,7 @@ public class CombatStage : DungeonStage
     /// the comma separated monstersEssential; monsterIds holds the ids rolled for the run.
     /// </summary>
     [Serializable]
+    [XmlType("CombatStage.Spawn")]
     public class Spawn
     {
         public enum Objective

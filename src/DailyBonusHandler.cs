@@ -9,14 +9,34 @@ public static class DailyBonusHandler
 	public const int BONUS_DAYS = 15;
 	public const int STEP = 7;
 
+	/// <summary>
+	/// Watches the app coming back from the background, since a new day can begin while it is
+	/// away; the map intro checks the bonus on its own.
+	/// </summary>
 	public static void Start()
 	{
-		throw new System.NotImplementedException();
+		UnityApplication.Instance().OnAppPause += OnSuspend;
 	}
 
 	public static void Finish()
 	{
-		throw new System.NotImplementedException();
+		UnityApplication.Instance().OnAppPause -= OnSuspend;
+	}
+
+	/// <summary>
+	/// On resume, offers the bonus that became due, but only on the map with nothing loading and
+	/// outside the tutorial.
+	/// </summary>
+	private static void OnSuspend(bool suspend)
+	{
+		if (suspend || !App.IsInitialized())
+			return;
+
+		App app = App.Instance();
+		if (app.atMap && !app.loadingNow && !app.coreCtx.isTutorial)
+		{
+			TryOpenDialog(app.coreCtx);
+		}
 	}
 
 	/// <summary>

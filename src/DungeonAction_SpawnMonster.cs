@@ -2,6 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Spawns one monster as its spawn profile says and hands the actor to onSpawned.
+/// A spawn point that lies in a wall gives way to a free one of its alternatives; a monster that
+/// comes with a wave (not prespawned) then heads for its rally point.
 /// </summary>
 public class DungeonAction_SpawnMonster : GameAction
 {
@@ -18,6 +20,32 @@ public class DungeonAction_SpawnMonster : GameAction
 
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        Spawn spawnPoint = _profile.spawnPoint;
+        if (_profile.useSpawnPoint && spawnPoint != null)
+        {
+            Spawn valid = _ctx.processes.Get<DungeonSpawnResolver>().GetValidSpawnPoint(spawnPoint, _profile.alternativeSpawnPoints, _profile.reference.agentSize, _profile.preSpawn);
+            if (valid != null)
+            {
+                spawnPoint = valid;
+            }
+        }
+
+        Actor actor = _ctx.processes.Get<ActorsSpawner>().AddMonster(spawnPoint, _profile.reference, _ctx.currentBattle.battleRef.level);
+
+        if (!_profile.preSpawn && _profile.useRallyPoint)
+        {
+            Actor.State state = actor.GetState();
+            state.movingToVisibleArea = true;
+            state.targetPosition = UnityUtils.CutYAxis(_profile.useRallyPointInVisibleArea ? _profile.rallyPointInVisibleArea : _profile.rallyPoint);
+        }
+
+        if (_onSpawned != null)
+        {
+            _onSpawned(actor);
+        }
+
+        Finish();
     }
 }

@@ -1,10 +1,15 @@
+using System.Collections.Generic;
 using UnityEngine;
+using Zenmetor.Localization;
 
 /// <summary>
 /// Dungeon (battle) context: the battle being fought, the entities of its encounter and the
 /// processes that run it. StartUp takes a DungeonInput; Shutdown hands a DungeonOutput to the map.
+/// The entities come from the entity configurations exported for the battle's scene (sceneId);
+/// the stages of the battle are those tagged with its encounter's id. While the scene loads and
+/// the battle is precached the loading splash shows this context's progress.
 /// </summary>
-public class DungeonContext : Context
+public class DungeonContext : Context, IContextAsyncOperation
 {
     /// <summary>
     /// Kinds of text the context formats for the dungeon's on-screen messages.
@@ -29,6 +34,13 @@ public class DungeonContext : Context
     public bool goToEventUI;
 
     private int _revivesPerformed;
+    private DungeonInput _input;
+    private BattleResult _battleResult;
+    private List<EntityConfiguration> _configurations;
+    private GameAction _loading;
+    private ActionSequence _stagesSequence;
+    private float _loadingProgress;
+    private bool _loadingFinished;
 
     public BattleInfo currentBattle { get; private set; }
     public bool isInMission { get; private set; }
@@ -64,14 +76,191 @@ public class DungeonContext : Context
         filter_allTokens = new EntityClassFilter<Token>(entities);
     }
 
-    public override void StartUp(object inputData)
+    /// <summary>
+    /// Done once the scene is loaded, the battle precached and its stages started.
+    /// </summary>
+    public bool isDone
     {
-        throw new System.NotImplementedException();
+        get { return _loadingFinished; }
     }
 
+    public float progress
+    {
+        get { return _loadingProgress; }
+    }
+
+    /// <summary>
+    /// Builds the battle's entities, then loads its scene behind the splash, binds the tokens,
+    /// starts the processes, precaches one step a frame and starts the stages.
+    /// </summary>
+    public override void StartUp(object inputData)
+    {
+        if (_started)
+        {
+            return;
+        }
+
+        _input = inputData as DungeonInput;
+        base.StartUp(inputData);
+
+        currentBattle = _input.battle;
+        BattleTransitionInfo transition = _input.battleTransitionInfo;
+        isEventBattle = transition != null && transition.isEvent;
+        eventDifficulty = transition != null ? transition.eventDifficulty : 0;
+        possibleLootPosponed = transition != null && transition.possibleLootPosponed;
+        isInMission = null != missionManager.FindMissionByBattleId(currentBattle.battleId);
+        goToEventUI = false;
+        _revivesPerformed = 0;
+        // A battle left any other way than by giving it up is won (the outro reports the win).
+        _battleResult = BattleResult.Win;
+        _loadingProgress = 0;
+        _loadingFinished = false;
+
+        CreateEntities();
+
+        var loading = new ActionSequence();
+        loading.Add(new ActionLoadLevel(currentBattle.sceneId, this, ActionLoadLevel.WaitType.WAIT_SCENE, true));
+        // The wait lets the loaded scene's objects be found.
+        loading.Add(new ActionWait1Frame());
+        foreach (var token in filter_allTokens.Get().ToArray())
+        {
+            loading.Add(new ActionSpawnToken(token));
+        }
+        loading.Add(new ActionCall(() =>
+        {
+            StartProcesses();
+            _loadingProgress = 0.2f;
+        }));
+        loading.Add(new ActionWait1Frame());
+        loading.Add(new ActionCall(Precache));
+        _loading = loading;
+        loading.Start();
+    }
+
+    /// <summary>
+    /// Returns the battle's output for the map (null when no battle was running).
+    /// </summary>
     public override object Shutdown()
     {
-        throw new System.NotImplementedException();
+        if (!_started)
+        {
+            return null;
+        }
+
+        base.Shutdown();
+
+        if (_loading != null)
+        {
+            _loading.Terminate();
+            _loading = null;
+        }
+
+        foreach (var process in processes.GetAll())
+        {
+            process.Terminate();
+        }
+        processes.Clear();
+        _stagesSequence = null;
+
+        foreach (var token in filter_allTokens.Get().ToArray())
+        {
+            token.RemoveFromScene();
+        }
+        Initialize();
+        encounter = null;
+
+        app.inCombat = false;
+
+        return GetDungeonOutput(_battleResult);
+    }
+
+    /// <summary>
+    /// One entity for each configuration exported for the battle's scene; the encounter is the
+    /// one the battle names.
+    /// </summary>
+    private void CreateEntities()
+    {
+        Initialize();
+        Factory.LoadEntityConfigurationList(out _configurations, currentBattle.sceneId);
+        foreach (var conf in _configurations)
+        {
+            entities.Add(Factory.CreateEntityByConfiguration(conf));
+        }
+
+        encounter = entities.Get<DungeonEncounter>(currentBattle.encounterId);
+    }
+
+    /// <summary>
+    /// Processes are made in the order their constructors look each other up, started in the same
+    /// order, and the stages are built at once so that a shutdown always finds them.
+    /// </summary>
+    private void StartProcesses()
+    {
+        processes.Add(new DungeonFlowResolver(this));
+        processes.Add(new DungeonCameraController(this));
+        processes.Add(new ActorsResolver(this));
+        processes.Add(new ActorsSpawner(this, currentBattle));
+        processes.Add(new DungeonPathfindingResolver(this));
+        processes.Add(new DungeonSpawnResolver(this));
+        processes.Add(new DungeonStagesResolver(this));
+        processes.Add(new DungeonLootResolver(this));
+        processes.Add(new DungeonStatisticsResolver(this));
+        processes.Add(new CombatInputResolver(this));
+        processes.Add(new TransitionInputResolver(this));
+        processes.Add(new DungeonEventsResolver(this));
+        processes.Add(new DungeonPrecacheResolver(this));
+
+        foreach (var process in processes.GetAll())
+        {
+            process.Start();
+        }
+
+        var stagesResolver = processes.Get<DungeonStagesResolver>();
+        stagesResolver.CreateStages();
+        _stagesSequence = stagesResolver.CreateStagesSequence();
+    }
+
+    /// <summary>
+    /// Runs the precache steps one a frame, then readies the combat and starts the stages.
+    /// </summary>
+    private void Precache()
+    {
+        processes.Get<DungeonLootResolver>().InitLootForCombats();
+
+        var precache = processes.Get<DungeonPrecacheResolver>();
+        precache.Init();
+
+        var steps = new ActionSequence();
+        int amount = precache.amountSteps;
+        for (int i = 0; i < amount; i++)
+        {
+            int step = i;
+            steps.Add(new ActionCall(() =>
+            {
+                precache.NextStep(step);
+                _loadingProgress = 0.2f + 0.7f * (step + 1) / amount;
+            }));
+            steps.Add(new ActionWait1Frame());
+        }
+
+        steps.Add(new ActionCall(() =>
+        {
+            precache.Clear();
+            processes.Get<DungeonPathfindingResolver>().CalculateAllLargeFields();
+            processes.Get<CombatInputResolver>().CreateCombatUI();
+            _loadingProgress = 1;
+        }));
+        steps.Add(new ActionWait1Frame());
+        steps.Add(new ActionCall(() =>
+        {
+            _loading = null;
+            _loadingFinished = true;
+            app.soundManager.PlayMusicByID("BattleMusic");
+            _stagesSequence.Start();
+        }));
+
+        _loading = steps;
+        steps.Start();
     }
 
     /// <summary>
@@ -82,9 +271,17 @@ public class DungeonContext : Context
         return UnityUtils.GameToUI(mainCamera, position);
     }
 
+    /// <summary>
+    /// The localized word the message starts with (e.g. "Wave" before the wave's number).
+    /// </summary>
     public string GetMessage(TypeMessage type)
     {
-        throw new System.NotImplementedException();
+        switch (type)
+        {
+            case TypeMessage.WAVE:
+                return Strings.GetString("Wave");
+        }
+        return string.Empty;
     }
 
     public DungeonOutput GetDungeonOutput(BattleResult result)
@@ -92,14 +289,23 @@ public class DungeonContext : Context
         return new DungeonOutput { battleVisited = currentBattle, battleResult = result, goToEventUI = goToEventUI };
     }
 
+    /// <summary>
+    /// The battle's minimum price, raised by that minimum for every revive already bought in this
+    /// battle, up to its maximum.
+    /// </summary>
     public int GetHeroReviveHardPriceForCurrentBattle()
     {
-        throw new System.NotImplementedException();
+        return GetRevivePrice(currentBattle.battleRef.reviveHeroHardMin, currentBattle.battleRef.reviveHeroHardMax);
     }
 
     public int GetPartyReviveHardPriceForCurrentBattle()
     {
-        throw new System.NotImplementedException();
+        return GetRevivePrice(currentBattle.battleRef.revivePartyHardMin, currentBattle.battleRef.revivePartyHardMax);
+    }
+
+    private int GetRevivePrice(int min, int max)
+    {
+        return Mathf.Clamp(min * (1 + _revivesPerformed), min, Mathf.Max(min, max));
     }
 
     /// <summary>
@@ -124,11 +330,24 @@ public class DungeonContext : Context
     /// </summary>
     public void RetreatPreparation()
     {
-        throw new System.NotImplementedException();
+        _battleResult = BattleResult.Lose;
+        app.mapCtx.DungeonFinished(GetDungeonOutput(_battleResult));
     }
 
+    /// <summary>
+    /// The lost battle is settled as given up, then the same battle starts again behind the splash.
+    /// </summary>
     public void Restart()
     {
-        throw new System.NotImplementedException();
+        RetreatPreparation();
+
+        DungeonInput input = _input;
+        LoadingSplashRotator.RotateLoadingScreen(LoadingTipRef.Context.DUNGEON, currentBattle.battleRef.loadingTags, currentBattle.battleRef.loadingKey);
+        new ActionLoadingSplashTurnOn(() =>
+        {
+            Shutdown();
+            app.StartGC();
+            StartUp(input);
+        }).Start();
     }
 }

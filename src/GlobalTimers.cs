@@ -32,6 +32,7 @@ public class GlobalTimers : MonoBehaviour
     }
 
     [Serializable]
+    [System.Xml.Serialization.XmlType("GlobalTimers.SaveData")]
     public class SaveData
     {
         public List<TimerData> timers = new List<TimerData>();

@@ -23,10 +23,10 @@ public static class HealthBar
 	}
 
 	/// <summary>
-	/// Name of the bar's prefab under the dungeon path.
+	/// Name of the bar's prefab under the dungeon path: "HealthBarHero" or "HealthBarMonster".
 	/// </summary>
 	public static string PrefabNameByType(Type type)
 	{
-		throw new System.NotImplementedException();
+		return type == Type.HERO ? "HealthBarHero" : "HealthBarMonster";
 	}
 }

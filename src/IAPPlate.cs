@@ -16,12 +16,15 @@ public class IAPPlate : MonoBehaviour
 
     public void SetContent(CurrencyShopItem shopItem)
     {
-        throw new System.NotImplementedException();
+        _shopItem = shopItem;
     }
 
+    /// <summary>
+    /// An empty plate holds no pack, so its buy button raises nothing.
+    /// </summary>
     public void ClearContent()
     {
-        throw new System.NotImplementedException();
+        _shopItem = null;
     }
 
     public void Lock()

@@ -14,6 +14,7 @@ using static GameNotifications;
 public class MissionManager
 {
     public static string PortalTimerId = "Portal";
+    [System.Xml.Serialization.XmlType("MissionManager.SaveData")]
     public class SaveData
     {
         public List<Mission.SaveData> Missions = new List<Mission.SaveData>();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using Zenmetor.Plugins.ASocial;
 using EventTypeConf = App.Configuration.Events.EventTypeConf;
 
 /// <summary>
@@ -55,9 +56,26 @@ public class SocialHandler
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// Each frame, while the player is signed in to the game services, passes every completed
+    /// achievement not sent yet on to them; each is sent once and the core is marked for saving.
+    /// </summary>
     public void Handle_Update(App app)
     {
-        throw new System.NotImplementedException();
+        if (!PlayGameServices.IsSignedIn || _core.analytics == null)
+        {
+            return;
+        }
+
+        foreach (AchievementGCData data in _core.analytics.achievements)
+        {
+            if (data.IsCompleted() && !data.IsSent())
+            {
+                PlayGameServices.UnlockAchievement(data.GetReference().gcId);
+                data.sent = true;
+                app.saveFlags.Set(SaveManager.SaveType.Core);
+            }
+        }
     }
 
     public void Finish()

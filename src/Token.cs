@@ -75,6 +75,8 @@ public class Token : Entity
                 _go = GameObject.Find(conf.scenePath);
                 break;
         }
+        if (_go != null && _position.HasValue)
+            _go.transform.position = _position.Value;
     }
 
     /// <summary>
@@ -127,12 +129,18 @@ public class Token : Entity
         return new Location(_go.transform);
     }
 
+    /// <summary>
+    /// Set while no object is bound (the map sets the hero token from the save before its scene
+    /// loads), it is kept and given to the object BindToScene binds.
+    /// </summary>
     [XmlIgnore]
     public Vector3 position
     {
-        get { return _go.transform.position; }
-        set { _go.transform.position = value; }
+        get { return _go != null ? _go.transform.position : _position.GetValueOrDefault(); }
+        set { _position = value; if (_go != null) _go.transform.position = value; }
     }
+
+    private Vector3? _position;
 
     [XmlIgnore]
     public Quaternion rotation

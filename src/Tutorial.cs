@@ -56,6 +56,7 @@ public class Tutorial : Entity
         STAGE_UNDEF
     }
     
+    [XmlType("Tutorial.DungeonStage")]
     public enum DungeonStage
     {
         COMBAT_1,

@@ -5,8 +5,22 @@ using UnityEngine;
 /// </summary>
 public class VGPProcessor : MonoBehaviour
 {
+	/// <summary>
+	/// The content SDK's purchase event is joined once per process, so a restart's second
+	/// Initialize does not open the purchase twice.
+	/// </summary>
+	private static bool _purchasesJoined = false;
+
+	/// <summary>
+	/// Joins the purchases the content units start to the store dialog (PlayHavenHandler.Init),
+	/// which opens them once the App is initialized.
+	/// </summary>
 	public void Initialize(App app)
 	{
-		throw new System.NotImplementedException();
+		if (!_purchasesJoined)
+		{
+			PlayHavenHandler.Init();
+			_purchasesJoined = true;
+		}
 	}
 }

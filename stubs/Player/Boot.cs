@@ -12,12 +12,15 @@ public static class Boot
         EngineLoop.RunFrame();
     }
 
-    /// <summary>The Boot scene's objects: the UI camera, the UI manager and the App object.</summary>
+    /// <summary>The Boot scene's objects: the UI camera with its UI locker, the UI manager and the App object.</summary>
     public static void CreateBootObjects()
     {
         GameObject uiCamera = new GameObject("UICamera");
         uiCamera.AddComponent<Camera>().orthographic = true;
         uiCamera.AddComponent<Resident>();
+        GameObject uiLocker = new GameObject("UILocker");
+        uiLocker.transform.parent = uiCamera.transform;
+        uiLocker.AddComponent<UILocker>();
 
         GameObject uiManager = new GameObject("UIManager");
         uiManager.AddComponent<UIManager>();

@@ -12,6 +12,7 @@ public static class Program
         EngineLoop.RunFrames(frames - 1);
         App app = App.Instance();
         Console.WriteLine("Frames run: " + frames + ", game time " + Time.time.ToString("0.00") + " s");
+        Console.WriteLine("Save folder: " + Application.persistentDataPath);
         Console.WriteLine("Started context: " + DescribeContext(app));
         return 0;
     }

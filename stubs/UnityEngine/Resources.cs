@@ -91,7 +91,9 @@ namespace UnityEngine
             if (type == typeof(Texture) || type == typeof(Texture2D) || (type == typeof(Object) && file != null && HasExtension(file, s_textureExtensions))) asset = new Texture2D(0, 0);
             else if (type == typeof(AudioClip) || (type == typeof(Object) && file != null && HasExtension(file, s_audioExtensions))) asset = new AudioClip();
             else if (type == typeof(Material) || (type == typeof(Object) && file != null && file.EndsWith(".mat", StringComparison.OrdinalIgnoreCase))) asset = new Material((Shader)null);
+            else if ((type == typeof(GameObject) || type == typeof(Object)) && file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) asset = Prefab.Load(file, name);
             else if (type == typeof(GameObject) || type == typeof(Object)) asset = new GameObject(name, true);
+            else if (typeof(Component).IsAssignableFrom(type) && file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) return Prefab.Load(file, name).GetComponent(type);
             else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 GameObject go = new GameObject(name, true);

@@ -35,6 +35,18 @@ namespace AJavaTools
         {
             Locale.Set(language, countryCode);
         }
+
+        /// <summary>The device's memory in megabytes: this machine's memory.</summary>
+        public static int GetTotalMemoryMB()
+        {
+            return (int)(System.GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+        }
+
+        /// <summary>The device's processor cores: this machine's.</summary>
+        public static int GetProcessorCount()
+        {
+            return System.Environment.ProcessorCount;
+        }
     }
 
     /// <summary>Build properties: this machine runs no store build, so there are none.</summary>

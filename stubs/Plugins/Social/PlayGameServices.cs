@@ -32,6 +32,11 @@ namespace Zenmetor.Plugins.ASocial
             PluginLog.Log("GameServices", "leaderboards not shown: not signed in");
         }
 
+        public static void UnlockAchievement(string achievementId)
+        {
+            PluginLog.Log("GameServices", "achievement " + achievementId + " not unlocked: not signed in");
+        }
+
         public static void SaveToCloud(byte[] data)
         {
             PluginLog.Log("GameServices", "cloud save refused: not signed in");
