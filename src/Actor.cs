@@ -360,9 +360,21 @@ public class Actor : Entity, IActorHandler
 			return go.animation[name].length;
 		}
 
+		/// <summary>
+		/// The move clips play faster or slower as the speed differs from the class's own speed.
+		/// </summary>
 		public void SetMovingSpeed(float speed)
 		{
-			throw new System.NotImplementedException();
+			State state = _actor.GetState();
+			float factor = state.reference.speed > 0 ? speed / state.reference.speed : 1f;
+			foreach (string name in new[] { State.WALK_ANIMATION_NAME, State.RUN_ANIMATION_NAME, state.moveAnimationName })
+			{
+				AnimationState clip = string.IsNullOrEmpty(name) ? null : go.animation[name];
+				if (null != clip)
+				{
+					clip.speed = factor;
+				}
+			}
 		}
 
 		public void SetModel(GameObject prefab, DummyMgr.Type dummyType, VFXRef vfxRef)
@@ -375,9 +387,31 @@ public class Actor : Entity, IActorHandler
 			throw new System.NotImplementedException();
 		}
 
+		/// <summary>
+		/// Gives every mesh of the model (extra models included) the materials the model's mesh setup
+		/// adds to each mesh (the blinking and silhouette ones), once; a model without a mesh setup
+		/// keeps its meshes as they are.
+		/// </summary>
 		public void UpdateMeshSetup()
 		{
-			throw new System.NotImplementedException();
+			CharacterMeshSetup setup = go.GetComponentInChildren<CharacterMeshSetup>();
+			if (null == setup || 0 == setup.materialsToAddToEachMesh.Length)
+			{
+				return;
+			}
+
+			foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>())
+			{
+				List<Material> materials = new List<Material>(renderer.sharedMaterials);
+				foreach (Material material in setup.materialsToAddToEachMesh)
+				{
+					if (!materials.Contains(material))
+					{
+						materials.Add(material);
+					}
+				}
+				renderer.sharedMaterials = materials.ToArray();
+			}
 		}
 
 		/// <summary>

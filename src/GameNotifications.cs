@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The device's local notifications: hero training, daily bonus, mines, missions and events.
@@ -46,23 +47,44 @@ public class GameNotifications
         ResetLocalNotificationsImmediately();
     }
 
+    /// <summary>
+    /// Cancels what the device has scheduled and, while notifications are on, schedules again what
+    /// the daily bonus, the heroes, the mines and the events have pending.
+    /// </summary>
     public void ResetLocalNotificationsImmediately()
     {
-        throw new NotImplementedException();
+        ANotificationManager.CancelAll();
+        if (!ANotificationManager.IsEnabled)
+            return;
+
+        var notifications = new List<LocalNotification>();
+        _app.coreCtx.AddDailyBonusNotifications(notifications);
+        _app.coreCtx.AddHeroNotifications(notifications);
+        _app.mapCtx.AddMineLocalNotifications(notifications);
+        _app.coreCtx.gameEventManager.AddEventNotifications(notifications);
+        foreach (LocalNotification notification in notifications)
+        {
+            ANotificationManager.Schedule(notification.delay, notification.alertBody);
+        }
     }
 
     public void TurnOnLocalNotifications()
     {
-        throw new NotImplementedException();
+        ANotificationManager.SetEnabled(true);
+        ResetLocalNotificationsImmediately();
     }
 
     public void TurnOffLocalNotifications()
     {
-        throw new NotImplementedException();
+        ANotificationManager.SetEnabled(false);
+        ANotificationManager.CancelAll();
     }
 
+    /// <summary>
+    /// A reset still pending is dropped; what the device has scheduled stays.
+    /// </summary>
     public void Shutdown()
     {
-        throw new NotImplementedException();
+        _resetRequested = false;
     }
 }

@@ -51,9 +51,13 @@ public class SocialHandler
         get { throw new System.NotImplementedException(); }
     }
 
+    /// <summary>
+    /// Asks the game services to sign the player in; Handle_Update sends the achievements once
+    /// they have.
+    /// </summary>
     public void Login()
     {
-        throw new System.NotImplementedException();
+        PlayGameServices.SignIn();
     }
 
     /// <summary>
@@ -78,14 +82,17 @@ public class SocialHandler
         }
     }
 
+    /// <summary>
+    /// At shutdown the handler drops the listeners of its events.
+    /// </summary>
     public void Finish()
     {
-        throw new System.NotImplementedException();
+        events.OnAchievementCompleted = null;
     }
 
     public bool ChallengesSupported(App app)
     {
-        throw new System.NotImplementedException();
+        return Zenmetor.Plugins.AChallenges.Challenges.Supported;
     }
 
     public List<AchievementGCData> GetCompletedAchievementsForContext(AchievementContext context)

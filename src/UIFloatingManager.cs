@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -21,6 +22,7 @@ public class UIFloatingManager : MonoBehaviour
 
 	private static UIFloatingManager _instance;
 	private App _app;
+	private readonly List<UIFloating> _floatings = new List<UIFloating>();
 
 	/// <summary>
 	/// The manager of the scene, or a new one kept across levels when the scene has none.
@@ -51,7 +53,14 @@ public class UIFloatingManager : MonoBehaviour
 	/// </summary>
 	public void CleanUp()
 	{
-		throw new System.NotImplementedException();
+		foreach (UIFloating floating in _floatings)
+		{
+			if (floating != null)
+			{
+				Destroy(floating.gameObject);
+			}
+		}
+		_floatings.Clear();
 	}
 
 	public static void AddText(string text, Vector3 position, UIFloatingStyle style)

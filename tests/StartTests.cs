@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartTests : IDisposable
+{
+    readonly string _files = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
+
+    public StartTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(_files, true);
+    }
+
+    [Fact]
+    public void FreshBootStartsTheTutorialAndARestartLoadsTheSave()
+    {
+        Boot.Open();
+        EngineLoop.RunFrames(30);
+
+        App app = App.Instance();
+        Assert.True(Reference.built);
+        Assert.NotNull(Reference.Find<BattleRef>(app.conf.tutorial.firstBattleId));
+        Assert.True(File.Exists(Path.Combine(_files, "files", App.saveFileName)));
+        Assert.Equal(Tutorial.Stage.STAGE_1_DUNGEON, app.coreCtx.tutorial.stage);
+        Assert.True(app.dungeonCtx.started);
+
+        app.coreCtx.player.soft = 123;
+        app.Save(SaveManager.SaveType.All);
+        App.Restart();
+        EngineLoop.RunFrames(30);
+
+        Assert.NotSame(app, App.Instance());
+        Assert.Equal(123, App.Instance().coreCtx.player.soft);
+        Assert.True(App.Instance().dungeonCtx.started);
+    }
+}
