@@ -270,7 +270,7 @@ public class Actor : Entity, IActorHandler
 		/// </summary>
 		public Vector3 textPosition
 		{
-			get { throw new System.NotImplementedException(); }
+			get { return dummies.headDummy.position; }
 		}
 
 		/// <summary>
@@ -308,19 +308,28 @@ public class Actor : Entity, IActorHandler
 			go.transform.LookAt(new Vector3(pos.x, own.y, pos.z));
 		}
 
+		/// <summary>
+		/// Turns the model about the vertical axis by the angle in degrees.
+		/// </summary>
 		public void RotateAround(float angle)
 		{
-			throw new System.NotImplementedException();
+			go.transform.Rotate(0, angle, 0);
 		}
 
+		/// <summary>
+		/// The point of the ground plane at the model's height.
+		/// </summary>
 		public Vector3 GetPositionByPosition2D(Vector2 pos)
 		{
-			throw new System.NotImplementedException();
+			return new Vector3(pos.x, go.transform.position.y, pos.y);
 		}
 
+		/// <summary>
+		/// The point on the ground (the plane y = 0 the combat casts its taps on).
+		/// </summary>
 		public Vector3 GetPositionOnGroundByPosition2D(Vector2 pos)
 		{
-			throw new System.NotImplementedException();
+			return new Vector3(pos.x, 0f, pos.y);
 		}
 
 		public void PlayAnimation(string name)
@@ -377,14 +386,42 @@ public class Actor : Entity, IActorHandler
 			}
 		}
 
+		/// <summary>
+		/// Puts an extra model (a weapon, a shield, a quiver) on its dummy, in place of the one the
+		/// dummy held, with the model's own effect on it; a missing prefab puts nothing.
+		/// </summary>
 		public void SetModel(GameObject prefab, DummyMgr.Type dummyType, VFXRef vfxRef)
 		{
-			throw new System.NotImplementedException();
+			if (null == prefab)
+			{
+				return;
+			}
+
+			string name = "Item" + dummyType;
+			GameObject dummy = dummies.Get(dummyType).gameObject;
+			GameObject old = UnityUtils.FindChild(dummy, name, false);
+			if (null != old)
+			{
+				Object.Destroy(old);
+			}
+
+			GameObject model = UnityUtils.InstantiatePrefabAsChildCached(dummy, prefab, name);
+			GameObject vfx = DungeonUtils.LoadFXPrefab(vfxRef);
+			if (null != vfx)
+			{
+				UnityUtils.InstantiatePrefabAsChildCached(model, vfx, vfx.name);
+			}
 		}
 
+		/// <summary>
+		/// Puts an effect on the dummy for as long as the model lives; a missing prefab puts nothing.
+		/// </summary>
 		public void AddVFX(GameObject prefab, DummyMgr.Type dummyType)
 		{
-			throw new System.NotImplementedException();
+			if (null != prefab)
+			{
+				UnityUtils.InstantiatePrefabAsChildCached(dummies.Get(dummyType).gameObject, prefab, prefab.name);
+			}
 		}
 
 		/// <summary>
