@@ -42,4 +42,19 @@ public class StartTests : IDisposable
         Assert.Equal(123, App.Instance().coreCtx.player.soft);
         Assert.True(App.Instance().dungeonCtx.started);
     }
+
+    [Fact]
+    public void ACorruptSaveFallsBackToItsBackup()
+    {
+        Boot.Open();
+        EngineLoop.RunFrames(30);
+        App.Instance().coreCtx.player.soft = 77;
+        App.Instance().Save(SaveManager.SaveType.All);
+
+        File.WriteAllText(Path.Combine(_files, "files", App.saveFileName), "not a save");
+        App.Restart();
+        EngineLoop.RunFrames(30);
+
+        Assert.Equal(77, App.Instance().coreCtx.player.soft);
+    }
 }
