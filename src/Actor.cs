@@ -643,14 +643,11 @@ public class Actor : Entity, IActorHandler
 		}
 
 		/// <summary>
-		/// Walks to the end of the path whatever the actor is doing.
+		/// Walks along the path whatever the actor is doing.
 		/// </summary>
 		public void ForceMove(List<Vector2> path)
 		{
-			if (path.Count > 0)
-			{
-				Move2D(path[path.Count - 1]);
-			}
+			throw new System.NotImplementedException();
 		}
 
 		public bool StartAbility(ActorAbilityProfile ability)

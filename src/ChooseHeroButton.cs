@@ -100,9 +100,4 @@ public class ChooseHeroButton : MonoBehaviour
     {
         throw new System.NotImplementedException();
     }
-
-    protected void SelectHero(Hero hero)
-    {
-        LangUtils.InvokeEvent(HeroSelected, hero);
-    }
 }

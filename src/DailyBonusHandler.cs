@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The daily bonus: a reward for each day the game is played in a row, over BONUS_DAYS days shown
-/// in cycles of STEP days.
+/// The daily bonus: a reward for each day the game is played in a row, shown in cycles of STEP
+/// days.
 /// </summary>
 public static class DailyBonusHandler
 {
-	public const int BONUS_DAYS = 15;
 	public const int STEP = 7;
 
 	/// <summary>

@@ -290,22 +290,17 @@ public class DungeonContext : Context, IContextAsyncOperation
     }
 
     /// <summary>
-    /// The battle's minimum price, raised by that minimum for every revive already bought in this
-    /// battle, up to its maximum.
+    /// The battle's price, between its minimum and maximum, for the revives already bought in this
+    /// battle.
     /// </summary>
     public int GetHeroReviveHardPriceForCurrentBattle()
     {
-        return GetRevivePrice(currentBattle.battleRef.reviveHeroHardMin, currentBattle.battleRef.reviveHeroHardMax);
+        throw new System.NotImplementedException();
     }
 
     public int GetPartyReviveHardPriceForCurrentBattle()
     {
-        return GetRevivePrice(currentBattle.battleRef.revivePartyHardMin, currentBattle.battleRef.revivePartyHardMax);
-    }
-
-    private int GetRevivePrice(int min, int max)
-    {
-        return Mathf.Clamp(min * (1 + _revivesPerformed), min, Mathf.Max(min, max));
+        throw new System.NotImplementedException();
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ public class DungeonKeeperMissionPlate : MonoBehaviour
     {
         Locked,
         Available,
-        Completed,
     }
 
     public event Action<DungeonKeeperMissionPlate> OnMissionStartTaped;

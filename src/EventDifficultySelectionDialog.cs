@@ -21,9 +21,4 @@ public class EventDifficultySelectionDialog : AbstractDialog
     {
         throw new System.NotImplementedException();
     }
-
-    protected void SelectDifficulty(int difficulty)
-    {
-        LangUtils.InvokeEvent(OnDifficultySelected, difficulty);
-    }
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
 
-using Zenmetor.Localization;
-
 /// <summary>
 /// An offer of an event store: what it gives (type, rewardId, amount) and its price in event
 /// currencies.
@@ -18,7 +16,6 @@ public class EventRewardRef : ReferenceItem
 		HERO,
 	}
 
-	public string nameId;
 	public string storeId;
 	public Type type;
 	public string rewardId;
@@ -32,12 +29,6 @@ public class EventRewardRef : ReferenceItem
 
 	public EventRewardRef(string id) : base(id)
 	{
-	}
-
-	public string name
-	{
-		get { return Strings.GetString(nameId); }
-		private set {}
 	}
 
 	/// <summary>

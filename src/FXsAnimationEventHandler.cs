@@ -9,7 +9,6 @@ public class FXsAnimationEventHandler : MonoBehaviour
 	[Serializable]
 	public class FXEvent
 	{
-		public AnimationEventHandler.EventParameters eventParams;
 		public string effectId;
 	}
 

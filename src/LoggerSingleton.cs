@@ -12,11 +12,8 @@ public class LoggerSingleton<T> where T : LoggerSingleton<T>
     /// </summary>
     public static class Level
     {
-        public const LogLevel DEBUG = LogLevel.DEBUG;
         public const LogLevel INFO = LogLevel.INFO;
-        public const LogLevel WARN = LogLevel.WARN;
         public const LogLevel Warning = LogLevel.WARN;
-        public const LogLevel ERROR = LogLevel.ERROR;
     }
 
     public static bool Propagate = true;

@@ -5,14 +5,10 @@ using UnityEngine;
 /// </summary>
 public class ObstacleGizmo : MonoBehaviour
 {
-	public ObstaclePS obstacle;
-
 	public static ObstacleGizmo Create(ObstaclePS obstacle)
 	{
 		var go = new GameObject("ObstacleGizmo");
 		go.transform.position = new Vector3(obstacle.position.x, 0, obstacle.position.y);
-		var gizmo = go.AddComponent<ObstacleGizmo>();
-		gizmo.obstacle = obstacle;
-		return gizmo;
+		return go.AddComponent<ObstacleGizmo>();
 	}
 }

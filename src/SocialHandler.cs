@@ -18,7 +18,6 @@ public class SocialHandler
     /// </summary>
     public class Player
     {
-        public string id;
         public string name;
         public int score;
         public bool gameInstalled;

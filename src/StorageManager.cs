@@ -7,7 +7,7 @@ public static class StorageManager
 {
 	public static string PersistentDataPath
 	{
-		get { return UnityEngine.Application.persistentDataPath; }
+		get { return Application.persistentDataPath; }
 	}
 
 	/// <summary>

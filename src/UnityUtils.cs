@@ -108,15 +108,10 @@ public static class UnityUtils
 
     /// <summary>
     /// Maps a world position seen by the game camera to the same place in the UI camera's space.
-    /// A point behind the game camera is mirrored so it stays on the side where it is.
     /// </summary>
     public static Vector3 GameToUI(Camera gameCamera, Vector3 position)
     {
         Vector3 view = gameCamera.WorldToViewportPoint(position);
-        if (view.z < 0f)
-        {
-            view = -view;
-        }
         return App.Instance().uiCamera.ViewportToWorldPoint(view);
     }
 

@@ -48,6 +48,10 @@ public class StartTests : IDisposable
     {
         Boot.Open();
         EngineLoop.RunFrames(30);
+        // The first save went to a backup too; once that backup is over 40 s old the next save
+        // writes the other one.
+        string backup = Path.Combine(_files, "files", App.saveFileName_backup2);
+        File.SetLastWriteTimeUtc(backup, DateTime.UtcNow.AddMinutes(-2));
         App.Instance().coreCtx.player.soft = 77;
         App.Instance().Save(SaveManager.SaveType.All);
 

@@ -5,10 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimationPlayMode { Stop = 0, Queue = 1, Mix = 2 }
+    public enum AnimationPlayMode { Queue = 1, Mix = 2 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
     public class AnimationClip : Object
     {
@@ -41,8 +40,6 @@ namespace UnityEngine
             if (curve != null) _bindings.Add(new Binding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
         }
 
-        public void ClearCurves() => _bindings.Clear();
-
         internal override void OnCloned() { _bindings = new List<Binding>(_bindings); }
 
         /// <summary>Puts the transform curves (local position and scale) at the given time onto the objects under root.</summary>
@@ -63,15 +60,13 @@ namespace UnityEngine
                 else if (prop == "m_LocalScale") { Vector3 s = t.localScale; s[axis] = v; t.localScale = s; }
             }
         }
-        public float frameRate { get; set; } = 60f;
+
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     public class AnimationState
     {
         internal Animation _owner;
-        internal bool _queued;
 
         public string name { get; set; }
         public AnimationClip clip { get; internal set; }
@@ -81,13 +76,8 @@ namespace UnityEngine
         public float weight { get; set; }
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
         public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
-
-        public void AddMixingTransform(Transform mix) { }
-        public void AddMixingTransform(Transform mix, bool recursive) { }
     }
 
     public class Animation : Behaviour, IEnumerable
@@ -96,9 +86,7 @@ namespace UnityEngine
         private List<AnimationState> _queue = new List<AnimationState>();
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
 
         public AnimationState this[string name] => Find(name);
 
@@ -116,16 +104,6 @@ namespace UnityEngine
             s.wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
         }
 
-        public void RemoveClip(string clipName)
-        {
-            AnimationState s = Find(clipName);
-            if (s != null) _states.Remove(s);
-        }
-
-        public void RemoveClip(AnimationClip clip) => _states.RemoveAll(s => s.clip == clip);
-        public AnimationClip GetClip(string name) { AnimationState s = Find(name); return s != null ? s.clip : null; }
-        public int GetClipCount() => _states.Count;
-
         public bool isPlaying
         {
             get { foreach (AnimationState s in _states) if (s.enabled) return true; return false; }
@@ -133,8 +111,6 @@ namespace UnityEngine
 
         public bool IsPlaying(string name) { AnimationState s = Find(name); return s != null && s.enabled; }
 
-        public bool Play() => clip != null ? Play(clip.name) : false;
-        public bool Play(PlayMode mode) => Play();
         public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
         public bool Play(string animation, PlayMode mode)
         {
@@ -145,7 +121,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The old call: Stop plays it alone, Queue plays it when the others end, Mix plays it beside them.</summary>
+        /// <summary>The old call: Queue plays it when the others end, Mix plays it beside them, any other mode plays it alone.</summary>
         public bool Play(string animation, AnimationPlayMode mode)
         {
             switch (mode)
@@ -161,7 +137,6 @@ namespace UnityEngine
         }
 
         public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer);
-        public AnimationState PlayQueued(string animation, QueueMode queue) => PlayQueued(animation, queue, PlayMode.StopSameLayer);
         public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode)
         {
             AnimationState s = Find(animation);
@@ -171,20 +146,8 @@ namespace UnityEngine
             return s;
         }
 
-        public void CrossFade(string animation) => Play(animation);
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
-        public AnimationState CrossFadeQueued(string animation) => PlayQueued(animation);
-        public AnimationState CrossFadeQueued(string animation, float fadeLength) => PlayQueued(animation);
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) => PlayQueued(animation, queue);
-        public void Blend(string animation) { AnimationState s = Find(animation); if (s != null) Start(s); }
-        public void Blend(string animation, float targetWeight) => Blend(animation);
-        public void Blend(string animation, float targetWeight, float fadeLength) => Blend(animation);
-
         public void Stop() { foreach (AnimationState s in _states) Stop(s); _queue.Clear(); }
         public void Stop(string name) { AnimationState s = Find(name); if (s != null) Stop(s); }
-        public void Rewind() { foreach (AnimationState s in _states) s.time = 0f; }
-        public void Rewind(string name) { AnimationState s = Find(name); if (s != null) s.time = 0f; }
         public void Sample() { }
 
         private static void Start(AnimationState s) { s.enabled = true; s.time = 0f; s.weight = 1f; }
@@ -230,7 +193,7 @@ namespace UnityEngine
             _states.Clear();
             _queue.Clear();
             foreach (AnimationState s in states)
-                _states.Add(new AnimationState { _owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer, blendMode = s.blendMode });
+                _states.Add(new AnimationState { _owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer });
         }
 
         public IEnumerator GetEnumerator() => _states.ToArray().GetEnumerator();

@@ -7,46 +7,34 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-        Android = 11, LinuxPlayer = 13, LinuxEditor = 16
+        IPhonePlayer = 8,
+        Android = 11
     }
 
     public enum SystemLanguage
     {
-        Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
-        Danish = 8, Dutch = 9, English = 10, Estonian = 11, Faroese = 12, Finnish = 13, French = 14, German = 15,
-        Greek = 16, Hebrew = 17, Icelandic = 19, Indonesian = 20, Italian = 21, Japanese = 22, Korean = 23,
-        Latvian = 24, Lithuanian = 25, Norwegian = 26, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30,
-        SerboCroatian = 31, Slovak = 32, Slovenian = 33, Spanish = 34, Swedish = 35, Thai = 36, Turkish = 37,
-        Ukrainian = 38, Vietnamese = 39, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42, Hungarian = 18
+        English = 10
     }
 
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
-        private static readonly List<LogCallback> s_logCallbacks = new List<LogCallback>();
+        private static LogCallback s_logCallback;
         private static string s_contentRoot;
         private static string s_pendingLevel;
         private static int s_pendingIndex = -1;
         private static AsyncOperation s_pendingOperation;
 
-        public static event LogCallback logMessageReceived
-        {
-            add { s_logCallbacks.Add(value); }
-            remove { s_logCallbacks.Remove(value); }
-        }
-
         /// <summary>Replaces the log handler, as the engine's old call did (null removes it).</summary>
         public static void RegisterLogCallback(LogCallback handler)
         {
-            s_logCallbacks.Clear();
-            if (handler != null) s_logCallbacks.Add(handler);
+            s_logCallback = handler;
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
-            foreach (LogCallback cb in s_logCallbacks.ToArray()) cb(condition, stackTrace, type);
+            if (s_logCallback != null) s_logCallback(condition, stackTrace, type);
         }
 
         // ---- paths ----
@@ -84,16 +72,6 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(persistentDataPath, "cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
         // ---- settings ----
 
         /// <summary>env GAME_PLATFORM (a RuntimePlatform name), else Android.</summary>
@@ -111,11 +89,9 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static string unityVersion => "4.6.0f3";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         public static void Quit() => Debug.Log("Application.Quit");
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
@@ -136,17 +112,11 @@ namespace UnityEngine
             LoadLevel(name);
             return s_pendingOperation = new AsyncOperation();
         }
-        public static AsyncOperation LoadLevelAsync(int index)
-        {
-            LoadLevel(index);
-            return s_pendingOperation = new AsyncOperation();
-        }
 
         /// <summary>Additive loads add the scene's objects; the scenes are empty here, so nothing changes.</summary>
         public static void LoadLevelAdditive(string name) { }
         public static void LoadLevelAdditive(int index) { }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
 
         /// <summary>The host's part of opening a level: builds the scene's objects by the level's name (the Player sets it; the scenes themselves are not written).</summary>
         public static Action<string> sceneBuilder;

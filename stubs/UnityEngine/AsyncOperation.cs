@@ -7,8 +7,6 @@ namespace UnityEngine
 
         public bool isDone => _isDone;
         public float progress => _isDone ? 1f : 0f;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Complete() { _isDone = true; }
     }
@@ -18,6 +16,5 @@ namespace UnityEngine
         internal AssetBundleRequest(Object asset) { this.asset = asset; Complete(); }
 
         public Object asset { get; }
-        public Object[] allAssets => asset != null ? new[] { asset } : new Object[0];
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     [Flags]
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Nothing = 4 }
 
     public class Camera : Behaviour
     {
@@ -26,7 +26,6 @@ namespace UnityEngine
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public RenderTexture targetTexture { get; set; }
 
         /// <summary>The viewport rectangle, in 0..1 of the screen.</summary>
@@ -49,9 +48,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
-
         public float aspect
         {
             get { if (_aspect > 0f) return _aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
@@ -67,11 +63,8 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => s_current;
         public static void SetupCurrent(Camera cur) { s_current = cur; }
         internal static void ResetCurrent() { s_current = null; }
-
-        public static Camera[] allCameras => Live().ToArray();
 
         private static List<Camera> Live()
         {
@@ -84,7 +77,6 @@ namespace UnityEngine
             r.Sort((a, b) => a.depth.CompareTo(b.depth));
             return r;
         }
-
 
         // ---- maths ----
         private void HalfSize(float z, out float halfW, out float halfH)
@@ -112,20 +104,11 @@ namespace UnityEngine
             return t.position + t.rotation * local;
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect p = pixelRect;
-            return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
-        }
-
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             Rect p = pixelRect;
             return new Vector3(p.width != 0f ? (position.x - p.x) / p.width : 0f, p.height != 0f ? (position.y - p.y) / p.height : 0f, position.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         public Ray ViewportPointToRay(Vector3 position)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the engine's coroutine types (YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate) and their scheduler with Invoke.
+// Stand-in for the engine's coroutine types (YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame) and their scheduler.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,15 +15,11 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal enum Wait { NextFrame, Seconds, EndOfFrame, Other, Operation }
 
         internal MonoBehaviour _owner;
-        internal IEnumerator _root;
-        internal string _methodName;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal bool _done;
         internal Wait _wait;
@@ -81,19 +77,9 @@ namespace UnityEngine
 
     internal static class Scheduler
     {
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour owner;
-            public string method;
-            public float time;
-            public float rate;
-            public bool cancelled;
-        }
-
         private static readonly List<Coroutine> s_running = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner._destroyed || !owner.gameObject.activeInHierarchy)
@@ -101,7 +87,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { _owner = owner, _root = routine, _methodName = methodName };
+            Coroutine c = new Coroutine { _owner = owner };
             c._stack.Push(routine);
             c.Step();
             if (!c._done) s_running.Add(c);
@@ -134,42 +120,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-        {
-            s_invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, rate = rate });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in s_invokes)
-                if (e.owner == (object)owner && (method == null || e.method == method)) e.cancelled = true;
-            s_invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry e in s_invokes)
-                if (!e.cancelled && e.owner == (object)owner && (method == null || e.method == method)) return true;
-            return false;
-        }
-
-        internal static void RunInvokes()
-        {
-            foreach (InvokeEntry e in s_invokes.ToArray())
-            {
-                if (e.cancelled) continue;
-                if (e.owner._destroyed) { e.cancelled = true; continue; }
-                if (e.time > Time.time) continue;
-                if (e.rate > 0f) e.time += e.rate; else e.cancelled = true;
-                Engine.CallMethod(e.owner, e.method, null, false, true);
-            }
-            s_invokes.RemoveAll(e => e.cancelled);
-        }
-
         internal static void Reset()
         {
             s_running.Clear();
-            s_invokes.Clear();
         }
     }
 }

@@ -56,10 +56,7 @@ namespace UnityEngine
             }
             if (type == typeof(Transform)) return go.transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && req != typeof(Transform) && (object)go.GetComponent(req) == null) AddComponent(go, req, runLifeCycle);
-            }
+                if (rc.m_Type0 != null && rc.m_Type0 != typeof(Transform) && (object)go.GetComponent(rc.m_Type0) == null) AddComponent(go, rc.m_Type0, runLifeCycle);
             Component c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = go;
             go._components.Add(c);
@@ -71,28 +68,6 @@ namespace UnityEngine
                 if (runLifeCycle && !go._isAsset && go.activeInHierarchy) Activate(mb);
             }
             return c;
-        }
-
-        internal static Type FindType(string name)
-        {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = a.GetType(name, false);
-                if (t != null) return t;
-            }
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-                foreach (Type t in types) if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
-            }
-            return null;
-        }
-
-        internal static bool TypeMatchesName(Type t, string name)
-        {
-            for (; t != null; t = t.BaseType) if (t.Name == name || t.FullName == name) return true;
-            return false;
         }
 
         /// <summary>Components of the given type on the object and, as asked, its children (pre-order).</summary>
@@ -206,18 +181,6 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Calls a method by name on a behaviour; returns its result. The engine logs what the method throws.</summary>
-        internal static object CallMethod(MonoBehaviour target, string name, object value, bool withArg, bool logMissing)
-        {
-            MethodInfo m = FindMethod(target.GetType(), name, withArg);
-            if (m == null)
-            {
-                if (logMissing) Debug.LogError("Method '" + name + "' not found on " + target.GetType().Name);
-                return null;
-            }
-            return Invoke(target, m, value);
-        }
-
         private static object Invoke(MonoBehaviour target, MethodInfo m, object value)
         {
             object[] args = m.GetParameters().Length == 1 ? new[] { value } : null;
@@ -260,25 +223,6 @@ namespace UnityEngine
             return received;
         }
 
-        internal static void SendMessage(GameObject go, string name, object value, bool withArg, SendMessageOptions options)
-        {
-            if (go._destroyed) return;
-            bool received = go.activeInHierarchy && Deliver(go, name, value, withArg);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + name + " has no receiver!");
-        }
-
-        internal static void BroadcastMessage(GameObject go, string name, object value, bool withArg, SendMessageOptions options)
-        {
-            if (go._destroyed) return;
-            List<GameObject> all = new List<GameObject>();
-            Subtree(go.transform, all);
-            bool received = false;
-            foreach (GameObject g in all) if (!g._destroyed && g.activeInHierarchy) received |= Deliver(g, name, value, withArg);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + name + " has no receiver!");
-        }
-
         internal static void SendToAll(string name, object value)
         {
             foreach (GameObject g in LiveObjects()) if (g.activeInHierarchy) Deliver(g, name, value, value != null);
@@ -318,7 +262,7 @@ namespace UnityEngine
         }
 
         // ---------------- cloning ----------------
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original)
         {
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject;
@@ -340,14 +284,10 @@ namespace UnityEngine
                 if (src is Behaviour sb) ((Behaviour)kv.Value)._enabled = sb._enabled;
                 kv.Value.OnCloned();
             }
-            Transform ct = clone.transform;
-            if ((object)parent != null) ct.SetParentRaw(parent, worldPositionStays);
-            if (position.HasValue) ct.position = position.Value;
-            if (rotation.HasValue) ct.rotation = rotation.Value;
             if (clone.activeInHierarchy)
             {
                 List<GameObject> all = new List<GameObject>();
-                Subtree(ct, all);
+                Subtree(clone.transform, all);
                 foreach (GameObject g in all)
                     foreach (Component c in g._components.ToArray())
                         if (c is MonoBehaviour mb && g.activeInHierarchy) Activate(mb);
@@ -493,7 +433,6 @@ namespace UnityEngine
                     Deactivate(mb);
                     if (mb._awoken) CallMessage(mb, "OnDestroy");
                     Scheduler.Stop(mb, co => true);
-                    Scheduler.CancelInvoke(mb, null);
                 }
                 c._gameObject._components.Remove(c);
                 c._destroyed = true;
@@ -518,7 +457,7 @@ namespace UnityEngine
             {
                 foreach (Component c in g._components)
                 {
-                    if (c is MonoBehaviour mb) { Scheduler.Stop(mb, co => true); Scheduler.CancelInvoke(mb, null); }
+                    if (c is MonoBehaviour mb) Scheduler.Stop(mb, co => true);
                     c._destroyed = true;
                 }
                 g._destroyed = true;

@@ -11,11 +11,10 @@ namespace UnityEngine
         /// <summary>When true, exceptions thrown by game code in life-cycle calls and coroutines are rethrown after being logged (the engine only logs them).</summary>
         public static bool RethrowExceptions { get; set; }
 
-        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, invokes, coroutines, LateUpdate, end-of-frame waits, destroys, level load.</summary>
+        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame waits, destroys, level load.</summary>
         public static void RunFrame()
         {
             Time.Advance(FixedStep);
-            Input.BeginFrame();
             foreach (MonoBehaviour mb in Engine.LiveBehaviours())
             {
                 if (mb._destroyed || !mb._onEnableCalled || mb._started) continue;
@@ -24,7 +23,6 @@ namespace UnityEngine
             }
             Call("FixedUpdate");
             Call("Update");
-            Scheduler.RunInvokes();
             Scheduler.RunCoroutines(false);
             Animation.AdvanceAll(Time.deltaTime);
             Call("LateUpdate");
@@ -38,7 +36,7 @@ namespace UnityEngine
             for (int i = 0; i < n; i++) RunFrame();
         }
 
-        /// <summary>Destroys every object, clears coroutines and invokes, resets Time, Random, Input and Screen (for tests).</summary>
+        /// <summary>Destroys every object, clears coroutines, resets Time, Random, Input and Screen (for tests).</summary>
         public static void Reset()
         {
             Engine.ResetAll();

@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public int GetInstanceID() => _instanceId;
 
-        internal static void ResetIds() { s_nextInstanceId = 0; }
-
         internal static bool IsNull(Object o) => (object)o == null || o._destroyed;
 
         public static implicit operator bool(Object exists) => !IsNull(exists);
@@ -51,22 +49,13 @@ namespace UnityEngine
         internal virtual void OnCloned() { }
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original) => Engine.Clone(original);
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
 
         // ---- Destroy ----
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -81,9 +70,7 @@ namespace UnityEngine
             Object[] all = Engine.FindObjects(type, false);
             return all.Length > 0 ? all[0] : null;
         }
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false);
-        public static T[] FindObjectsOfType<T>() where T : Object => (T[])Engine.FindObjects(typeof(T), false);
         public static Object[] FindSceneObjectsOfType(Type type) => Engine.FindObjects(type, false);
     }
 }

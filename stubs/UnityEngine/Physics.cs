@@ -4,22 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     public class Collider : Component
     {
         private bool _enabled = true;
 
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; (object)t != null; t = t._parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if ((object)r != null) return r; }
-                return null;
-            }
-        }
 
         /// <summary>The world-space box the collider covers.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -66,25 +56,6 @@ namespace UnityEngine
             normal = t.TransformDirection(ln).normalized;
             return true;
         }
-
-        internal static bool RaycastSphere(Ray ray, Vector3 center, float radius, out float distance, out Vector3 normal)
-        {
-            Vector3 oc = ray.origin - center;
-            float b = Vector3.Dot(oc, ray.direction);
-            float c = oc.sqrMagnitude - radius * radius;
-            float disc = b * b - c;
-            distance = 0f; normal = Vector3.zero;
-            if (disc < 0f) return false;
-            float sq = (float)Math.Sqrt(disc);
-            float t = -b - sq;
-            if (t < 0f) t = -b + sq;
-            if (t < 0f) return false;
-            distance = c <= 0f ? 0f : t;
-            normal = (ray.GetPoint(distance) - center).normalized;
-            return true;
-        }
-
-        internal float MaxScale { get { Vector3 s = transform.lossyScale; return Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
     }
 
     public class BoxCollider : Collider
@@ -93,14 +64,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
         public override Bounds bounds { get { Vector3 s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)))); } }
         internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) => RaycastLocalBox(ray, center, size, out distance, out normal);
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public override Bounds bounds { get { float r = radius * MaxScale; return new Bounds(transform.TransformPoint(center), Vector3.one * 2f * r); } }
-        internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) => RaycastSphere(ray, transform.TransformPoint(center), radius * MaxScale, out distance, out normal);
     }
 
     /// <summary>Hit as the box around the capsule (its radius across, its height along its direction axis).</summary>
@@ -125,42 +88,9 @@ namespace UnityEngine
         internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) => RaycastLocalBox(ray, center, LocalSize, out distance, out normal);
     }
 
-    /// <summary>Hit as the box around its mesh's vertices.</summary>
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
-
-        internal override bool Raycast(Ray ray, out float distance, out Vector3 normal)
-        {
-            distance = 0f; normal = Vector3.zero;
-            if (Object.IsNull(sharedMesh) || sharedMesh.vertexCount == 0) return false;
-            sharedMesh.RecalculateBounds();
-            Bounds b = sharedMesh.bounds;
-            return RaycastLocalBox(ray, b.center, b.size, out distance, out normal);
-        }
-    }
-
     public class Rigidbody : Component
     {
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1f;
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-        public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public bool IsSleeping() => _sleeping;
-        public void Sleep() => _sleeping = true;
-        public void WakeUp() => _sleeping = false;
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-        public void AddForce(Vector3 force) { }
-        public void AddForce(Vector3 force, ForceMode mode) { }
-        private bool _sleeping;
     }
 
     public struct LayerMask
@@ -171,7 +101,6 @@ namespace UnityEngine
 
         public int value { get { return _mask; } set { _mask = value; } }
 
-        public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
 
         public static int NameToLayer(string layerName)
@@ -179,24 +108,11 @@ namespace UnityEngine
             for (int i = 0; i < s_names.Length; i++) if (s_names[i].Length > 0 && s_names[i] == layerName) return i;
             return -1;
         }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int IgnoreRaycastLayer = 4;
-        public const int AllLayers = -1;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>Every hit of the ray against the enabled colliders of active objects in the mask, nearest first.</summary>
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -216,24 +132,5 @@ namespace UnityEngine
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
         }
-
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layermask = DefaultRaycastLayers)
-            => RaycastAll(new Ray(origin, direction), maxDistance, layermask);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
-            hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
-            return hits.Length > 0;
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => RaycastAll(ray, maxDistance, layerMask).Length > 0;
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(new Ray(origin, direction), maxDistance, layerMask);
     }
 }

@@ -26,12 +26,8 @@ namespace UnityEngine
                 string[] p = line.Split('\t');
                 if (p.Length != 3) continue;
                 string key = Decode(p[1]), value = Decode(p[2]);
-                switch (p[0])
-                {
-                    case "i": s_values[key] = int.Parse(value, CultureInfo.InvariantCulture); break;
-                    case "f": s_values[key] = float.Parse(value, CultureInfo.InvariantCulture); break;
-                    default: s_values[key] = value; break;
-                }
+                if (p[0] == "i") s_values[key] = int.Parse(value, CultureInfo.InvariantCulture);
+                else s_values[key] = value;
             }
         }
 
@@ -47,8 +43,8 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in s_values)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-                string value = kv.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+                string type = kv.Value is int ? "i" : "s";
+                string value = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Encode(kv.Key)).Append('\t').Append(Encode(value)).Append('\n');
             }
             File.WriteAllText(FilePath, sb.ToString());
@@ -57,18 +53,10 @@ namespace UnityEngine
         private static void Set(string key, object value) { EnsureLoaded(); s_values[key] = value; Save(); }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) { EnsureLoaded(); object v; return s_values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) { EnsureLoaded(); object v; return s_values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) { EnsureLoaded(); object v; return s_values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-
-        public static bool HasKey(string key) { EnsureLoaded(); return s_values.ContainsKey(key); }
-        public static void DeleteKey(string key) { EnsureLoaded(); if (s_values.Remove(key)) Save(); }
-        public static void DeleteAll() { EnsureLoaded(); s_values.Clear(); Save(); }
     }
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
             s_random = new System.Random(seed);
         }
 
-        /// <summary>Float in [min, max] (both ends included).</summary>
+        /// <summary>Float in [min, max) (max excluded).</summary>
         public static float Range(float min, float max) => min + (float)s_random.NextDouble() * (max - min);
 
         /// <summary>Int in [min, max) (max excluded); min when the range is empty.</summary>
@@ -35,18 +35,5 @@ namespace UnityEngine
                 return new Vector2((float)(r * System.Math.Cos(angle)), (float)(r * System.Math.Sin(angle)));
             }
         }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = s_random.NextDouble() * 2.0 - 1.0;
-                double angle = s_random.NextDouble() * System.Math.PI * 2.0;
-                double r = System.Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * System.Math.Cos(angle)), (float)(r * System.Math.Sin(angle)), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)System.Math.Pow(s_random.NextDouble(), 1.0 / 3.0);
     }
 }

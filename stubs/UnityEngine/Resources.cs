@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         private readonly byte[] _bytes;
 
-        public TextAsset() : this(new byte[0]) { }
         public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         internal TextAsset(byte[] bytes) { _bytes = bytes; name = ""; }
 
@@ -32,7 +31,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
-        private static readonly string[] s_textExtensions = { ".txt", ".xml", ".json", ".bytes", ".csv", ".html", ".htm", ".yaml", ".fnt" };
         private static readonly string[] s_textureExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".bmp", ".gif", ".tif", ".exr" };
         private static readonly string[] s_audioExtensions = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
 
@@ -63,7 +61,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -105,44 +102,8 @@ namespace UnityEngine
             return asset;
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            T[] r = new T[all.Length];
-            for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-            return r;
-        }
-
-        /// <summary>Every asset of the type in the folder (files found under the content root, Assets/ or Assets/Resources/).</summary>
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string root = Application.ContentRoot;
-            List<Object> r = new List<Object>();
-            HashSet<string> seen = new HashSet<string>();
-            foreach (string dir in new[] { root, Path.Combine(root, "Assets"), Path.Combine(root, "Assets", "Resources") })
-            {
-                string folder = Path.Combine(dir, path ?? "");
-                if (!Directory.Exists(folder)) continue;
-                string[] files = Directory.GetFiles(folder);
-                Array.Sort(files, StringComparer.Ordinal);
-                foreach (string f in files)
-                {
-                    if (f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) continue;
-                    string rel = string.IsNullOrEmpty(path) ? Path.GetFileNameWithoutExtension(f) : path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f);
-                    if (!seen.Add(rel)) continue;
-                    Object o = Load(rel, systemTypeInstance);
-                    if ((object)o != null && systemTypeInstance.IsInstanceOfType(o)) r.Add(o);
-                }
-            }
-            Object[] arr = typeof(Object).IsAssignableFrom(systemTypeInstance) ? (Object[])Array.CreateInstance(systemTypeInstance, r.Count) : new Object[r.Count];
-            for (int i = 0; i < r.Count; i++) arr[i] = r[i];
-            return arr;
-        }
-
         /// <summary>An editor-only call: outside the editor it finds nothing.</summary>
         public static Object LoadAssetAtPath(string assetPath, Type type) => null;
-        public static T LoadAssetAtPath<T>(string assetPath) where T : Object => null;
 
         public static void UnloadAsset(Object assetToUnload)
         {

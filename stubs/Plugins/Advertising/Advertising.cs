@@ -1,16 +1,11 @@
 // Stands in for the ads and offers plugin (interstitials, more-games page, free-credits offer wall).
-// No ad or offer is ever available, so nothing is shown and no credits are earned, except through
-// a test's own call to GiveFreeCreditsForTest.
-using System;
+// No ad or offer is ever available, so nothing is shown and no credits are earned.
 using Zenmetor.Plugins.AZenmetor;
 
 namespace Zenmetor.Plugins.AAds
 {
     public static class Advertising
     {
-        /// <summary>Raised with the credits earned from offers (only a test's own call raises it).</summary>
-        public static event Action<int> FreeCreditsEarned;
-
         public static bool IsGetMoreGamesSupported
         {
             get { return false; }
@@ -29,12 +24,6 @@ namespace Zenmetor.Plugins.AAds
         public static void ShowInterstitial(string placement)
         {
             PluginLog.Log("Ads", "no interstitial available for placement " + placement);
-        }
-
-        /// <summary>TEST ONLY (nothing in the game or the Player calls it): credits earned from an offer.</summary>
-        public static void GiveFreeCreditsForTest(int amount)
-        {
-            FreeCreditsEarned?.Invoke(amount);
         }
     }
 }

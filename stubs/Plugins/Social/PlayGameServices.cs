@@ -1,16 +1,11 @@
 // Stands in for the phone's game services (sign-in, achievements, leaderboards, cloud save): the
-// user is never signed in; sign-in is refused (SignInFinished with false), and what needs an
-// account is refused too.
-using System;
+// user is never signed in; sign-in is refused, and what needs an account is refused too.
 using Zenmetor.Plugins.AZenmetor;
 
 namespace Zenmetor.Plugins.ASocial
 {
     public static class PlayGameServices
     {
-        /// <summary>Raised when a sign-in attempt ends; its argument is whether the user is signed in.</summary>
-        public static event Action<bool> SignInFinished;
-
         public static bool IsSignedIn
         {
             get { return false; }
@@ -19,7 +14,6 @@ namespace Zenmetor.Plugins.ASocial
         public static void SignIn()
         {
             PluginLog.Log("GameServices", "sign-in refused: no game services on this machine");
-            SignInFinished?.Invoke(false);
         }
 
         public static void ShowAchievements()

@@ -1,5 +1,5 @@
 // Stands in for the stats plugin that starts the analytics session: there is no service to reach,
-// so starting the session is only logged (the events themselves are kept by CFlurry).
+// so starting the session is only logged (CFlurry sends the events nowhere).
 public static class AStats
 {
     /// <summary>Nothing to connect to on this machine.</summary>
@@ -11,7 +11,7 @@ public static class AStats
     {
         public static void StartSession()
         {
-            Zenmetor.Plugins.AZenmetor.PluginLog.Log("Stats", "analytics session started (events kept in memory)");
+            Zenmetor.Plugins.AZenmetor.PluginLog.Log("Stats", "analytics session started (events sent nowhere)");
         }
     }
 }

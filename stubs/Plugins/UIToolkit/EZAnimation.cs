@@ -1,8 +1,8 @@
-// Stands in for the UI toolkit's tween class (EZAnimation); the game uses only its easing names.
+// Stands in for the UI toolkit's tween class (EZAnimation); the game names only its easing type and none
+// of its values.
 public class EZAnimation
 {
 	public enum EASING_TYPE
 	{
-		Default, Linear, QuadraticIn, QuadraticOut, QuadraticInOut, BackIn, BackOut, BounceOut, ElasticOut
 	}
 }

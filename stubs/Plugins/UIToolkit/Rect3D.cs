@@ -5,11 +5,6 @@ public struct Rect3D
 {
 	Vector3 _tl, _tr, _bl;
 
-	public Vector3 topLeft { get { return _tl; } }
-	public Vector3 topRight { get { return _tr; } }
-	public Vector3 bottomLeft { get { return _bl; } }
-	public Vector3 bottomRight { get { return _tr + _bl - _tl; } }
-
 	/// <summary>Sets the rect from its top-left, top-right and bottom-left corners.</summary>
 	public void FromPoints(Vector3 tl, Vector3 tr, Vector3 bl)
 	{

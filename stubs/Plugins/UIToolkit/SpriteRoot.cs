@@ -1,5 +1,5 @@
-// Stands in for the UI toolkit's sprite base: a quad with size, offset, colour, texture, UVs, clipping and
-// a hidden flag, whose mesh is worked out by the overridable Calculate* steps. Nothing is drawn.
+// Stands in for the UI toolkit's sprite base: a quad with size, offset, colour, texture size, UVs and
+// clipping, whose mesh is worked out by the overridable Calculate* steps. Nothing is drawn.
 using UnityEngine;
 
 public abstract class SpriteRoot : MonoBehaviour
@@ -8,8 +8,6 @@ public abstract class SpriteRoot : MonoBehaviour
 	[SerializeField] float _width, _height;
 	[SerializeField] Vector3 _offset;
 	[SerializeField] Color _color = Color.white;
-	[SerializeField] bool _hidden;
-	[SerializeField] Texture2D _texture;
 	Rect3D _clippingRect;
 	bool _clipped;
 
@@ -51,7 +49,6 @@ public abstract class SpriteRoot : MonoBehaviour
 	}
 
 	public void SetWidth(float w) { SetSize(w, _height); }
-	public void SetHeight(float h) { SetSize(_width, h); }
 
 	/// <summary>Local offset of the sprite's centre from its transform.</summary>
 	public Vector3 offset { get { return _offset; } set { _offset = value; UpdateMesh(); } }
@@ -63,14 +60,8 @@ public abstract class SpriteRoot : MonoBehaviour
 	public Color Color { get { return _color; } set { SetColor(value); } }
 	public virtual void SetColor(Color c) { _color = c; }
 
-	public virtual void Hide(bool tf) { _hidden = tf; }
-	public bool IsHidden() { return _hidden; }
-
-	public Texture2D texture { get { return _texture; } }
-
 	public virtual void SetTexture(Texture2D tex)
 	{
-		_texture = tex;
 		if (tex != null) textureSize = new Vector2(tex.width, tex.height);
 		UpdateMesh();
 	}
@@ -81,11 +72,8 @@ public abstract class SpriteRoot : MonoBehaviour
 		UpdateMesh();
 	}
 
-	public Rect uvRect { get { return _uvs; } }
-
 	/// <summary>World-space rect outside which the sprite is cut off; Unclip removes it.</summary>
 	public Rect3D ClippingRect { get { return _clippingRect; } set { _clippingRect = value; _clipped = true; } }
-	public bool IsClipped { get { return _clipped; } }
 	public void Unclip() { _clipped = false; }
 
 	/// <summary>Works the mesh out again through GetMeshParams and the Calculate* steps.</summary>

@@ -10,7 +10,6 @@ public class UIManager : MonoBehaviour
 	public bool blockInput;
 
 	int _hitFrame = -1;
-	IUIObject _lastHit;
 
 	public static UIManager instance
 	{
@@ -32,19 +31,15 @@ public class UIManager : MonoBehaviour
 		if (_instance == this) _instance = null;
 	}
 
-	/// <summary>The control the last pointer went to.</summary>
-	public IUIObject lastHitControl { get { return _lastHit; } }
-
 	/// <summary>Whether a pointer went to a control in this frame (so the game world shouldn't take it).</summary>
 	public bool DidAnyPointerHitUI()
 	{
 		return _hitFrame == Time.frameCount;
 	}
 
-	/// <summary>Notes that a pointer went to control in this frame (called by the controls' simulated touches).</summary>
-	public void RecordPointerHit(IUIObject control)
+	/// <summary>Notes that a pointer went to a control in this frame (called by the controls' simulated touches).</summary>
+	public void RecordPointerHit()
 	{
-		_lastHit = control;
 		_hitFrame = Time.frameCount;
 	}
 }

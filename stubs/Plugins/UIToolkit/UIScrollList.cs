@@ -1,17 +1,12 @@
-// Stands in for the UI toolkit's scroll list (UIScrollList): the items in order, laid out one after another
-// along the list's axis, and the scroll position (0 = start, 1 = end) over the part that doesn't fit.
+// Stands in for the UI toolkit's scroll list (UIScrollList): the items in order, laid out side by side
+// from left to right, and the scroll position (0 = start, 1 = end) over the part that doesn't fit.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIScrollList : ControlBase
 {
-	public enum ORIENTATION { HORIZONTAL, VERTICAL }
-
-	public ORIENTATION orientation = ORIENTATION.HORIZONTAL;
 	/// <summary>Size of the visible window.</summary>
 	public Vector2 viewableArea;
-	/// <summary>Gap between neighbouring items.</summary>
-	public float itemSpacing;
 
 	readonly List<IUIListObject> _items = new List<IUIListObject>();
 	float _scrollPos;
@@ -20,10 +15,7 @@ public class UIScrollList : ControlBase
 	public int Count { get { return _items.Count; } }
 
 	/// <summary>Position 0..1 within the part of the content that doesn't fit the viewable area.</summary>
-	public float ScrollPosition { get { return _scrollPos; } set { ScrollListTo(value); } }
-
-	/// <summary>Length of all items with their spacing along the list's axis.</summary>
-	public float ContentExtents { get { return _contentExtents; } }
+	public float ScrollPosition { get { return _scrollPos; } }
 
 	public IUIListObject GetItem(int index)
 	{
@@ -50,8 +42,6 @@ public class UIScrollList : ControlBase
 		RepositionItems();
 	}
 
-	public void RemoveItem(IUIListObject item, bool destroy) { RemoveItem(_items.IndexOf(item), destroy); }
-
 	public void ClearList(bool destroy)
 	{
 		if (destroy) foreach (IUIListObject item in _items) Destroy(item.gameObject);
@@ -59,31 +49,27 @@ public class UIScrollList : ControlBase
 		RepositionItems();
 	}
 
-	static float Extent(IUIListObject item, bool horizontal)
+	static float Extent(IUIListObject item)
 	{
 		SpriteRoot s = item as SpriteRoot;
-		return s == null ? 0f : horizontal ? s.width : s.height;
+		return s == null ? 0f : s.width;
 	}
 
-	/// <summary>Lays the items out from the start of the viewable area, shifted by the scroll position.</summary>
+	/// <summary>Lays the items out from the left of the viewable area, shifted by the scroll position.</summary>
 	public void RepositionItems()
 	{
-		bool horizontal = orientation == ORIENTATION.HORIZONTAL;
 		_contentExtents = 0f;
-		for (int i = 0; i < _items.Count; ++i)
-			_contentExtents += Extent(_items[i], horizontal) + (i > 0 ? itemSpacing : 0f);
+		foreach (IUIListObject item in _items) _contentExtents += Extent(item);
 		_scrollPos = Mathf.Clamp01(_scrollPos);
-		float view = horizontal ? viewableArea.x : viewableArea.y;
-		float shift = _scrollPos * Mathf.Max(0f, _contentExtents - view);
-		float cursor = -view / 2f - shift;
+		float shift = _scrollPos * Mathf.Max(0f, _contentExtents - viewableArea.x);
+		float cursor = -viewableArea.x / 2f - shift;
 		foreach (IUIListObject item in _items)
 		{
-			float e = Extent(item, horizontal);
+			float e = Extent(item);
 			Vector3 p = item.transform.localPosition;
-			if (horizontal) p.x = cursor + e / 2f;
-			else p.y = -(cursor + e / 2f);
+			p.x = cursor + e / 2f;
 			item.transform.localPosition = p;
-			cursor += e + itemSpacing;
+			cursor += e;
 		}
 	}
 
@@ -93,25 +79,14 @@ public class UIScrollList : ControlBase
 		RepositionItems();
 	}
 
-	/// <summary>Scrolls so that the item at index starts at the start of the viewable area, as far as the
+	/// <summary>Scrolls so that the item at index starts at the left of the viewable area, as far as the
 	/// content allows. The move is made at once; scrollTime is the time the toolkit would animate it over.</summary>
 	public void ScrollToItem(int index, float scrollTime)
 	{
-		bool horizontal = orientation == ORIENTATION.HORIZONTAL;
 		float start = 0f;
-		for (int i = 0; i < index && i < _items.Count; ++i) start += Extent(_items[i], horizontal) + itemSpacing;
-		float range = _contentExtents - (horizontal ? viewableArea.x : viewableArea.y);
+		for (int i = 0; i < index && i < _items.Count; ++i) start += Extent(_items[i]);
+		float range = _contentExtents - viewableArea.x;
 		ScrollListTo(range > 0f ? start / range : 0f);
-	}
-
-	/// <summary>A drag moves the content with the pointer (one unit of pointer travel per unit of content).</summary>
-	public override void OnInput(ref POINTER_INFO ptr)
-	{
-		base.OnInput(ref ptr);
-		if (!controlIsEnabled || ptr.evt != POINTER_INFO.INPUT_EVENT.DRAG) return;
-		bool horizontal = orientation == ORIENTATION.HORIZONTAL;
-		float range = _contentExtents - (horizontal ? viewableArea.x : viewableArea.y);
-		if (range > 0f) ScrollListTo(_scrollPos + (horizontal ? -ptr.inputDelta.x : ptr.inputDelta.y) / range);
 	}
 
 	/// <summary>Brings layout and scroll range up to date with the items and the viewable area.</summary>
