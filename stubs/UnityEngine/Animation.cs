@@ -1,4 +1,4 @@
-// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip: states play for their clip's length in game time; nothing moves.
+// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip: states play for their clip's length in game time; their transform curves (local position and scale) move the objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -66,8 +66,6 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        internal Animation _owner;
-
         public string name { get; set; }
         public AnimationClip clip { get; internal set; }
         public bool enabled { get; set; }
@@ -99,7 +97,7 @@ namespace UnityEngine
         public void AddClip(AnimationClip clip, string newName)
         {
             AnimationState s = Find(newName);
-            if (s == null) { s = new AnimationState { _owner = this, name = newName }; _states.Add(s); }
+            if (s == null) { s = new AnimationState { name = newName }; _states.Add(s); }
             s.clip = clip;
             s.wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
         }
@@ -148,7 +146,8 @@ namespace UnityEngine
 
         public void Stop() { foreach (AnimationState s in _states) Stop(s); _queue.Clear(); }
         public void Stop(string name) { AnimationState s = Find(name); if (s != null) Stop(s); }
-        public void Sample() { }
+        /// <summary>Puts the poses of the enabled states at their current times onto the objects.</summary>
+        public void Sample() { foreach (AnimationState s in _states) if (s.enabled) Apply(s); }
 
         private static void Start(AnimationState s) { s.enabled = true; s.time = 0f; s.weight = 1f; }
         private static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
@@ -161,14 +160,9 @@ namespace UnityEngine
             {
                 if (!s.enabled) continue;
                 s.time += dt * s.speed;
-                WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-                float len = s.length;
-                float at = mode == WrapMode.Loop ? (len > 0f ? Mathf.Repeat(s.time, len) : 0f)
-                    : mode == WrapMode.PingPong ? (len > 0f ? Mathf.PingPong(s.time, len) : 0f)
-                    : Math.Min(s.time, len);
-                if (s.clip != null) s.clip.Sample(transform, at);
+                WrapMode mode = Apply(s);
                 if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever) continue;
-                if (s.time >= len) Stop(s);
+                if (s.time >= s.length) Stop(s);
             }
             if (_queue.Count > 0 && !isPlaying)
             {
@@ -176,6 +170,18 @@ namespace UnityEngine
                 _queue.RemoveAt(0);
                 Start(next);
             }
+        }
+
+        /// <summary>Puts the state's pose at its time (wrapped by its mode) onto the objects; returns the mode.</summary>
+        private WrapMode Apply(AnimationState s)
+        {
+            WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+            float len = s.length;
+            float at = mode == WrapMode.Loop ? (len > 0f ? Mathf.Repeat(s.time, len) : 0f)
+                : mode == WrapMode.PingPong ? (len > 0f ? Mathf.PingPong(s.time, len) : 0f)
+                : Math.Min(s.time, len);
+            if (s.clip != null) s.clip.Sample(transform, at);
+            return mode;
         }
 
         internal static void AdvanceAll(float dt)
@@ -193,7 +199,7 @@ namespace UnityEngine
             _states.Clear();
             _queue.Clear();
             foreach (AnimationState s in states)
-                _states.Add(new AnimationState { _owner = this, name = s.name, clip = s.clip, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer });
+                _states.Add(new AnimationState { name = s.name, clip = s.clip, wrapMode = s.wrapMode, speed = s.speed, layer = s.layer });
         }
 
         public IEnumerator GetEnumerator() => _states.ToArray().GetEnumerator();

@@ -1,6 +1,5 @@
-// Stand-in for the engine's Application: paths on this machine, settings from environment variables, level loading (scenes load empty), log callbacks.
+// Stand-in for the engine's Application: paths on this machine, settings from environment variables, level loading (scenes are not written: a loaded level holds what the host's sceneBuilder builds), the log callback.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -99,12 +98,12 @@ namespace UnityEngine
         /// <summary>Nothing is drawn, so there is nothing to capture; the request is logged.</summary>
         public static void CaptureScreenshot(string filename, int superSize = 0) => Debug.Log("Application.CaptureScreenshot: " + filename);
 
-        // ---- levels: scenes are not written, so a loaded level is empty ----
+        // ---- levels: scenes are not written; the host's sceneBuilder builds a level's objects ----
         public static string loadedLevelName { get; private set; } = "";
         public static int loadedLevel { get; private set; }
         public static bool isLoadingLevel => s_pendingLevel != null || s_pendingIndex >= 0;
 
-        /// <summary>Loads at the end of the frame: every root object not marked DontDestroyOnLoad is destroyed, then OnLevelWasLoaded(index) is sent.</summary>
+        /// <summary>Loads at the end of the frame: every root object not marked DontDestroyOnLoad is destroyed, the host builds the level's objects, then OnLevelWasLoaded(index) is sent.</summary>
         public static void LoadLevel(string name) { s_pendingLevel = name ?? ""; s_pendingIndex = -1; }
         public static void LoadLevel(int index) { s_pendingLevel = null; s_pendingIndex = index; }
         public static AsyncOperation LoadLevelAsync(string name)
@@ -133,7 +132,6 @@ namespace UnityEngine
             Engine.UnloadScene();
             loadedLevelName = name ?? "";
             loadedLevel = index >= 0 ? index : 0;
-            Time.LevelLoadTime = Time.time;
             if (sceneBuilder != null) sceneBuilder(loadedLevelName);
             if (op != null) op.Complete();
             Engine.SendToAll("OnLevelWasLoaded", loadedLevel);

@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        private static Camera s_current;
         private float _aspect = -1f;
 
         public float fieldOfView { get; set; } = 60f;
@@ -63,8 +62,8 @@ namespace UnityEngine
             }
         }
 
-        public static void SetupCurrent(Camera cur) { s_current = cur; }
-        internal static void ResetCurrent() { s_current = null; }
+        /// <summary>Sets the camera being rendered; nothing renders here and nothing reads it back.</summary>
+        public static void SetupCurrent(Camera cur) { }
 
         private static List<Camera> Live()
         {

@@ -1,7 +1,5 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour: parts attached to a GameObject, with the life cycle and coroutines.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -49,7 +47,6 @@ namespace UnityEngine
         internal bool _awoken;
         internal bool _started;
         internal bool _onEnableCalled;
-        internal int _order;
 
         public bool useGUILayout { get; set; } = true;
 

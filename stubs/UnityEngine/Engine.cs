@@ -12,7 +12,6 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static readonly List<KeyValuePair<Object, float>> s_pendingDestroy = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>>[] s_methods = { new Dictionary<Type, Dictionary<string, MethodInfo>>(), new Dictionary<Type, Dictionary<string, MethodInfo>>() };
-        private static int s_order;
 
         private const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -63,7 +62,6 @@ namespace UnityEngine
             MonoBehaviour mb = c as MonoBehaviour;
             if ((object)mb != null)
             {
-                mb._order = ++s_order;
                 if (!go._isAsset) s_behaviours.Add(mb);
                 if (runLifeCycle && !go._isAsset && go.activeInHierarchy) Activate(mb);
             }
@@ -91,14 +89,8 @@ namespace UnityEngine
             foreach (Component c in go._components) if (!c._destroyed && type.IsInstanceOfType(c)) r.Add(c);
         }
 
-        internal static T[] ToArray<T>(List<Component> list, Type type)
+        internal static T[] ToArray<T>(List<Component> list)
         {
-            if (typeof(T) == typeof(Component) && typeof(Component).IsAssignableFrom(type) && type != typeof(Component))
-            {
-                Array typed = Array.CreateInstance(type, list.Count);
-                for (int i = 0; i < list.Count; i++) typed.SetValue(list[i], i);
-                return (T[])(object)typed;
-            }
             T[] r = new T[list.Count];
             for (int i = 0; i < list.Count; i++) r[i] = (T)(object)list[i];
             return r;
@@ -206,21 +198,18 @@ namespace UnityEngine
             if (e != null && !target._destroyed) target.StartCoroutine(e);
         }
 
-        private static bool Deliver(GameObject go, string name, object value, bool withArg)
+        private static void Deliver(GameObject go, string name, object value, bool withArg)
         {
-            bool received = false;
             foreach (Component c in go._components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 if ((object)mb == null || mb._destroyed) continue;
                 MethodInfo m = FindMethod(mb.GetType(), name, withArg);
                 if (m == null) continue;
-                received = true;
                 object r = Invoke(mb, m, value);
                 IEnumerator e = r as IEnumerator;
                 if (e != null) mb.StartCoroutine(e);
             }
-            return received;
         }
 
         internal static void SendToAll(string name, object value)
@@ -327,7 +316,7 @@ namespace UnityEngine
                 copy._gameObject = dst;
                 dst._components.Add(copy);
                 MonoBehaviour mb = copy as MonoBehaviour;
-                if ((object)mb != null) { mb._order = ++s_order; s_behaviours.Add(mb); }
+                if ((object)mb != null) s_behaviours.Add(mb);
                 map[c] = copy;
             }
             foreach (Transform child in st._children)
@@ -477,7 +466,6 @@ namespace UnityEngine
             s_objects.Clear();
             s_behaviours.Clear();
             s_pendingDestroy.Clear();
-            s_order = 0;
         }
     }
 }

@@ -46,7 +46,6 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.ResetLevel();
-            Camera.ResetCurrent();
             Resources.Reset();
             PlayerPrefs.Reset();
         }

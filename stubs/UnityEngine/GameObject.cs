@@ -74,7 +74,7 @@ namespace UnityEngine
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public T[] GetComponents<T>() => Engine.ToArray<T>(Engine.Collect(this, typeof(T), false, false), typeof(T));
+        public T[] GetComponents<T>() => Engine.ToArray<T>(Engine.Collect(this, typeof(T), false, false));
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -84,9 +84,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.ToArray<T>(Engine.Collect(this, typeof(T), true, includeInactive), typeof(T));
-
-        // ---- messages ----
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.ToArray<T>(Engine.Collect(this, typeof(T), true, includeInactive));
 
         // ---- legacy shortcuts ----
         public Animation animation => GetComponent<Animation>();

@@ -78,7 +78,6 @@ namespace UnityEngine
         internal Collider _collider;
 
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider => _collider;
         public Transform transform => _collider != null ? _collider.transform : null;

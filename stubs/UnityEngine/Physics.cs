@@ -14,23 +14,23 @@ namespace UnityEngine
         /// <summary>The world-space box the collider covers.</summary>
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
-        internal virtual bool Raycast(Ray ray, out float distance, out Vector3 normal)
+        internal virtual bool Raycast(Ray ray, out float distance)
         {
-            distance = 0f; normal = Vector3.zero;
+            distance = 0f;
             return false;
         }
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            float d; Vector3 n;
+            float d;
             hitInfo = new RaycastHit();
-            if (!Raycast(ray, out d, out n) || d > maxDistance) return false;
-            hitInfo = new RaycastHit { _collider = this, distance = d, point = ray.GetPoint(d), normal = n };
+            if (!Raycast(ray, out d) || d > maxDistance) return false;
+            hitInfo = new RaycastHit { _collider = this, distance = d, point = ray.GetPoint(d) };
             return true;
         }
 
         /// <summary>A ray against a box given in the collider's local space (center and size), through the transform.</summary>
-        internal bool RaycastLocalBox(Ray ray, Vector3 center, Vector3 size, out float distance, out Vector3 normal)
+        internal bool RaycastLocalBox(Ray ray, Vector3 center, Vector3 size, out float distance)
         {
             Transform t = transform;
             Matrix4x4 toLocal = t.worldToLocalMatrix;
@@ -38,22 +38,12 @@ namespace UnityEngine
             Vector3 d = toLocal.MultiplyVector(ray.direction);
             Bounds b = new Bounds(center, size);
             float tl;
-            distance = 0f; normal = Vector3.zero;
+            distance = 0f;
             if (d.sqrMagnitude == 0f) return false;
             if (!b.IntersectRay(new Ray(o, d), out tl)) return false;
             Vector3 localHit = o + d.normalized * tl;
             Vector3 worldHit = t.TransformPoint(localHit);
             distance = Vector3.Distance(ray.origin, worldHit);
-            Vector3 rel = localHit - center, ext = size * 0.5f;
-            int axis = 0; float best = -1f;
-            for (int i = 0; i < 3; i++)
-            {
-                float e = ext[i] != 0f ? Math.Abs(rel[i] / ext[i]) : 0f;
-                if (e > best) { best = e; axis = i; }
-            }
-            Vector3 ln = Vector3.zero;
-            ln[axis] = rel[axis] >= 0f ? 1f : -1f;
-            normal = t.TransformDirection(ln).normalized;
             return true;
         }
     }
@@ -63,7 +53,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
         public override Bounds bounds { get { Vector3 s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)))); } }
-        internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) => RaycastLocalBox(ray, center, size, out distance, out normal);
+        internal override bool Raycast(Ray ray, out float distance) => RaycastLocalBox(ray, center, size, out distance);
     }
 
     /// <summary>Hit as the box around the capsule (its radius across, its height along its direction axis).</summary>
@@ -85,7 +75,7 @@ namespace UnityEngine
         }
 
         public override Bounds bounds { get { Vector3 s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), Vector3.Scale(LocalSize, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)))); } }
-        internal override bool Raycast(Ray ray, out float distance, out Vector3 normal) => RaycastLocalBox(ray, center, LocalSize, out distance, out normal);
+        internal override bool Raycast(Ray ray, out float distance) => RaycastLocalBox(ray, center, LocalSize, out distance);
     }
 
     public class Rigidbody : Component

@@ -15,8 +15,6 @@ namespace UnityEngine
             set { s_timeScale = value < 0f ? 0f : value; }
         }
 
-        internal static float LevelLoadTime;
-
         internal static void Advance(float step)
         {
             frameCount++;
@@ -30,7 +28,6 @@ namespace UnityEngine
             s_timeScale = 1f;
             time = deltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
-            LevelLoadTime = 0f;
         }
     }
 }

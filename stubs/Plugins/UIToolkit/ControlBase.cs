@@ -22,8 +22,8 @@ public abstract class ControlBase : PackableSprite, IUIObject, IEZDragDrop
 		if (_inputDelegate != null) _inputDelegate(ref ptr);
 	}
 
-	// Drag and drop: this machine has no touches, so no drag ever begins and the drag-drop delegates are
-	// never called.
+	// Drag and drop: nothing here starts a drag (SimulatePress only taps), so CancelDrag has nothing to cancel
+	// and the drag-drop delegates are never called.
 	public bool IsDraggable { get; set; }
 	public void CancelDrag() { }
 	public void AddDragDropDelegate(EZDragDropDelegate del) { }

@@ -1,6 +1,5 @@
 // Stands in for the UI toolkit's drag-and-drop event data (EZDragDropEvent, EZDragDropParams) and the
 // internal drag-drop delegate type of its drag helper (EZDragDropHelper).
-using UnityEngine;
 
 public enum EZDragDropEvent { Begin, Update, Dropped, Cancelled }
 

@@ -1,7 +1,6 @@
 // Stands in for the UI toolkit's animated sprite base: a list of named frame animations (from the atlas
 // data). Nothing is drawn, so PlayAnim, Play and SetState change nothing a caller reads.
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>One named animation of a sprite.</summary>
 [System.Serializable]
