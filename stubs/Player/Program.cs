@@ -8,11 +8,13 @@ public static class Program
     public static int Main(string[] args)
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
+        string save = System.IO.Path.Combine(Application.persistentDataPath, App.saveFileName);
+        bool hadSave = System.IO.File.Exists(save);
         Boot.Open();
         EngineLoop.RunFrames(frames - 1);
         App app = App.Instance();
         Console.WriteLine("Frames run: " + frames + ", game time " + Time.time.ToString("0.00") + " s");
-        Console.WriteLine("Save folder: " + Application.persistentDataPath);
+        Console.WriteLine((hadSave ? "Save loaded from: " : "New save written to: ") + save);
         Console.WriteLine("Started context: " + DescribeContext(app));
         return 0;
     }
