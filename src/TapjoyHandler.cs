@@ -3,18 +3,37 @@
 /// </summary>
 public static class TapjoyHandler
 {
+	/// <summary>
+	/// Opens the offer wall, where the player earns hard currency for offers.
+	/// </summary>
 	public static void OpenTapjoyInterface(App app)
 	{
-		throw new System.NotImplementedException();
+		Zenmetor.Plugins.AAds.Advertising.LaunchGetFreeCredits();
 	}
 
+	/// <summary>
+	/// Hands out the points earned on the offer wall as hard currency, once the tutorial is over,
+	/// and tells the player.
+	/// </summary>
 	public static void Handle_GameUpdate(App app)
 	{
-		throw new System.NotImplementedException();
+		if (app.coreCtx.isTutorial)
+			return;
+
+		int points = AAds.Tapjoy.TakeEarnedPoints();
+		if (points != 0)
+		{
+			app.coreCtx.player.hard += points;
+			app.Save(SaveManager.SaveType.Core);
+			IAPDeliveredDialog.ShowTapJoyDialog(app, "hard", points);
+		}
 	}
 
+	/// <summary>
+	/// Reports the tutorial's completion as a pay-per-action.
+	/// </summary>
 	public static void ActionComplete()
 	{
-		throw new System.NotImplementedException();
+		AAds.Tapjoy.ActionComplete(AJavaTools.Properties.GetProperty("TAPJOY_PPA_TUTORIAL_COMPLETE", null));
 	}
 }

@@ -137,6 +137,12 @@ namespace UnityEngine
             Engine.SendToAll("OnLevelWasLoaded", loadedLevel);
         }
 
+        /// <summary>The host's part when the app goes to the background (true) and comes back (false): OnApplicationPause is sent to every active object.</summary>
+        public static void SendPause(bool paused)
+        {
+            Engine.SendToAll("OnApplicationPause", paused);
+        }
+
         internal static void ResetLevel()
         {
             s_pendingLevel = null;

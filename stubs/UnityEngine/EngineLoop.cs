@@ -11,7 +11,7 @@ namespace UnityEngine
         /// <summary>When true, exceptions thrown by game code in life-cycle calls and coroutines are rethrown after being logged (the engine only logs them).</summary>
         public static bool RethrowExceptions { get; set; }
 
-        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame waits, destroys, level load.</summary>
+        /// <summary>Runs one frame: time, Start, FixedUpdate, Update, coroutines, LateUpdate, end-of-frame waits, input's end of frame, destroys, level load.</summary>
         public static void RunFrame()
         {
             Time.Advance(FixedStep);
@@ -27,6 +27,7 @@ namespace UnityEngine
             Animation.AdvanceAll(Time.deltaTime);
             Call("LateUpdate");
             Scheduler.RunCoroutines(true);
+            Input.EndFrame();
             Engine.ProcessDestroys();
             Application.ProcessLevelLoad();
         }

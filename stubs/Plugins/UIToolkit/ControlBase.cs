@@ -1,5 +1,6 @@
-// Stands in for the UI toolkit's shared control base: enabled state, input and drag-drop delegates, and
-// SimulatePress, which stands in for a tap and runs the input delegates as the toolkit does.
+// Stands in for the UI toolkit's shared control base: enabled state, input and drag-drop delegates,
+// SimulatePress, which stands in for a tap and runs the input delegates as the toolkit does, and
+// SimulateDrop, which stands in for a drag-and-drop of the control onto a screen point.
 using UnityEngine;
 
 public abstract class ControlBase : PackableSprite, IUIObject, IEZDragDrop
@@ -22,13 +23,14 @@ public abstract class ControlBase : PackableSprite, IUIObject, IEZDragDrop
 		if (_inputDelegate != null) _inputDelegate(ref ptr);
 	}
 
-	// Drag and drop: nothing here starts a drag (SimulatePress only taps), so CancelDrag has nothing to cancel
-	// and the drag-drop delegates are never called.
+	// Drag and drop: SimulateDrop stands in for a drag of a draggable control; nothing is left to cancel
+	// once it returns.
+	EZDragDropDelegate _dragDropDelegate;
 	public bool IsDraggable { get; set; }
 	public void CancelDrag() { }
-	public void AddDragDropDelegate(EZDragDropDelegate del) { }
-	public void RemoveDragDropDelegate(EZDragDropDelegate del) { }
-	public void SetDragDropDelegate(EZDragDropDelegate del) { }
+	public void AddDragDropDelegate(EZDragDropDelegate del) { _dragDropDelegate += del; }
+	public void RemoveDragDropDelegate(EZDragDropDelegate del) { _dragDropDelegate -= del; }
+	public void SetDragDropDelegate(EZDragDropDelegate del) { _dragDropDelegate = del; }
 
 	/// <summary>
 	/// Whether a touch would reach the control: its object and all parents active, the component enabled,
@@ -51,6 +53,30 @@ public abstract class ControlBase : PackableSprite, IUIObject, IEZDragDrop
 		OnInput(ref ptr);
 		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
 		OnInput(ref ptr);
+		return true;
+	}
+
+	/// <summary>
+	/// Stands in for a drag of the control onto a screen point: when the control is draggable and
+	/// CanTakeInput, sends PRESS to OnInput, then Begin, Update and Dropped to the drag-drop delegates
+	/// with the pointer at that point. The control follows the pointer meanwhile (the UI is pixel-perfect:
+	/// a world unit a pixel) and goes back to its place after the drop. Returns whether the drag went through.
+	/// </summary>
+	public bool SimulateDrop(Vector2 screenPoint)
+	{
+		if (!IsDraggable || !CanTakeInput()) return false;
+		UIManager.instance.RecordPointerHit();
+		Vector3 home = transform.position;
+		POINTER_INFO ptr = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.PRESS, devicePos = home };
+		OnInput(ref ptr);
+		ptr.evt = POINTER_INFO.INPUT_EVENT.DRAG;
+		ptr.devicePos = new Vector3(screenPoint.x, screenPoint.y, 0f);
+		foreach (EZDragDropEvent evt in new[] { EZDragDropEvent.Begin, EZDragDropEvent.Update, EZDragDropEvent.Dropped })
+		{
+			if (evt == EZDragDropEvent.Update) transform.position = new Vector3(screenPoint.x, screenPoint.y, home.z);
+			if (_dragDropDelegate != null) _dragDropDelegate(new EZDragDropParams { evt = evt, ptr = ptr });
+		}
+		transform.position = home;
 		return true;
 	}
 }
