@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Zenmetor.Localization;
 
 /// <summary>
 /// Named countdown timers on the trusted clock (App.GetTrustedCurrentTime), kept in the save:
@@ -40,6 +41,11 @@ public class GlobalTimers : MonoBehaviour
 
     private Dictionary<string, TimerData> _timers = new Dictionary<string, TimerData>();
     private Dictionary<string, Action<string>> _callbacks = new Dictionary<string, Action<string>>();
+
+    /// <summary>
+    /// Days, hours, minutes, seconds: each id's text puts its unit after a count ({0}).
+    /// </summary>
+    private static readonly string[] _timeUnitIds = { "IDS_TIME_DAYS", "IDS_TIME_HOURS", "IDS_TIME_MINUTES", "IDS_TIME_SECONDS" };
 
     /// <summary>
     /// Starts with no timers and no callbacks.
@@ -164,14 +170,33 @@ public class GlobalTimers : MonoBehaviour
         return true;
     }
 
+    /// <summary>
+    /// DD_HH_MM_SS gives every unit from the largest one in the time down to the seconds, two
+    /// digits each (01m30s, 01d00h00m05s); XX_UNITS gives the whole count of the largest one only
+    /// (1h, 5m).
+    /// </summary>
     public static string GetStringByTimeSpan(TimeSpan time, TimeFormat format)
     {
-        throw new NotImplementedException();
+        int[] values = { time.Days, time.Hours, time.Minutes, time.Seconds };
+        int first = 0;
+        while (first < values.Length - 1 && values[first] == 0)
+            first++;
+
+        if (format == TimeFormat.XX_UNITS)
+            return Strings.GetStringFormat(_timeUnitIds[first], values[first]);
+
+        string text = "";
+        for (int i = first; i < values.Length; i++)
+            text += Strings.GetStringFormat(_timeUnitIds[i], values[i].ToString("D2"));
+        return text;
     }
 
+    /// <summary>
+    /// What a timer label shows while the trusted time is not known.
+    /// </summary>
     public static string GetStringForUnavailableTime()
     {
-        throw new NotImplementedException();
+        return Strings.GetString("IDS_TIME_UNAVAILABLE");
     }
 
     private void Update()

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// Time told by the game server, carried forward with the local clock. It is DateTime.MinValue
-/// while no server has told the time.
+/// Time told by the game server, carried forward with the local clock. The server is asked once,
+/// the first time the time is wanted.
 /// </summary>
 public static class ServerTime
 {
@@ -12,7 +12,10 @@ public static class ServerTime
 	public static DateTime GetCurrentUTCTime()
 	{
 		if (_serverUtc == DateTime.MinValue)
-			return DateTime.MinValue;
+		{
+			_serverUtc = TimeServer.GetUTCTime();
+			_receivedAtUtc = DateTime.UtcNow;
+		}
 		return _serverUtc + (DateTime.UtcNow - _receivedAtUtc);
 	}
 
