@@ -1,4 +1,4 @@
-// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip: states play for their clip's length in game time; their transform curves (local position and scale) move the objects.
+// Stand-in for the engine's legacy Animation, AnimationState and AnimationClip: states play for their clip's length in game time; their transform curves (local position and scale) move the objects, and the clip's events are sent at their times.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,16 +19,27 @@ namespace UnityEngine
             public AnimationCurve curve;
         }
 
+        /// <summary>An event in the clip: at its time the named method is called on the scripts of the animation's object, with the string if there is one.</summary>
+        internal sealed class Event
+        {
+            public float time;
+            public string function;
+            public string parameter;
+        }
+
         internal List<Binding> _bindings = new List<Binding>();
+        internal List<Event> _events = new List<Event>();
+        /// <summary>The length a prefab description gives the clip.</summary>
+        internal float _length;
 
         public AnimationClip() { name = ""; }
 
-        /// <summary>The time of the last key of its curves.</summary>
+        /// <summary>The length given to the clip, or the time of the last key of its curves if that is later.</summary>
         public float length
         {
             get
             {
-                float l = 0f;
+                float l = _length;
                 foreach (Binding b in _bindings) if (b.curve.length > 0) l = Math.Max(l, b.curve[b.curve.length - 1].time);
                 return l;
             }
@@ -40,7 +51,7 @@ namespace UnityEngine
             if (curve != null) _bindings.Add(new Binding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
         }
 
-        internal override void OnCloned() { _bindings = new List<Binding>(_bindings); }
+        internal override void OnCloned() { _bindings = new List<Binding>(_bindings); _events = new List<Event>(_events); }
 
         /// <summary>Puts the transform curves (local position and scale) at the given time onto the objects under root.</summary>
         internal void Sample(Transform root, float time)
@@ -152,15 +163,17 @@ namespace UnityEngine
         private static void Start(AnimationState s) { s.enabled = true; s.time = 0f; s.weight = 1f; }
         private static void Stop(AnimationState s) { s.enabled = false; s.time = 0f; s.weight = 0f; }
 
-        /// <summary>Moves the playing states on by the frame's game time; a state that isn't looping stops at its end, then the queue goes on.</summary>
+        /// <summary>Moves the playing states on by the frame's game time and sends the events passed; a state that isn't looping stops at its end, then the queue goes on.</summary>
         internal void Advance(float dt)
         {
             if (!enabled) return;
             foreach (AnimationState s in _states)
             {
                 if (!s.enabled) continue;
+                float from = s.time;
                 s.time += dt * s.speed;
                 WrapMode mode = Apply(s);
+                SendEvents(s, from, mode);
                 if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever) continue;
                 if (s.time >= s.length) Stop(s);
             }
@@ -183,6 +196,25 @@ namespace UnityEngine
             if (s.clip != null) s.clip.Sample(transform, at);
             return mode;
         }
+
+        /// <summary>Sends the clip's events whose times the state passed since the given time, each to the scripts of this object by its function name.</summary>
+        private void SendEvents(AnimationState s, float from, WrapMode mode)
+        {
+            if (s.clip == null) return;
+            float len = s.length;
+            bool loop = (mode == WrapMode.Loop || mode == WrapMode.PingPong) && len > 0f;
+            foreach (AnimationClip.Event e in s.clip._events)
+            {
+                if (!loop)
+                {
+                    if (e.time >= from && (e.time < s.time || (s.time >= len && from < len))) Send(e);
+                    continue;
+                }
+                for (float t = e.time + len * Mathf.Floor(from / len); t < s.time; t += len) if (t >= from) Send(e);
+            }
+        }
+
+        private void Send(AnimationClip.Event e) => Engine.Deliver(gameObject, e.function, e.parameter, e.parameter != null);
 
         internal static void AdvanceAll(float dt)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Component, Behaviour and MonoBehaviour: parts attached to a GameObject, with the life cycle and coroutines.
+// Stand-in for the engine's Component, Behaviour and MonoBehaviour: parts attached to a GameObject, with the life cycle, coroutines and Invoke.
 using System.Collections;
 
 namespace UnityEngine
@@ -53,5 +53,15 @@ namespace UnityEngine
         // ---- coroutines ----
         public Coroutine StartCoroutine(IEnumerator routine) => Scheduler.Start(this, routine);
         public void StopCoroutine(Coroutine routine) => Scheduler.Stop(this, c => c == routine);
+
+        // ---- invoke ----
+        /// <summary>Calls the named method of this script after the given game time, on a later frame.</summary>
+        public void Invoke(string methodName, float time) => Scheduler.Start(this, Invoked(methodName, time));
+
+        private IEnumerator Invoked(string methodName, float time)
+        {
+            yield return new WaitForSeconds(time);
+            Engine.CallMessage(this, methodName);
+        }
     }
 }

@@ -198,7 +198,7 @@ namespace UnityEngine
             if (e != null && !target._destroyed) target.StartCoroutine(e);
         }
 
-        private static void Deliver(GameObject go, string name, object value, bool withArg)
+        internal static void Deliver(GameObject go, string name, object value, bool withArg)
         {
             foreach (Component c in go._components.ToArray())
             {

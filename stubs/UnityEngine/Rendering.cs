@@ -31,6 +31,9 @@ namespace UnityEngine
             set { sharedMaterial = value; _instanced = true; }
         }
 
+        /// <summary>A copy shares the material it was given and makes its own copy on first use, as the engine does.</summary>
+        internal override void OnCloned() { _instanced = false; }
+
         private void Instance()
         {
             if (_instanced) return;

@@ -25,17 +25,26 @@ public abstract class SpriteRoot : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		if (GetComponent<Renderer>() == null) gameObject.AddComponent<MeshRenderer>();
+		AddRenderer();
 	}
 
 	/// <summary>The renderer the sprite would draw with; one is added when the object has none.</summary>
 	public new Renderer renderer
 	{
-		get
-		{
-			Renderer r = GetComponent<Renderer>();
-			return r != null ? r : gameObject.AddComponent<MeshRenderer>();
-		}
+		get { return AddRenderer(); }
+	}
+
+	/// <summary>
+	/// The object's renderer, added when it has none. The toolkit's sprites always draw with a material
+	/// (their atlas's), whose tint and shader the game changes unchecked, so a renderer without one
+	/// gets a blank material.
+	/// </summary>
+	Renderer AddRenderer()
+	{
+		Renderer r = GetComponent<Renderer>();
+		if (r == null) r = gameObject.AddComponent<MeshRenderer>();
+		if (r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null);
+		return r;
 	}
 
 	public float width { get { return _width; } set { SetSize(value, _height); } }

@@ -1,4 +1,5 @@
-// Stands in for the UI toolkit's push button (UIButton): enabled/disabled state and label text.
+// Stands in for the UI toolkit's push button (UIButton): enabled/disabled state, label text, and the
+// method a tap calls by name on a script (set in the prefab).
 using UnityEngine;
 
 public class UIButton : ControlBase
@@ -6,6 +7,19 @@ public class UIButton : ControlBase
 	public enum CONTROL_STATE { NORMAL, DISABLED }
 
 	[SerializeField] SpriteText _spriteText;
+
+	/// <summary>The script whose method named methodToInvoke a tap calls.</summary>
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
+
+	/// <summary>An enabled button hands the event to its input delegates; on a tap it also invokes methodToInvoke on scriptWithMethodToInvoke.</summary>
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (!controlIsEnabled) return;
+		base.OnInput(ref ptr);
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP && scriptWithMethodToInvoke != null)
+			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
+	}
 
 	/// <summary>DISABLED disables the control and NORMAL enables it.</summary>
 	public void SetControlState(CONTROL_STATE s, bool suppressTransitions = false)
