@@ -8,6 +8,14 @@ public class CamShaker : MonoBehaviour
 {
 	private static CamShaker _instance;
 
+	private float _magnitude;
+	private float _timeLeft;
+	/// <summary>
+	/// The offset put on the camera this frame; taken off again before the next one, so whatever
+	/// else moves the camera keeps its own place.
+	/// </summary>
+	private Vector3 _offset;
+
 	void Awake()
 	{
 		_instance = this;
@@ -29,8 +37,25 @@ public class CamShaker : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Moves the camera by up to magnitude in its own plane, to a new random place each frame, for
+	/// duration seconds; a new shake replaces the one still running.
+	/// </summary>
 	private void Shake(float magnitude, float duration)
 	{
-		throw new System.NotImplementedException();
+		_magnitude = magnitude;
+		_timeLeft = duration;
+	}
+
+	void LateUpdate()
+	{
+		if (_timeLeft <= 0f && _offset == Vector3.zero)
+		{
+			return;
+		}
+		transform.localPosition -= _offset;
+		_timeLeft -= Time.deltaTime;
+		_offset = _timeLeft > 0f ? transform.localRotation * (Vector3)(Random.insideUnitCircle * _magnitude) : Vector3.zero;
+		transform.localPosition += _offset;
 	}
 }

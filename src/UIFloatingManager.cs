@@ -20,6 +20,11 @@ public class UIFloatingManager : MonoBehaviour
 		public float fadingStartTime = 1f;
 	}
 
+	/// <summary>
+	/// The style of each UIFloatingStyle, at its value; one not given here is a plain Style.
+	/// </summary>
+	public Style[] styles = new Style[0];
+
 	private static UIFloatingManager _instance;
 	private App _app;
 	private readonly List<UIFloating> _floatings = new List<UIFloating>();
@@ -63,18 +68,63 @@ public class UIFloatingManager : MonoBehaviour
 		_floatings.Clear();
 	}
 
+	/// <summary>
+	/// Shows text at position (in the UI camera's world) in the style.
+	/// </summary>
 	public static void AddText(string text, Vector3 position, UIFloatingStyle style)
 	{
-		throw new System.NotImplementedException();
+		ScreenText floating = AssetBundlesUtils.LoadAndInstantiateUIPrefab<ScreenText>(Instance().transform);
+		Instance().Add(floating, position, style);
+		floating.captionText = text;
 	}
 
+	/// <summary>
+	/// Shows the item's icon and name at position in the style.
+	/// </summary>
 	public static void AddItem(ItemRef itemRef, Vector3 position, UIFloatingStyle style)
 	{
-		throw new System.NotImplementedException();
+		LootView floating = AssetBundlesUtils.LoadAndInstantiateUIPrefab<LootView>(Instance().transform);
+		Instance().Add(floating, position, style);
+		floating.SetItem(itemRef);
 	}
 
+	/// <summary>
+	/// Shows the currency's icon and amount at position in the style.
+	/// </summary>
 	public static void AddCurrency(PlayerData.Currency currency, Vector3 position, UIFloatingStyle style)
 	{
-		throw new System.NotImplementedException();
+		LootView floating = AssetBundlesUtils.LoadAndInstantiateUIPrefab<LootView>(Instance().transform);
+		Instance().Add(floating, position, style);
+		floating.SetCurrency(currency);
+	}
+
+	private void Add(UIFloating floating, Vector3 position, UIFloatingStyle style)
+	{
+		floating.position = position;
+		floating.SetStyle(GetStyle(style));
+		floating.OnFinish += Handle_FloatingFinish;
+		_floatings.Add(floating);
+	}
+
+	private Style GetStyle(UIFloatingStyle style)
+	{
+		int index = (int)style;
+		return index < styles.Length && styles[index] != null ? styles[index] : new Style();
+	}
+
+	void Update()
+	{
+		// A floating that finishes leaves the list while it is ticked.
+		foreach (UIFloating floating in _floatings.ToArray())
+		{
+			floating.Tick(Time.deltaTime);
+		}
+	}
+
+	private void Handle_FloatingFinish(UIFloating floating)
+	{
+		floating.OnFinish -= Handle_FloatingFinish;
+		_floatings.Remove(floating);
+		Destroy(floating.gameObject);
 	}
 }

@@ -10,7 +10,7 @@ public static class VFX
 	/// </summary>
 	public static GameObject GetVFX(VFXRef vfxRef)
 	{
-		throw new System.NotImplementedException();
+		return GameObjectCache.Instantiate(DungeonUtils.LoadFXPrefab(vfxRef));
 	}
 
 	/// <summary>
@@ -18,6 +18,9 @@ public static class VFX
 	/// </summary>
 	public static void Add(Transform parent, VFXRef vfxRef)
 	{
-		throw new System.NotImplementedException();
+		// A reference that names no node puts the effect on parent itself.
+		Transform node = string.IsNullOrEmpty(vfxRef.attachToNode) ? parent : UnityUtils.FindTransform(parent, vfxRef.attachToNode);
+		GameObject prefab = DungeonUtils.LoadFXPrefab(vfxRef);
+		UnityUtils.InstantiatePrefabAsChildCached(node.gameObject, prefab, prefab.name);
 	}
 }

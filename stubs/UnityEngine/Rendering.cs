@@ -175,6 +175,25 @@ namespace UnityEngine
         }
 
         public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
+        public void SetTriangles(int[] triangles, int submesh) => _subMeshes[submesh] = (int[])triangles.Clone();
+
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
+
+        /// <summary>The box around the vertices.</summary>
+        public void RecalculateBounds()
+        {
+            if (vertices.Length == 0) { bounds = new Bounds(); return; }
+            Vector3 min = vertices[0], max = vertices[0];
+            foreach (Vector3 v in vertices)
+            {
+                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+            }
+            Bounds b = new Bounds(); b.SetMinMax(min, max); bounds = b;
+        }
 
         internal override void OnCloned() { _subMeshes = (int[][])_subMeshes.Clone(); }
         public Matrix4x4[] bindposes { get; set; } = new Matrix4x4[0];
