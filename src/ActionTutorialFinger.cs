@@ -30,8 +30,17 @@ public class ActionTutorialFinger : GameAction
         }
     }
 
+    private static readonly string PREFAB_NAME = "TutorialFinger";
+
+    /// <summary>
+    /// Real seconds an auto-hiding finger stays where it points before it hides.
+    /// </summary>
+    private static readonly float AUTO_HIDE_DELAY_SEC = 1f;
+
     private App _app;
     private Params _params;
+    private TutorialFinger _finger;
+    private float _hideTime = float.PositiveInfinity;
 
     public ActionTutorialFinger(App app, Params param)
     {
@@ -41,6 +50,65 @@ public class ActionTutorialFinger : GameAction
 
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        _finger = GameObjectCache.Instantiate(AssetBundlesUtils.LoadPrefab(App.uiPath + PREFAB_NAME)).GetComponent<TutorialFinger>();
+        _finger.zShift = _params.zShift;
+        _finger.camera3d = _params.camera3d;
+        _finger.cameraUI = _params.uiCamera;
+
+        if (null != _params.startPosHandler)
+        {
+            _finger.Set3dPosition(_params.startPosHandler.GetPosition());
+        }
+        else
+        {
+            _finger.SetUIPosition(_params.startPosition);
+        }
+        _finger.Flash();
+
+        if (null != _params.finishPosHandler)
+        {
+            _finger.DestinationReached += Handle_DestinationReached;
+            _finger.Set3dDestination(_params.finishPosHandler.GetPosition());
+        }
+        else if (_params.autoHide)
+        {
+            _hideTime = Time.realtimeSinceStartup + AUTO_HIDE_DELAY_SEC;
+        }
+
+        UnityApplication.Instance().OnUpdate += Handle_Update;
+    }
+
+    private void Handle_DestinationReached()
+    {
+        if (_params.autoHide)
+        {
+            _hideTime = Time.realtimeSinceStartup + AUTO_HIDE_DELAY_SEC;
+        }
+    }
+
+    /// <summary>
+    /// Real time, so that the finger hides even while the game time stands.
+    /// </summary>
+    private void Handle_Update()
+    {
+        if (Time.realtimeSinceStartup >= _hideTime)
+        {
+            Finish();
+        }
+    }
+
+    protected override void Release()
+    {
+        if (actionState == ActionState.Started)
+        {
+            UnityApplication.Instance().OnUpdate -= Handle_Update;
+            _finger.DestinationReached -= Handle_DestinationReached;
+            GameObjectCache.Destroy(_finger.gameObject);
+            _finger = null;
+        }
+
+        base.Release();
     }
 }

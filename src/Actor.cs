@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +20,7 @@ public class Actor : Entity, IActorHandler
 		public static readonly string IDLE_RANDOM_ANIMATION_NAME = "idle_random1";
 		public static readonly string WALK_ANIMATION_NAME = "walk1";
 		public static readonly string RUN_ANIMATION_NAME = "run1";
+		public static readonly string DEATH_ANIMATION_NAME = "death1";
 
 		/// <summary>
 		/// How a monster picks its targets, from the monster's data. The reference keeps the
@@ -121,7 +123,12 @@ public class Actor : Entity, IActorHandler
 		/// </summary>
 		public float DPS
 		{
-			get { throw new System.NotImplementedException(); }
+			get
+			{
+				// The damage of one hit of the class's damage type, at the actor's fire rate.
+				float damage = DamageType.MAGIC == reference.damageType ? conf.damageMagic : conf.damage;
+				return damage * conf.firerate;
+			}
 		}
 
 		/// <summary>
@@ -225,6 +232,24 @@ public class Actor : Entity, IActorHandler
 
 		private HealthBarController _healthBar;
 		private HealthBar.ForcingMode _healthBarForcing = HealthBar.ForcingMode.DONT_FORCE;
+
+		/// <summary>
+		/// How deep a hidden model goes under the ground, and how deep a dead monster sinks before
+		/// it is removed: deeper than a model is tall.
+		/// </summary>
+		public static readonly float UNDER_GROUND_DEPTH = 2f;
+		private static readonly float BLEED_TIME = 0.2f;
+		private static readonly float TARGET_MARK_TIME = 0.5f;
+		private static readonly float RESURRECT_BLINKS_PER_SEC = 8f;
+
+		private bool _underGround;
+		private ActorAlignment _selfSelection = ActorAlignment.NONE;
+		private ActorAlignment _targetMark = ActorAlignment.NONE;
+		private float _targetMarkTimeRest;
+		private SortedDictionary<int, Color> _highlights = new SortedDictionary<int, Color>();
+		private float _bleedTimeRest;
+		private float _resurrectTime;
+		private float _resurrectTimeRest;
 
 		public View(DungeonContext ctx, Actor actor, GameObject go)
 		{
@@ -516,29 +541,66 @@ public class Actor : Entity, IActorHandler
 			}
 		}
 
+		/// <summary>
+		/// Shows or hides the model (its renderers and all under it); a shown model gets the
+		/// selection mark back when it is the selected one.
+		/// </summary>
 		public void SetVisibility(bool visible, bool selected)
 		{
-			throw new System.NotImplementedException();
+			foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>())
+			{
+				renderer.enabled = visible;
+			}
+			SetSelfSelection(visible && selected ? ActorAlignment.FRIEND : ActorAlignment.NONE);
 		}
 
+		/// <summary>
+		/// Puts the model under the ground, out of sight, or brings it back up to where it was.
+		/// </summary>
 		public void HideUnderGround(bool hide)
 		{
-			throw new System.NotImplementedException();
+			if (hide == _underGround)
+			{
+				return;
+			}
+			_underGround = hide;
+			position += new Vector3(0, hide ? -UNDER_GROUND_DEPTH : UNDER_GROUND_DEPTH, 0);
 		}
 
+		/// <summary>
+		/// Makes the model blink for the time, as it comes back to life.
+		/// </summary>
 		public void Resurrect(float time)
 		{
-			throw new System.NotImplementedException();
+			_resurrectTime = time;
+			_resurrectTimeRest = time;
+			UpdateTint();
 		}
 
+		/// <summary>
+		/// Tints the model for as long as it is set; of the highlights set, the one of the highest
+		/// priority shows. Black takes the highlight of that priority off.
+		/// </summary>
 		public void SetConstantHighlight(Color color, int priority)
 		{
-			throw new System.NotImplementedException();
+			if (Color.black == color)
+			{
+				_highlights.Remove(priority);
+			}
+			else
+			{
+				_highlights[priority] = color;
+			}
+			UpdateTint();
 		}
 
+		/// <summary>
+		/// The mark the actor shows of itself: a friend's when it is the selected one, none else.
+		/// </summary>
 		public void SetSelfSelection(ActorAlignment alignment)
 		{
-			throw new System.NotImplementedException();
+			_selfSelection = alignment;
+			UpdateSelection();
 		}
 
 		/// <summary>
@@ -546,22 +608,92 @@ public class Actor : Entity, IActorHandler
 		/// </summary>
 		public void OnTarget(Actor instigator)
 		{
-			throw new System.NotImplementedException();
-		}
-
-		public void Bleed()
-		{
-			throw new System.NotImplementedException();
+			_targetMark = _ctx.processes.Get<ActorsResolver>().GetAlignment(instigator, _actor);
+			_targetMarkTimeRest = TARGET_MARK_TIME;
+			UpdateSelection();
 		}
 
 		/// <summary>
-		/// Keeps the health bar showing the actor's hp.
+		/// Flashes the model red for a moment, as a hit hurts it.
+		/// </summary>
+		public void Bleed()
+		{
+			_bleedTimeRest = BLEED_TIME;
+			UpdateTint();
+		}
+
+		/// <summary>
+		/// Keeps the health bar showing the actor's hp and runs out the flash, the blinking and the
+		/// target mark.
 		/// </summary>
 		public void Update()
 		{
 			if (_healthBar != null)
 			{
 				_healthBar.SetValue(_actor.GetState().partHp);
+			}
+
+			if (_bleedTimeRest > 0 || _resurrectTimeRest > 0)
+			{
+				_bleedTimeRest -= Time.deltaTime;
+				_resurrectTimeRest -= Time.deltaTime;
+				UpdateTint();
+			}
+
+			if (_targetMarkTimeRest > 0)
+			{
+				_targetMarkTimeRest -= Time.deltaTime;
+				if (_targetMarkTimeRest <= 0)
+				{
+					_targetMark = ActorAlignment.NONE;
+					UpdateSelection();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The tint of the model's materials: the blinking while resurrecting, else the red flash
+		/// of a hit, else the constant highlight; black is no tint.
+		/// </summary>
+		private void UpdateTint()
+		{
+			Color tint = Color.black;
+			if (_resurrectTimeRest > 0)
+			{
+				int blink = Mathf.FloorToInt((_resurrectTime - _resurrectTimeRest) * RESURRECT_BLINKS_PER_SEC);
+				tint = 0 == blink % 2 ? Color.white : Color.black;
+			}
+			else if (_bleedTimeRest > 0)
+			{
+				tint = Color.red;
+			}
+			else if (0 < _highlights.Count)
+			{
+				tint = _highlights[_highlights.Keys.Last()];
+			}
+			SetMaterialsColor("_TintColor", tint);
+		}
+
+		/// <summary>
+		/// The outline of the model: the target mark while it lasts, else the actor's own mark.
+		/// </summary>
+		private void UpdateSelection()
+		{
+			ActorAlignment alignment = ActorAlignment.NONE != _targetMark ? _targetMark : _selfSelection;
+			Color outline = ActorAlignment.FRIEND == alignment ? new Color(0f, 1f, 0f, 1f) :
+				ActorAlignment.ENEMY == alignment ? Color.red : Color.black;
+			SetMaterialsColor("_OutlineColor", outline);
+		}
+
+		private void SetMaterialsColor(string name, Color color)
+		{
+			foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>())
+			{
+				Material material = renderer.material;
+				if (null != material)
+				{
+					material.SetColor(name, color);
+				}
 			}
 		}
 
@@ -592,9 +724,17 @@ public class Actor : Entity, IActorHandler
 			_resolver = resolver;
 		}
 
+		/// <summary>
+		/// True when the actor lives and what it does now lets it cast (a swing, a stun or a cast
+		/// does not).
+		/// </summary>
 		public bool canCastAbility
 		{
-			get { throw new System.NotImplementedException(); }
+			get
+			{
+				IActorCastBlock block = _action as IActorCastBlock;
+				return _actor.isAlive && !(IsRunning() && null != block && block.blockAbilityCast);
+			}
 		}
 
 		/// <summary>
@@ -647,22 +787,91 @@ public class Actor : Entity, IActorHandler
 		/// </summary>
 		public void ForceMove(List<Vector2> path)
 		{
-			throw new System.NotImplementedException();
+			if (!_actor.isAlive)
+			{
+				return;
+			}
+
+			Stop();
+			Run(new PathMove(_resolver, _actor, path));
 		}
 
+		/// <summary>
+		/// Casts the ability when the actor can: plays the cast clip and applies the ability at each
+		/// apply event of it (at once, as many times, when the model has no such clip). The first
+		/// application raises OnApplyAbility. Returns false when the actor can't cast now.
+		/// </summary>
 		public bool StartAbility(ActorAbilityProfile ability)
 		{
-			throw new System.NotImplementedException();
+			if (!canCastAbility)
+			{
+				return false;
+			}
+
+			System.Action<int> apply = number =>
+			{
+				if (0 == number)
+				{
+					LangUtils.InvokeEvent(_resolver.events.OnApplyAbility, _actor, ability);
+				}
+				_resolver.abilityResolver.ApplyAbility(ability, _actor, number);
+			};
+
+			var cast = new Uninterrupted(_resolver);
+			string name = ability.animProfile.animationName;
+			if (_actor.GetView().IsThereAnimation(name))
+			{
+				cast.Add(new ActorActionPlayAnimationWithCallBack(_resolver, _actor, name, ability.animProfile.time, apply, ability.amountCallback));
+			}
+			else
+			{
+				cast.Add(new ActionCall(() =>
+				{
+					for (int i = 0; i < ability.amountCallback; i++)
+					{
+						apply(i);
+					}
+				}));
+			}
+
+			Stop();
+			Run(cast);
+			return true;
 		}
 
+		/// <summary>
+		/// Stuns the actor, whatever it does; when the stun ends the autopilot goes on.
+		/// </summary>
 		public void Stun(ActorStunProfile profile)
 		{
-			throw new System.NotImplementedException();
+			if (!_actor.isAlive)
+			{
+				return;
+			}
+
+			var stun = new Uninterrupted(_resolver);
+			stun.Add(new ActorActionStun(_resolver, profile, _actor));
+			Stop();
+			Run(stun);
 		}
 
+		/// <summary>
+		/// Stops what the actor does and plays its death. A hero's body stays where it fell; a
+		/// monster's then sinks under the ground and OnActorDied removes it.
+		/// </summary>
 		public void Die()
 		{
-			throw new System.NotImplementedException();
+			Stop();
+			_actor.GetView().StopAnimation();
+
+			var death = new ActorActionSequence(_resolver);
+			death.Add(new ActorActionPlayAnimationEntirely(_resolver, _actor, State.DEATH_ANIMATION_NAME, false));
+			if (Team.HEROES != _actor.GetState().originTeam)
+			{
+				death.Add(new SinkUnderGround(_resolver, _actor));
+				death.Add(new ActionCall(() => LangUtils.InvokeEvent(_resolver.events.OnActorDied, _actor)));
+			}
+			Run(death);
 		}
 
 		public void Update()
@@ -770,6 +979,131 @@ public class Actor : Entity, IActorHandler
 			{
 				action.Terminate();
 			}
+		}
+	}
+
+	/// <summary>
+	/// A cast or a stun: nothing but another stun or death breaks it, and no ability is cast
+	/// meanwhile.
+	/// </summary>
+	private class Uninterrupted : ActorActionSequence, IActorCastBlock
+	{
+		public Uninterrupted(ActorsResolver resolver) : base(resolver)
+		{
+		}
+
+		public override bool isUninterrupted
+		{
+			get { return true; }
+		}
+
+		public bool blockAbilityCast
+		{
+			get { return true; }
+		}
+	}
+
+	/// <summary>
+	/// Walks through the points of a path one after another, straight, at the actor's speed, and
+	/// raises OnMoveFinished at the last one.
+	/// </summary>
+	private class PathMove : ActorAction
+	{
+		private Actor _actor;
+		private List<Vector2> _path;
+		private int _point;
+
+		public PathMove(ActorsResolver resolver, Actor actor, List<Vector2> path) : base(resolver)
+		{
+			_actor = actor;
+			_path = new List<Vector2>(path);
+		}
+
+		public override bool isUninterrupted
+		{
+			get { return true; }
+		}
+
+		public override void Start()
+		{
+			base.Start();
+
+			_actor.GetState().isMoving = true;
+			_actor.GetView().PlayAnimation(_resolver.MoveAnimationName(_actor, false));
+			_resolver.events.OnUpdate += Handle_Update;
+		}
+
+		private void Handle_Update()
+		{
+			if (!_actor.isAlive)
+			{
+				Terminate();
+				return;
+			}
+
+			float step = _actor.GetState().conf.speed * Time.deltaTime;
+			Vector2 position = _actor.GetState().obstacle.position;
+			while (_point < _path.Count && (_path[_point] - position).magnitude <= step)
+			{
+				step -= (_path[_point] - position).magnitude;
+				position = _path[_point];
+				_point++;
+			}
+			if (_point < _path.Count)
+			{
+				position += (_path[_point] - position).normalized * step;
+			}
+			_actor.GetView().MoveTo(position);
+
+			if (_point == _path.Count)
+			{
+				Finish();
+				LangUtils.InvokeEvent(_resolver.events.OnMoveFinished, _actor);
+			}
+		}
+
+		protected override void Release()
+		{
+			_resolver.events.OnUpdate -= Handle_Update;
+			_actor.GetState().isMoving = false;
+			base.Release();
+		}
+	}
+
+	/// <summary>
+	/// Sinks a dead actor's model under the ground at the combat's death speed.
+	/// </summary>
+	private class SinkUnderGround : ActorAction
+	{
+		private Actor _actor;
+		private float _depth;
+
+		public SinkUnderGround(ActorsResolver resolver, Actor actor) : base(resolver)
+		{
+			_actor = actor;
+		}
+
+		public override void Start()
+		{
+			base.Start();
+			_resolver.events.OnUpdate += Handle_Update;
+		}
+
+		private void Handle_Update()
+		{
+			float step = _resolver.ctx.app.conf.combat.deathMovingUndergroundSpeed * Time.deltaTime;
+			_depth += step;
+			_actor.GetView().position -= new Vector3(0, step, 0);
+			if (_depth >= View.UNDER_GROUND_DEPTH)
+			{
+				Finish();
+			}
+		}
+
+		protected override void Release()
+		{
+			_resolver.events.OnUpdate -= Handle_Update;
+			base.Release();
 		}
 	}
 

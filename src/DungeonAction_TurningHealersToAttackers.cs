@@ -12,8 +12,19 @@ public class DungeonAction_TurningHealersToAttackers : GameAction
         _ctx = ctx;
     }
 
+    /// <summary>
+    /// When every monster alive is a healer, one of them becomes an attacker.
+    /// </summary>
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        ActorsResolver resolver = _ctx.processes.Get<ActorsResolver>();
+        if (0 < resolver.monstersAmount && resolver.allMonsterHealers.Count == resolver.monstersAmount)
+        {
+            resolver.TurnAnyHealerToAttacker(Team.MONSTERS);
+        }
+
+        Finish();
     }
 }

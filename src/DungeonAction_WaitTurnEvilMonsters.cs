@@ -14,6 +14,51 @@ public class DungeonAction_WaitTurnEvilMonsters : GameAction
 
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        if (!IsAnyMonsterTurnedToEvil())
+        {
+            Finish();
+            return;
+        }
+
+        ActorsResolver resolver = _ctx.processes.Get<ActorsResolver>();
+        resolver.events.OnActorTurnBack += Handle_ActorChanged;
+        resolver.events.OnActorKilled += Handle_ActorChanged;
+    }
+
+    /// <summary>
+    /// A monster turned evil plays on the heroes' side; it comes back to be killed.
+    /// </summary>
+    private bool IsAnyMonsterTurnedToEvil()
+    {
+        foreach (Actor actor in _ctx.processes.Get<ActorsResolver>().allActors)
+        {
+            if (Team.MONSTERS == actor.GetState().originTeam && actor.GetState().isTurnedToEvil)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    private void Handle_ActorChanged(Actor actor)
+    {
+        if (!IsAnyMonsterTurnedToEvil())
+        {
+            Finish();
+        }
+    }
+
+    protected override void Release()
+    {
+        if (actionState == ActionState.Started)
+        {
+            ActorsResolver resolver = _ctx.processes.Get<ActorsResolver>();
+            resolver.events.OnActorTurnBack -= Handle_ActorChanged;
+            resolver.events.OnActorKilled -= Handle_ActorChanged;
+        }
+
+        base.Release();
     }
 }

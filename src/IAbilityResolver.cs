@@ -15,6 +15,8 @@ public interface IAbilityResolver
 
 	void ApplyAbility(ActorAbilityProfile ability, Actor actor);
 
+	void ApplyAbility(ActorAbilityProfile ability, Actor actor, int callNumber);
+
 	void StartAbility(Actor actor, ActorAbilityProfile abilityProfile);
 
 	void CheckChangedTarget(Actor actor, ActorApproachProfile approachProfile);

@@ -9,6 +9,14 @@ namespace UnityEngine
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
+    /// <summary>An event a script places in a clip: at its time the named method is called on the scripts of the animation's object, with the string if there is one.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+    }
+
     public class AnimationClip : Object
     {
         internal sealed class Binding
@@ -43,6 +51,15 @@ namespace UnityEngine
                 foreach (Binding b in _bindings) if (b.curve.length > 0) l = Math.Max(l, b.curve[b.curve.length - 1].time);
                 return l;
             }
+        }
+
+        public void AddEvent(AnimationEvent evt) => _events.Add(new Event { time = evt.time, function = evt.functionName, parameter = evt.stringParameter });
+
+        /// <summary>The clip's events; setting them replaces all of them.</summary>
+        public AnimationEvent[] events
+        {
+            get { return _events.ConvertAll(e => new AnimationEvent { time = e.time, functionName = e.function, stringParameter = e.parameter }).ToArray(); }
+            set { _events.Clear(); foreach (AnimationEvent e in value) AddEvent(e); }
         }
 
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
