@@ -5,34 +5,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class ActorTests : IDisposable
+public class ActorTests : TempContentTests
 {
-    readonly string _root = Path.Combine(Path.GetTempPath(), "actor-tests-" + Guid.NewGuid().ToString("N"));
-    readonly string _contentRoot = Environment.GetEnvironmentVariable("GAME_CONTENT_ROOT");
-
-    public ActorTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_CONTENT_ROOT", _root);
-        EngineLoop.Reset();
-        EngineLoop.RethrowExceptions = true;
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.RethrowExceptions = false;
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_CONTENT_ROOT", _contentRoot);
-        Directory.Delete(_root, true);
-    }
-
-    GameObject Instantiate(string path, string description)
-    {
-        string file = Path.Combine(_root, "Assets", path + ".prefab");
-        Directory.CreateDirectory(Path.GetDirectoryName(file));
-        File.WriteAllText(file, description);
-        return (GameObject)Object.Instantiate(Resources.Load(path));
-    }
-
     [Fact]
     public void AMeleeClipsApplyEventAndAnAddedEventReachTheHandlerAtTheirTimes()
     {

@@ -5,35 +5,8 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class PrefabTests : IDisposable
+public class PrefabTests : TempContentTests
 {
-    readonly string _root = Path.Combine(Path.GetTempPath(), "prefab-tests-" + Guid.NewGuid().ToString("N"));
-    readonly string _contentRoot = Environment.GetEnvironmentVariable("GAME_CONTENT_ROOT");
-
-    public PrefabTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_CONTENT_ROOT", _root);
-        EngineLoop.Reset();
-        EngineLoop.RethrowExceptions = true;
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.RethrowExceptions = false;
-        EngineLoop.Reset();
-        Environment.SetEnvironmentVariable("GAME_CONTENT_ROOT", _contentRoot);
-        Directory.Delete(_root, true);
-    }
-
-    /// <summary>Writes the description under the temporary Assets/ and instantiates it as the game loads prefabs.</summary>
-    GameObject Instantiate(string path, string description)
-    {
-        string file = Path.Combine(_root, "Assets", path + ".prefab");
-        Directory.CreateDirectory(Path.GetDirectoryName(file));
-        File.WriteAllText(file, description);
-        return (GameObject)Object.Instantiate(Resources.Load(path));
-    }
-
     [Fact]
     public void TheAboutDialogsSecretButtonsCallTheHandlersTheyName()
     {
