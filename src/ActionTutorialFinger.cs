@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shows the tutorial finger on the UI camera pointing at a place (a UI position, or an actor seen
-/// through camera3d), moving on to finishPosHandler when one is given; it runs until terminated,
-/// or hides by itself with autoHide.
+/// through camera3d), gliding on to finishPosHandler when one is given; it runs until terminated.
+/// With autoHide the finger hides a moment after it arrives and then shows the glide again.
 /// </summary>
 public class ActionTutorialFinger : GameAction
 {
@@ -33,7 +33,7 @@ public class ActionTutorialFinger : GameAction
     private static readonly string PREFAB_NAME = "TutorialFinger";
 
     /// <summary>
-    /// Real seconds an auto-hiding finger stays where it points before it hides.
+    /// Real seconds an auto-hiding finger stays where it points before it hides, and stays hidden.
     /// </summary>
     private static readonly float AUTO_HIDE_DELAY_SEC = 1f;
 
@@ -41,6 +41,7 @@ public class ActionTutorialFinger : GameAction
     private Params _params;
     private TutorialFinger _finger;
     private float _hideTime = float.PositiveInfinity;
+    private float _showTime = float.PositiveInfinity;
 
     public ActionTutorialFinger(App app, Params param)
     {
@@ -57,6 +58,14 @@ public class ActionTutorialFinger : GameAction
         _finger.camera3d = _params.camera3d;
         _finger.cameraUI = _params.uiCamera;
 
+        _finger.DestinationReached += Handle_DestinationReached;
+        Point();
+
+        UnityApplication.Instance().OnUpdate += Handle_Update;
+    }
+
+    private void Point()
+    {
         if (null != _params.startPosHandler)
         {
             _finger.Set3dPosition(_params.startPosHandler.GetPosition());
@@ -69,15 +78,12 @@ public class ActionTutorialFinger : GameAction
 
         if (null != _params.finishPosHandler)
         {
-            _finger.DestinationReached += Handle_DestinationReached;
             _finger.Set3dDestination(_params.finishPosHandler.GetPosition());
         }
         else if (_params.autoHide)
         {
             _hideTime = Time.realtimeSinceStartup + AUTO_HIDE_DELAY_SEC;
         }
-
-        UnityApplication.Instance().OnUpdate += Handle_Update;
     }
 
     private void Handle_DestinationReached()
@@ -95,7 +101,15 @@ public class ActionTutorialFinger : GameAction
     {
         if (Time.realtimeSinceStartup >= _hideTime)
         {
-            Finish();
+            _hideTime = float.PositiveInfinity;
+            _showTime = Time.realtimeSinceStartup + AUTO_HIDE_DELAY_SEC;
+            UnityUtils.SetVisible(_finger.gameObject, false);
+        }
+        else if (Time.realtimeSinceStartup >= _showTime)
+        {
+            _showTime = float.PositiveInfinity;
+            UnityUtils.SetVisible(_finger.gameObject, true);
+            Point();
         }
     }
 

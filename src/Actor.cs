@@ -59,7 +59,16 @@ public class Actor : Entity, IActorHandler
 		public bool healer;
 		public int slot;
 
-		public float hp;
+		private float _hp;
+
+		/// <summary>
+		/// Hit points; a heal never takes them above the maximum.
+		/// </summary>
+		public float hp
+		{
+			get { return _hp; }
+			set { _hp = null != confMgr ? Mathf.Min(value, conf.maxHP) : value; }
+		}
 		public float shieldHp;
 		public bool isAlive = true;
 		public bool godMode;
@@ -707,9 +716,10 @@ public class Actor : Entity, IActorHandler
 	/// <summary>
 	/// What the actor does on its own: moving, attacking its target, casting, being stunned and
 	/// dying, each run as actor actions. One action runs at a time; when it ends the autopilot picks
-	/// the next: held actors idle, monsters on their way walk to the visible area, an actor with a
-	/// target hits it when it is in reach and else walks to it, one sent to a point walks there,
-	/// and any other idles (idle raises the auto attacks that give it targets).
+	/// the next: an actor with a target hits it when it is in reach and else walks to it (held or
+	/// not: holding only keeps the autopilot from choosing targets), held actors idle, monsters on
+	/// their way walk to the visible area, one sent to a point walks there, and any other idles
+	/// (idle raises the auto attacks that give it targets).
 	/// </summary>
 	public class Autopilot
 	{
@@ -738,7 +748,8 @@ public class Actor : Entity, IActorHandler
 		}
 
 		/// <summary>
-		/// Makes the target the actor's own and goes for it at once (a null target changes nothing).
+		/// Makes the target the actor's own and goes for it at once, even while held (a null target
+		/// changes nothing; an actor already on that target goes on).
 		/// </summary>
 		public void Attack(Actor target)
 		{
@@ -748,13 +759,16 @@ public class Actor : Entity, IActorHandler
 			}
 
 			State state = _actor.GetState();
+			bool busyWithTarget = target == state.target && IsRunning() && !(_action is ActorActionIdle);
 			state.target = target;
 			state.isTargetUnreachable = false;
 			state.targetPositionActual = false;
-			if (!IsUninterrupted())
+			if (!busyWithTarget && !IsUninterrupted())
 			{
+				// The attack starts (OnAttackStarted) with a short wait, or, for an actor that can't
+				// walk, a wait until the target comes in reach; the hit or the chase follows.
 				Stop();
-				Update();
+				Run(0 < state.conf.speed ? (GameAction)new ActorActionWaitTargetAndTime(_resolver, _actor) : new ActorActionWaitTarget(_resolver, _actor));
 			}
 		}
 
@@ -886,7 +900,7 @@ public class Actor : Entity, IActorHandler
 			{
 				if (_chasing)
 				{
-					if (state.isTargetLost || _resolver.IsTargetReachableInNotMissZone(_actor, state.target, state.approachProfile))
+					if (state.isTargetLost || _resolver.IsTargetReachable(_actor, state.target, state.approachProfile))
 					{
 						// The chase ends once the target is in reach (or gone); the hit follows.
 						Stop();
@@ -903,17 +917,9 @@ public class Actor : Entity, IActorHandler
 				}
 			}
 
-			if (state.underResolverControl)
+			if (!state.isTargetLost && !state.isTargetUnreachable)
 			{
-				Run(new ActorActionIdle(_resolver, _actor));
-			}
-			else if (state.movingToVisibleArea && state.team == Team.MONSTERS)
-			{
-				Run(new ActorActionMoveToVisibleArea(_resolver, _actor));
-			}
-			else if (!state.isTargetLost && !state.isTargetUnreachable)
-			{
-				if (_resolver.IsTargetReachableInNotMissZone(_actor, state.target, state.approachProfile))
+				if (_resolver.IsTargetReachable(_actor, state.target, state.approachProfile))
 				{
 					Run(new ActorActionHit(_resolver, _actor, null));
 				}
@@ -922,6 +928,14 @@ public class Actor : Entity, IActorHandler
 					state.targetPosition = state.target.GetState().obstacle.position;
 					StartMove(true);
 				}
+			}
+			else if (state.underResolverControl)
+			{
+				Run(new ActorActionIdle(_resolver, _actor));
+			}
+			else if (state.movingToVisibleArea && state.team == Team.MONSTERS)
+			{
+				Run(new ActorActionMoveToVisibleArea(_resolver, _actor));
 			}
 			else if (state.targetPositionActual && !state.isTargetPositionUnreachable)
 			{

@@ -51,6 +51,10 @@ public static class DailyBonusHandler
 	/// </summary>
 	public static void AddDailyBonusNotifications(CoreContext core, List<GameNotifications.LocalNotification> notifications)
 	{
-		throw new System.NotImplementedException();
+		// One reminder after each of the configured numbers of days away.
+		foreach (int days in core.app.conf.player.dailyBonusLocalNotificationsDays)
+		{
+			notifications.Add(new GameNotifications.LocalNotification(System.TimeSpan.FromDays(days), Zenmetor.Localization.Strings.GetString("IDS_LN_DAILY_BONUS"), LocalNotificationType.DAILY_BONUS));
+		}
 	}
 }

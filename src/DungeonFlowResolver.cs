@@ -182,11 +182,13 @@ public class DungeonFlowResolver : GameProcess
     }
 
     /// <summary>
-    /// From the exit formation the party walks straight into the room's entry formation.
+    /// From the exit formation the party walks straight into the room's entry formation: one path
+    /// per hero slot, holding that slot's entry point (empty when the room has none).
     /// </summary>
     public Spawn[][] GetHeroesDirectPathToSpecifiedRoom(string roomId)
     {
-        return new Spawn[][] { GetFormation(roomId, "Entry", currentRoomId) };
+        var entry = GetFormation(roomId, "Entry", currentRoomId);
+        return HERO_SLOTS.Select(slot => entry.Where(s => s.HasTags(new[] { slot })).ToArray()).ToArray();
     }
 
     /// <summary>
@@ -428,11 +430,14 @@ public class DungeonFlowResolver : GameProcess
         return formation.ToArray();
     }
 
+    /// <summary>
+    /// One path per hero slot: the slot's dummy sampled at the steps of the clip.
+    /// </summary>
     private Spawn[][] SampleFormationRun(AnimatedDummies view)
     {
-        var run = new Spawn[FORMATION_RUN_STEPS][];
+        var steps = new Spawn[FORMATION_RUN_STEPS][];
         for (int i = 0; i < FORMATION_RUN_STEPS; i++)
-            run[i] = SampleFormation(view, (i + 1) / (float)FORMATION_RUN_STEPS);
-        return run;
+            steps[i] = SampleFormation(view, (i + 1) / (float)FORMATION_RUN_STEPS);
+        return HERO_SLOTS.Select(slot => steps.SelectMany(step => step.Where(s => s.HasTags(new[] { slot }))).ToArray()).ToArray();
     }
 }

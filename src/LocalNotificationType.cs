@@ -7,5 +7,6 @@ public enum LocalNotificationType
     MISSION,
     MINE_GRAB,
     MINE_OVERTAKE,
-    EVENT
+    EVENT,
+    DAILY_BONUS
 }

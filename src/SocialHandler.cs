@@ -96,7 +96,7 @@ public class SocialHandler
 
     public List<AchievementGCData> GetCompletedAchievementsForContext(AchievementContext context)
     {
-        throw new System.NotImplementedException();
+        return _core.analytics.achievements.FindAll(a => a.IsCompleted() && null != a.GetReference() && a.GetReference().context == context);
     }
 
     /// <summary>
@@ -133,81 +133,147 @@ public class SocialHandler
 
     public void SendProgress()
     {
-        throw new System.NotImplementedException();
+        if (!PlayGameServices.IsSignedIn)
+        {
+            return;
+        }
+        foreach (AchievementGCData data in _core.analytics.achievements)
+        {
+            if (data.IsCompleted() && !data.IsSent())
+            {
+                PlayGameServices.UnlockAchievement(data.GetReference().gcId);
+                data.sent = true;
+            }
+        }
     }
 
     public void ReportTutorialFinished(bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.TUTORIAL_FINISHED, null, 1, reportToSocialManager);
     }
 
     public void ReportBuyHero(string heroId, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.BUY_HERO, heroId, 1, reportToSocialManager);
     }
 
     public void ReportHeroLevel(int level, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Reach(AchievementType.HERO_LEVEL, level, reportToSocialManager);
     }
 
     public void ReportUpgradeItem(int upgrade, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Reach(AchievementType.UPGRADE_ITEM, upgrade, reportToSocialManager);
     }
 
     public void ReportKilledBoss(string bossId, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.KILLED_BOSS, bossId, 1, reportToSocialManager);
     }
 
     public void ReportCompleteMission(string missionId, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.COMPLETE_MISSION, missionId, 1, reportToSocialManager);
     }
 
     public void ReportMaxUpgradePassive(bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.MAX_UPGRADE_PASSIVE, null, 1, reportToSocialManager);
     }
 
     public void ReportMaxUpgradeActive(int percent, bool reportToSocialManager)
     {
-        throw new System.NotImplementedException();
+        Reach(AchievementType.MAX_UPGRADE_ACTIVE, percent, reportToSocialManager);
     }
 
     public void ReportWinBattles(int count)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.WIN_BATTLES, null, count, false);
     }
 
     public void ReportKilledMonsters(int count)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.KILLED_MONSTERS, null, count, false);
     }
 
     public void ReportCollectMoney(string currency, int amount)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.COLLECT_MONEY, currency, amount, false);
     }
 
     public void ReportWinInRow(int count)
     {
-        throw new System.NotImplementedException();
+        Reach(AchievementType.WIN_IN_ROW, count, false);
     }
 
     public void ReportCollectAllBags(int count)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.COLLECT_ALL_BAGS, null, count, false);
     }
 
     public void ReportBruteForce(int count)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.BRUTE_FORCE, null, count, false);
     }
 
     public void ReportPurchaseItems(int count)
     {
-        throw new System.NotImplementedException();
+        Count(AchievementType.PURCHASE_ITEMS, null, count, false);
+    }
+
+    /// <summary>
+    /// Adds the amount to the progress of every achievement of the type whose param1 is empty or
+    /// names what is reported.
+    /// </summary>
+    private void Count(AchievementType type, string param, int amount, bool reportToSocialManager)
+    {
+        Progress(type, param, data => data.progress + amount, reportToSocialManager);
+    }
+
+    /// <summary>
+    /// Raises the progress of every achievement of the type to the value reached, when it is
+    /// higher.
+    /// </summary>
+    private void Reach(AchievementType type, int value, bool reportToSocialManager)
+    {
+        Progress(type, null, data => Math.Max(data.progress, value), reportToSocialManager);
+    }
+
+    /// <summary>
+    /// Sets the progress of the achievements not completed yet; one that reaches its maxValue is
+    /// completed and told about, and sent at once when asked and signed in.
+    /// </summary>
+    private void Progress(AchievementType type, string param, Func<AchievementGCData, int> progress, bool reportToSocialManager)
+    {
+        foreach (AchievementGCRef reference in Reference.GetList<AchievementGCRef>())
+        {
+            if (reference.type != type || (!string.IsNullOrEmpty(reference.param1) && reference.param1 != param))
+            {
+                continue;
+            }
+
+            AchievementGCData data = _core.analytics.achievements.Find(a => a.refId == reference.id);
+            if (null == data)
+            {
+                data = new AchievementGCData { refId = reference.id };
+                _core.analytics.achievements.Add(data);
+            }
+            if (data.IsCompleted())
+            {
+                continue;
+            }
+
+            data.progress = progress(data);
+            if (data.progress >= reference.maxValue)
+            {
+                data.complete = true;
+                LangUtils.InvokeEvent(events.OnAchievementCompleted, data);
+                if (reportToSocialManager)
+                {
+                    SendProgress();
+                }
+            }
+        }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the device's part: the Player's scripted input. Each step is <frame>:<action>[:<argument>],
 // done at the start of that frame: the touches and the key go to the engine stand-in's Input, a press or a
-// drop to the UI toolkit's control at an object path, pause and resume to the app. A wrong step is reported
-// on the console and the run goes on.
+// drop to the UI toolkit's control at an object path, pause and resume to the app. A screen point is x,y in
+// pixels, or @name: where the collider of the world object of that name shows when the finger goes down.
+// A wrong step is reported on the console and the run goes on.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,7 +44,8 @@ public class InputSteps
 
     void Add(int frame, string action, string argument)
     {
-        float[] p = action == "press" || action == "drop" || argument == null ? null : Numbers(argument);
+        Func<Vector2>[] at = action == "press" || action == "drop" || action == "hold" || argument == null ? null : Points(argument);
+        float[] p = action == "hold" ? Numbers(argument) : null;
         switch (action)
         {
             case "press": At(frame, () => Press(argument)); break;
@@ -55,15 +57,20 @@ public class InputSteps
                     At(frame, () => Drop(path, new Vector2(point[0], point[1])));
                     break;
                 }
-            case "tap": Finger(frame, new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), 1); break;
-            case "hold": Finger(frame, new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), (int)p[2]); break;
-            case "drag": Finger(frame, new Vector2(p[0], p[1]), new Vector2(p[2], p[3]), MOVE_FRAMES + 1); break;
+            case "tap": Finger(frame, at[0], at[0], 1); break;
+            case "hold":
+                {
+                    Vector2 point = new Vector2(p[0], p[1]);
+                    Finger(frame, () => point, () => point, (int)p[2]);
+                    break;
+                }
+            case "drag": Finger(frame, at[0], at[1], MOVE_FRAMES + 1); break;
             case "pinch":
                 {
                     // Two fingers 100 pixels either side of the point, moving apart (or together) by the pixels given.
-                    Vector2 c = new Vector2(p[0], p[1]), half = new Vector2(100f, 0f), grow = new Vector2(p[2] / 2f, 0f);
-                    Finger(frame, c - half, c - half - grow, MOVE_FRAMES + 1);
-                    Finger(frame, c + half, c + half + grow, MOVE_FRAMES + 1);
+                    Vector2 half = new Vector2(100f, 0f), grow = new Vector2(Numbers(argument)[2] / 2f, 0f);
+                    Finger(frame, () => at[0]() - half, () => at[0]() - half - grow, MOVE_FRAMES + 1);
+                    Finger(frame, () => at[0]() + half, () => at[0]() + half + grow, MOVE_FRAMES + 1);
                     break;
                 }
             case "back": At(frame, () => Input.ReleaseKey(KeyCode.Escape)); break;
@@ -74,17 +81,19 @@ public class InputSteps
         }
     }
 
-    /// <summary>A finger down at from on the frame, moving to to over the frames before it lifts after length frames.</summary>
-    void Finger(int frame, Vector2 from, Vector2 to, int length)
+    /// <summary>A finger down at from on the frame, moving to to over the frames before it lifts after length frames.
+    /// Both points are taken when the finger goes down.</summary>
+    void Finger(int frame, Func<Vector2> fromAt, Func<Vector2> toAt, int length)
     {
         int finger = _nextFinger++;
-        At(frame, () => Input.BeginTouch(finger, from));
+        Vector2 from = Vector2.zero, to = Vector2.zero;
+        At(frame, () => { from = fromAt(); to = toAt(); Input.BeginTouch(finger, from); });
         int moves = Math.Min(MOVE_FRAMES, length - 1);
-        if (from != to)
+        if (fromAt != toAt)
             for (int i = 1; i <= moves; i++)
             {
-                Vector2 point = from + (to - from) * ((float)i / moves);
-                At(frame + i, () => Input.MoveTouch(finger, point));
+                float part = (float)i / moves;
+                At(frame + i, () => Input.MoveTouch(finger, from + (to - from) * part));
             }
         At(frame + length, () => Input.EndTouch(finger));
     }
@@ -114,6 +123,36 @@ public class InputSteps
         ControlBase control = go == null ? null : go.GetComponent<ControlBase>();
         if (control == null) Report(path, go == null ? "no active object at this path" : "no UI control on this object");
         return control;
+    }
+
+    /// <summary>The screen points of an argument: pairs of x,y numbers and @names, in their order.</summary>
+    static Func<Vector2>[] Points(string text)
+    {
+        var points = new List<Func<Vector2>>();
+        string[] items = text.Split(',');
+        for (int i = 0; i < items.Length; i++)
+        {
+            if (items[i].StartsWith("@"))
+            {
+                string name = items[i].Substring(1);
+                points.Add(() => WorldPoint(name));
+            }
+            else if (i + 1 < items.Length)
+            {
+                Vector2 point = new Vector2(float.Parse(items[i], CultureInfo.InvariantCulture), float.Parse(items[++i], CultureInfo.InvariantCulture));
+                points.Add(() => point);
+            }
+        }
+        return points.ToArray();
+    }
+
+    static Vector2 WorldPoint(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        Collider collider = go == null ? null : go.GetComponent<Collider>();
+        Vector2? point = collider == null ? null : ScreenListing.ScreenPoint(collider);
+        if (!point.HasValue) Report("@" + name, go == null ? "no active object of this name" : "it has no collider in view; the finger goes to 0,0");
+        return point ?? Vector2.zero;
     }
 
     static float[] Numbers(string text)

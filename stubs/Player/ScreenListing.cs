@@ -31,14 +31,11 @@ public static class ScreenListing
             if (collider != null && collider.enabled) colliders.Add(collider);
         }
 
-        Camera camera = WorldCamera();
-        if (camera != null)
-            foreach (Collider collider in colliders)
-            {
-                Vector3 v = camera.WorldToViewportPoint((collider.bounds.min + collider.bounds.max) * 0.5f);
-                if (v.z <= 0f || v.x < 0f || v.x > 1f || v.y < 0f || v.y > 1f) continue;
-                Console.WriteLine("  world " + PathOf(collider.transform) + " at " + Number(v.x * Screen.width) + "," + Number(v.y * Screen.height));
-            }
+        foreach (Collider collider in colliders)
+        {
+            Vector2? point = ScreenPoint(collider);
+            if (point.HasValue) Console.WriteLine("  world " + PathOf(collider.transform) + " at " + Number(point.Value.x) + "," + Number(point.Value.y));
+        }
 
         App app = App.Instance();
         if (app == null) return;
@@ -46,6 +43,16 @@ public static class ScreenListing
         foreach (PlayerData.Currency c in app.coreCtx.player.currencies) currencies.Add(c.refId + "=" + c.amount);
         Console.WriteLine("  currencies: " + string.Join(", ", currencies));
         Console.WriteLine("  context: " + Program.DescribeContext(app));
+    }
+
+    /// <summary>Where the middle of a collider shows on the screen, in pixels; null when it is out of the world camera's view.</summary>
+    public static Vector2? ScreenPoint(Collider collider)
+    {
+        Camera camera = WorldCamera();
+        if (camera == null) return null;
+        Vector3 v = camera.WorldToViewportPoint((collider.bounds.min + collider.bounds.max) * 0.5f);
+        if (v.z <= 0f || v.x < 0f || v.x > 1f || v.y < 0f || v.y > 1f) return null;
+        return new Vector2(v.x * Screen.width, v.y * Screen.height);
     }
 
     /// <summary>The camera that shows the game world: the main camera, else the deepest enabled perspective camera.</summary>
