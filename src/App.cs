@@ -477,6 +477,7 @@ public class App : MonoBehaviour
         SetInstance<VGPProcessor>(ref _vgpProcessor, goApp.AddComponent<VGPProcessor>()); vgpProcessor.Initialize(this);
 
         
+        FlurryAnalytics.Init();
         PlayHavenHandler.Start(_coreContext);
         DailyBonusHandler.Start();
        
