@@ -295,12 +295,26 @@ public class DungeonContext : Context, IContextAsyncOperation
     /// </summary>
     public int GetHeroReviveHardPriceForCurrentBattle()
     {
-        throw new System.NotImplementedException();
+        return GetRevivePrice(currentBattle.battleRef.reviveHeroHardMin, currentBattle.battleRef.reviveHeroHardMax);
     }
 
     public int GetPartyReviveHardPriceForCurrentBattle()
     {
-        throw new System.NotImplementedException();
+        return GetRevivePrice(currentBattle.battleRef.revivePartyHardMin, currentBattle.battleRef.revivePartyHardMax);
+    }
+
+    /// <summary>
+    /// The first revive costs the minimum; each one bought since doubles the price, up to the
+    /// maximum.
+    /// </summary>
+    private int GetRevivePrice(int min, int max)
+    {
+        int price = min;
+        for (int i = 0; i < _revivesPerformed && price < max; i++)
+        {
+            price *= 2;
+        }
+        return Mathf.Min(price, max);
     }
 
     /// <summary>
