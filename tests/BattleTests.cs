@@ -12,7 +12,7 @@ public class BattleTests : IDisposable
     public static readonly string[] FirstBattleSteps =
     {
         "900:tap:@warrior_intro(Clone)", "910:tap:@goblin(Clone)",
-        "1500:drag:@priest(Clone),@warrior_intro(Clone)",
+        "1500:drag:@ranger(Clone),@warrior_intro(Clone)",
         "2400:press:UICamera/CombatUI(Clone)/AbilitiesAnchor/AbilityButton(Clone)/Button",
         "2700:press:UICamera/TipWindowPortrait(Clone)/Panel/ContinueButton",
     };
@@ -119,6 +119,6 @@ public class BattleTests : IDisposable
         // in the second hero.
         Assert.True(RunUntil(() => model == null, 300));
         Assert.DoesNotContain(goblin, resolver.allActors);
-        Assert.True(RunUntil(() => resolver.ActorByRefId("Priest") != null, 300));
+        Assert.True(RunUntil(() => resolver.ActorByRefId("Ranger") != null, 300));
     }
 }

@@ -39,7 +39,19 @@ public class InputSteps
     {
         List<Action> actions;
         if (!_steps.TryGetValue(frame, out actions)) return;
-        foreach (Action a in actions) a();
+        foreach (Action a in actions)
+        {
+            // A tap's handlers run inside the engine's frame, which logs what they throw and goes on.
+            try
+            {
+                a();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                if (EngineLoop.RethrowExceptions) throw;
+            }
+        }
     }
 
     void Add(int frame, string action, string argument)
