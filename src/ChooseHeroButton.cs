@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,14 +10,28 @@ using UnityEngine;
 public class ChooseHeroButton : MonoBehaviour
 {
     /// <summary>
-    /// One hero of the list, with the count of new items for the hero.
+    /// One hero of the list, with the count of new items for the hero; a tap on it picks the hero.
     /// </summary>
     public class HeroElement : MonoBehaviour
     {
         public SpriteText counterText;
         public GameObject counterBadge;
+        public HeroPortraitStd portrait;
+        public ButtonProcessor button;
+
+        public event Action<HeroElement> OnPressed;
 
         private int _counter;
+
+        public Hero hero { get; private set; }
+
+        public void SetHero(Hero hero)
+        {
+            this.hero = hero;
+            portrait.SetContent(hero.GetReference());
+            portrait.selected = false;
+            ResetCounter();
+        }
 
         public void ResetCounter()
         {
@@ -38,17 +53,56 @@ public class ChooseHeroButton : MonoBehaviour
                 counterText.Text = _counter.ToString();
             }
         }
+
+        private void Awake()
+        {
+            button.OnButtonPressed += Handle_ButtonPressed;
+        }
+
+        private void Handle_ButtonPressed()
+        {
+            LangUtils.InvokeEvent(OnPressed, this);
+        }
+
+        private void OnDestroy()
+        {
+            OnPressed = null;
+        }
     }
 
     public event Action<Hero> HeroSelected;
 
     /// <summary>
-    /// The hero the button shows.
+    /// Portrait of the selected hero on the button itself.
+    /// </summary>
+    public HeroPortraitStd portrait;
+
+    /// <summary>
+    /// Row of the heroes' elements; it is shown while the list is rolled out.
+    /// </summary>
+    public UISpritesAlligner heroesList;
+
+    private App _app;
+    private ButtonProcessor _button;
+    private Hero _selectedHero;
+    private bool _showHeroesList;
+    private List<HeroElement> _elements = new List<HeroElement>();
+
+    /// <summary>
+    /// The hero the button shows; its element in the list is marked as selected.
     /// </summary>
     public Hero selectedHero
     {
-        get { throw new System.NotImplementedException(); }
-        set { throw new System.NotImplementedException(); }
+        get { return _selectedHero; }
+        set
+        {
+            _selectedHero = value;
+            portrait.SetContent(value == null ? null : value.GetReference());
+            foreach (HeroElement element in _elements)
+            {
+                element.portrait.selected = element.hero == value;
+            }
+        }
     }
 
     /// <summary>
@@ -56,18 +110,42 @@ public class ChooseHeroButton : MonoBehaviour
     /// </summary>
     public bool showHeroesList
     {
-        get { throw new System.NotImplementedException(); }
-        set { throw new System.NotImplementedException(); }
+        get { return _showHeroesList; }
+        set
+        {
+            _showHeroesList = value;
+            // Only the list's own object is switched, so its elements keep their counters' state.
+            heroesList.gameObject.active = value;
+        }
     }
 
+    /// <summary>
+    /// A tap on the button rolls the list out or in.
+    /// </summary>
     public void Init(App app, ShopConfig shopConfig)
     {
-        throw new System.NotImplementedException();
+        _app = app;
+        _button = GetComponent<ButtonProcessor>();
+        _button.OnButtonPressed += Handle_ButtonPressed;
     }
 
+    /// <summary>
+    /// Builds the list again with one element for each hero the player has.
+    /// </summary>
     public void RefreshHeroesList()
     {
-        throw new System.NotImplementedException();
+        heroesList.Reset();
+        _elements.Clear();
+        foreach (Hero hero in _app.coreCtx.heroes)
+        {
+            GameObject elementGO = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "ChooseHeroElement");
+            HeroElement element = elementGO.GetComponent<HeroElement>();
+            element.SetHero(hero);
+            element.OnPressed += Handle_ElementPressed;
+            heroesList.AddObject(elementGO);
+            _elements.Add(element);
+        }
+        selectedHero = _selectedHero;
     }
 
     /// <summary>
@@ -78,14 +156,19 @@ public class ChooseHeroButton : MonoBehaviour
         throw new System.NotImplementedException();
     }
 
+    /// <summary>
+    /// The element of the hero in the list; null for a hero the list doesn't hold.
+    /// </summary>
     public HeroElement GetHeroElement(Hero hero)
     {
-        throw new System.NotImplementedException();
+        return _elements.Find(element => element.hero == hero);
     }
 
     public void Shutdown()
     {
-        throw new System.NotImplementedException();
+        _button.OnButtonPressed -= Handle_ButtonPressed;
+        HeroSelected = null;
+        _elements.Clear();
     }
 
     /// <summary>
@@ -93,11 +176,31 @@ public class ChooseHeroButton : MonoBehaviour
     /// </summary>
     public void DisableAllItemsSelector()
     {
-        throw new System.NotImplementedException();
+        foreach (HeroElement element in _elements)
+        {
+            element.button.buttonEnebled = false;
+        }
     }
 
     public void EnableAllItemsSelector()
     {
-        throw new System.NotImplementedException();
+        foreach (HeroElement element in _elements)
+        {
+            element.button.buttonEnebled = true;
+        }
+    }
+
+    private void Handle_ButtonPressed()
+    {
+        showHeroesList = !showHeroesList;
+    }
+
+    /// <summary>
+    /// Picking a hero rolls the list in.
+    /// </summary>
+    private void Handle_ElementPressed(HeroElement element)
+    {
+        showHeroesList = false;
+        LangUtils.InvokeEvent(HeroSelected, element.hero);
     }
 }

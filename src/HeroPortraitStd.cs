@@ -25,6 +25,9 @@ public class HeroPortraitStd : MonoBehaviour
     /// </summary>
     public void SetContent(ClassHeroRef heroRef)
     {
-        throw new System.NotImplementedException();
+        string textureName = heroRef == null ? "None" : heroRef.texturePortrait;
+        textureName = App.uiTexturesPath + "Heroes/" + textureName + "Std";
+        portrait.SetTexture(AssetBundlesUtils.CheckLoadAndInstantiateTexture(textureName));
+        portrait.SetUVs(new Rect(0, 0, 1, 1));
     }
 }
