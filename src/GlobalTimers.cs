@@ -215,7 +215,10 @@ public class GlobalTimers : MonoBehaviour
 
         foreach (var id in due)
         {
-            Action<string> callback = _callbacks[id];
+            // An earlier callback may have unregistered this timer (a mine's overtake drops its grab timer).
+            Action<string> callback;
+            if (!_callbacks.TryGetValue(id, out callback))
+                continue;
             _callbacks.Remove(id);
             callback(id);
         }

@@ -2,6 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Turns the map's quest triggers on or off as the missions stand.
+/// A quest trigger's area is on only while the trigger should fire (MapQuestTrigger.ShouldBeTriggered:
+/// not fired yet, and its mission completed or unlocked), so the hero walking in starts its story.
 /// </summary>
 public class MapAction_UpdateQuestTriggers : GameAction
 {
@@ -14,6 +16,16 @@ public class MapAction_UpdateQuestTriggers : GameAction
 
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        foreach (var questTrigger in _ctx.entities.GetAllOfType<MapQuestTrigger>())
+        {
+            if (null != questTrigger.childTrigger)
+            {
+                questTrigger.childTrigger.enabled = questTrigger.ShouldBeTriggered(_ctx);
+            }
+        }
+
+        Finish();
     }
 }

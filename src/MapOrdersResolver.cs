@@ -24,18 +24,34 @@ public class MapOrdersResolver : GameProcess
         _currentOrder.Start();
     }
 
+    /// <summary>
+    /// An order given at a mine. While the mine has gold to grab (canBeGrabbed) the hero goes
+    /// there, so the order replaces the running one; otherwise the hero has nothing to fetch there:
+    /// it goes on with its running order and the new one is carried out beside it.
+    /// </summary>
     public void ChangeCurrentHeroOrderBy(GameAction order, bool canBeGrabbed)
     {
-        throw new System.NotImplementedException();
+        if (canBeGrabbed)
+        {
+            ChangeCurrentHeroOrderBy(order);
+            return;
+        }
+
+        order.Start();
     }
 
     /// <summary>
-    /// How near the hero must come to the token to deal with it; zero for tokens that are not
-    /// scene objects.
+    /// How near the hero must come to the token to deal with it: the token's radius (half its
+    /// scale); zero for tokens that are not scene objects.
     /// </summary>
     public float GetInteractionDistance(Token token)
     {
-        throw new System.NotImplementedException();
+        // Only a token bound to an object in the scene (found there, spawned or handed over) has a
+        // size to come up to.
+        if (token.GetGameObject() == null)
+            return 0f;
+
+        return token.GetRadius();
     }
 
     protected override void Release()

@@ -29,6 +29,11 @@ public class MultiTypedList<T> where T : class
         return new List<T>(_items);
     }
 
+    public void Remove(T item)
+    {
+        _items.Remove(item);
+    }
+
     public void Clear()
     {
         _items.Clear();
