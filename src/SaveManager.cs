@@ -342,7 +342,7 @@ public class SaveManager
 
 			if (_data.fowData != null && _data.fowData.Length > 0)
 			{
-				_serializer.Serialize(memory, _data.fowData);
+				new XmlSerializer(typeof(byte[])).Serialize(memory, _data.fowData);
 				_serializedData.fow = ExtractStringHeader(memory);
 			}
 			else

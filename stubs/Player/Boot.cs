@@ -4,10 +4,10 @@ using UnityEngine;
 
 public static class Boot
 {
-    /// <summary>Makes the host build a scene's objects whenever its level opens (Boot's, a dungeon's), then opens Boot.</summary>
+    /// <summary>Makes the host build a scene's objects whenever its level opens (Boot's, the map's, a dungeon's), then opens Boot.</summary>
     public static void Open()
     {
-        UnityEngine.Application.sceneBuilder = name => { if (name == "Boot") CreateBootObjects(); else DungeonScene.Build(name); };
+        UnityEngine.Application.sceneBuilder = name => { if (name == "Boot") CreateBootObjects(); else if (name == MapScene.Level) MapScene.Build(); else DungeonScene.Build(name); };
         UnityEngine.Application.LoadLevel("Boot");
         EngineLoop.RunFrame();
     }
