@@ -28,6 +28,19 @@ public class MapQuestTrigger : MapEntity
 
     public bool wasTriggered = false;
 
+    /// <summary>
+    /// Besides the links, fills the three ids from what the trigger's configuration holds, its id
+    /// and tags: the story is the trigger's own (its lines are the strings "&lt;id&gt;_1",
+    /// "&lt;id&gt;_2", ...), and it fires once the mission a tag names is available.
+    /// </summary>
+    public override void UpdateLinks(MapContext ctx)
+    {
+        base.UpdateLinks(ctx);
+
+        dialogId = cfg.id;
+        unlockedMissionId = Array.Find(cfg.tags ?? new string[0], tag => null != Reference.Find<MissionRef>(tag));
+    }
+
     public bool ShouldBeTriggered(MapContext ctx)
     {
         if (wasTriggered)

@@ -77,6 +77,8 @@ public class Token : Entity
         }
         if (_go != null && _position.HasValue)
             _go.transform.position = _position.Value;
+        if (_go != null)
+            _go.SetActive(_visible);
     }
 
     /// <summary>
@@ -149,12 +151,18 @@ public class Token : Entity
         set { _go.transform.rotation = value; }
     }
 
+    /// <summary>
+    /// Set while no object is bound, it is kept and given to the object BindToScene binds; a token
+    /// is visible until it is hidden.
+    /// </summary>
     [XmlIgnore]
     public bool visible
     {
-        get { return _go != null && _go.activeSelf; }
-        set { if (_go != null) _go.SetActive(value); }
+        get { return _go != null ? _go.activeSelf : _visible; }
+        set { _visible = value; if (_go != null) _go.SetActive(value); }
     }
+
+    private bool _visible = true;
 
     /// <summary>
     /// Whether taps on the token are handled; the object's colliders follow it.

@@ -3,7 +3,8 @@
 // (Assets/Configs/Encounters/GlobalMap.xml) records, for each token that is a scene object, its scene path
 // and where it stands (position, turn about y, scale); the scene has an object at each such path, placed so,
 // with a collider for taps: a token tagged "Ground" (the ground taps walk on) or "CameraRestrict" (the area
-// the camera keeps to) is a flat area, its scale across in x and z; any other token is a box of its scale.
+// the camera keeps to) is a flat area, its scale across in x and z; any other token is a box of its scale,
+// but for a quest trigger's, which marks an area the hero walks into and takes no taps.
 // The fog of war (FogOfWar, found by type) lies over the ground, as wide as it.
 using System.IO;
 using System.Linq;
@@ -25,6 +26,10 @@ public static class MapScene
             .Where(e => ((string)e.Element("type") ?? "SceneObject") == "SceneObject" && !string.IsNullOrEmpty((string)e.Element("scenePath")))
             .ToList();
 
+        var questTriggers = XDocument.Load(file).Root.Elements()
+            .Where(e => (string)e.Attribute(xsi + "type") == "MapQuestTrigger.Configuration")
+            .Select(e => (string)e.Element("id")).ToList();
+
         Transform ground = null;
         foreach (XElement token in tokens)
         {
@@ -39,6 +44,8 @@ public static class MapScene
                 t.localScale = Vector3.one * ((float?)location.Element("scale") ?? 1f);
             }
 
+            if (questTriggers.Contains((string)token.Element("outterEntityId")))
+                continue;
             BoxCollider collider = t.gameObject.AddComponent<BoxCollider>();
             if (tags.Contains("Ground") || tags.Contains("CameraRestrict"))
                 collider.size = new Vector3(1f, 0f, 1f);
