@@ -935,7 +935,10 @@ public class Actor : Entity, IActorHandler
 			}
 			else if (state.movingToVisibleArea && state.team == Team.MONSTERS)
 			{
-				Run(new ActorActionMoveToVisibleArea(_resolver, _actor));
+				// Once in view the monster joins the fight.
+				var walkIn = new ActorActionMoveToVisibleArea(_resolver, _actor);
+				walkIn.OnFinish += (a) => _resolver.PrepareToCombat(_actor);
+				StartMove(walkIn, false);
 			}
 			else if (state.targetPositionActual && !state.isTargetPositionUnreachable)
 			{
@@ -968,9 +971,16 @@ public class Actor : Entity, IActorHandler
 
 		private void StartMove(bool chasing)
 		{
+			StartMove(new ActorActionMove(_resolver, _actor), chasing);
+		}
+
+		/// <summary>
+		/// A walk runs while the actor is moving (the move actions stop when that is cleared).
+		/// </summary>
+		private void StartMove(ActorAction move, bool chasing)
+		{
 			State state = _actor.GetState();
 			state.isMoving = true;
-			var move = new ActorActionMove(_resolver, _actor);
 			move.OnFinish += (a) => state.isMoving = false;
 			move.OnTerminate += (a) => state.isMoving = false;
 			Run(move);

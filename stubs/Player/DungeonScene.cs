@@ -2,7 +2,9 @@
 // type when the level loads, and nothing else of the scene. A dungeon's level is named by its id, which
 // also names its entity file (Assets/Configs/Encounters/<id>.xml): the scene has the "DungeonCamera" and,
 // for each room in that file, an object named after the room with its RoomViewController and the
-// "Camera" dummy the room's view is taken from, above the room and looking down along +z.
+// "Camera" dummy the room's view is taken from, above the room and looking down along +z; and the room's
+// intro ("intro[<room>]", an IntroViewController) with the same camera dummy and the heroes' dummies
+// "Hero1".."Hero4" where the room's entry formation stands. No clip moves the dummies (no art).
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -32,7 +34,35 @@ public static class DungeonScene
             dummy.position = RoomCenter(file, room) + new Vector3(0f, 18f, -16f);
             // The game turns a camera dummy by -90 degrees about Y to get the camera's forward.
             dummy.rotation = Quaternion.Euler(48f, 0f, 0f) * Quaternion.Euler(0f, 90f, 0f);
+
+            GameObject intro = new GameObject("intro[" + room + "]");
+            intro.AddComponent<IntroViewController>();
+            Transform introCamera = new GameObject("Camera").transform;
+            introCamera.parent = intro.transform;
+            introCamera.position = dummy.position;
+            introCamera.rotation = dummy.rotation;
+            for (int slot = 1; slot <= 4; slot++)
+            {
+                Vector3? entry = EntryPoint(file, room, "Hero" + slot);
+                if (!entry.HasValue) continue;
+                Transform hero = new GameObject("Hero" + slot).transform;
+                hero.parent = intro.transform;
+                hero.position = entry.Value;
+            }
         }
+    }
+
+    /// <summary>Where the room's entry spawn of the hero slot stands, if the room has one.</summary>
+    static Vector3? EntryPoint(string file, string room, string slot)
+    {
+        foreach (XElement e in XDocument.Load(file).Root.Elements())
+        {
+            var tags = e.Element("tags") == null ? new string[0] : e.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+            if ((string)e.Element("outterEntityId") != room || !tags.Contains("Entry") || !tags.Contains(slot) || e.Element("location") == null) continue;
+            XElement p = e.Element("location").Element("position");
+            return new Vector3((float)p.Element("x"), (float)p.Element("y"), (float)p.Element("z"));
+        }
+        return null;
     }
 
     /// <summary>The middle of the room's spawns.</summary>
