@@ -1,7 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Spawns the boss's custom wave with the given tag in the room.
+/// Spawns the boss's custom wave with the given tag in the room, and finishes once the wave's
+/// monsters are all out. A boss that is dead by then calls no wave, nor does a tag no custom wave
+/// carries.
 /// </summary>
 public class DungeonAction_BossSpawnCustomWave : GameAction
 {
@@ -22,6 +24,19 @@ public class DungeonAction_BossSpawnCustomWave : GameAction
 
     public override void Start()
     {
-        throw new System.NotImplementedException();
+        base.Start();
+
+        Actor boss = _boss.GetActor();
+        CombatStage.Spawn wave = DungeonSpawnResolver.GetWaveByTag(_combat.customWaves, _waveTag);
+        if (null == boss || !boss.isAlive || null == wave)
+        {
+            Finish();
+            return;
+        }
+
+        GameAction spawn = _ctx.processes.Get<DungeonSpawnResolver>().GenerateSpawnSequence(_room, wave);
+        AddChild(spawn);
+        spawn.OnFinish += Finish;
+        spawn.Start();
     }
 }

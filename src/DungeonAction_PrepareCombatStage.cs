@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Gets the coming combat of a room ready before the party reaches it (prespawned monsters and boss).
-/// A scripted combat prespawns by its own sequence (it may have none); any other combat prespawns
-/// its configured prespawns and a prespawned boss.
+/// A scripted combat prespawns by its own sequence; one without such a sequence, and any other
+/// combat, prespawns its configured prespawns and a prespawned boss. The scripted combat made here
+/// is kept in the spawn resolver, so that the combat stage runs the same one.
 /// </summary>
 public class DungeonAction_PrepareCombatStage : ActionSequence
 {
@@ -22,14 +23,12 @@ public class DungeonAction_PrepareCombatStage : ActionSequence
     {
         DungeonSpawnResolver spawnResolver = _ctx.processes.Get<DungeonSpawnResolver>();
         DungeonSpawnResolver.ICustomCombat custom = spawnResolver.CreateCustomCombat(_stage, _room);
+        spawnResolver.customCombat = custom;
 
-        if (custom != null)
+        GameAction prespawn = custom != null ? custom.GetPrespawnSequence() : null;
+        if (prespawn != null)
         {
-            GameAction prespawn = custom.GetPrespawnSequence();
-            if (prespawn != null)
-            {
-                Add(prespawn);
-            }
+            Add(prespawn);
         }
         else
         {

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Runs one combat stage from its start to the end of the fight, scripted (custom combat) or by its waves.
 /// The fight takes place in the room the party is in; input goes back to combat as it starts (a
-/// scripted combat may switch it again).
+/// scripted combat may switch it again). A scripted combat made when the stage was prepared is the
+/// one that runs, as it holds what its prespawn set up.
 /// </summary>
 public class DungeonAction_ProcessCombatStage : ActionSequence
 {
@@ -21,7 +22,7 @@ public class DungeonAction_ProcessCombatStage : ActionSequence
         DungeonSpawnResolver spawnResolver = _ctx.processes.Get<DungeonSpawnResolver>();
         DungeonRoom room = _ctx.processes.Get<DungeonFlowResolver>().GetCurrentRoom();
 
-        DungeonSpawnResolver.ICustomCombat custom = spawnResolver.CreateCustomCombat(_stage, room);
+        DungeonSpawnResolver.ICustomCombat custom = spawnResolver.customCombat ?? spawnResolver.CreateCustomCombat(_stage, room);
         spawnResolver.customCombat = custom;
         spawnResolver.currentCombatProgress = 0f;
 

@@ -3,7 +3,9 @@ using UnityEngine;
 /// <summary>
 /// Spawns one monster as its spawn profile says and hands the actor to onSpawned.
 /// A spawn point that lies in a wall gives way to a free one of its alternatives; a monster that
-/// comes with a wave (not prespawned) then heads for its rally point.
+/// comes with a wave (not prespawned) then heads for its rally point. A prespawned monster waits
+/// for its combat out of the aggro lists and immune to hp changes, kept from walking into the
+/// visible area; ActorsResolver.PrepareToCombat lifts all of it when the combat starts.
 /// </summary>
 public class DungeonAction_SpawnMonster : GameAction
 {
@@ -34,7 +36,14 @@ public class DungeonAction_SpawnMonster : GameAction
 
         Actor actor = _ctx.processes.Get<ActorsSpawner>().AddMonster(spawnPoint, _profile.reference, _ctx.currentBattle.battleRef.level);
 
-        if (!_profile.preSpawn && _profile.useRallyPoint)
+        if (_profile.preSpawn)
+        {
+            Actor.State state = actor.GetState();
+            state.invisibleForAggroList = true;
+            state.immunity.forChangeHp = true;
+            state.movingToVisibleArea = true;
+        }
+        else if (_profile.useRallyPoint)
         {
             Actor.State state = actor.GetState();
             state.movingToVisibleArea = true;

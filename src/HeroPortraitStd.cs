@@ -21,10 +21,13 @@ public class HeroPortraitStd : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the hero class (null shows an empty portrait).
+    /// Shows the hero class (null shows an empty portrait): the class's standard portrait texture,
+    /// "<portrait>Std", or "NoneStd" for no hero, stretched over the whole sprite.
     /// </summary>
     public void SetContent(ClassHeroRef heroRef)
     {
-        throw new System.NotImplementedException();
+        string textureName = heroRef == null ? "None" : heroRef.texturePortrait;
+        portrait.SetTexture(AssetBundlesUtils.CheckLoadAndInstantiateTexture(App.uiTexturesPath + "Heroes/" + textureName + "Std"));
+        portrait.SetUVs(new Rect(0, 0, 1, 1));
     }
 }

@@ -12,7 +12,7 @@ public class RewardItemsScrollList : MonoBehaviour
     /// </summary>
     public static float TotalScrollListWidth(UIScrollList list)
     {
-        throw new System.NotImplementedException();
+        return ScrollListWidthAfterItem(list, list.Count - 1);
     }
 
     /// <summary>
@@ -20,16 +20,36 @@ public class RewardItemsScrollList : MonoBehaviour
     /// </summary>
     public static float ScrollListWidthAfterItem(UIScrollList list, int index)
     {
-        throw new System.NotImplementedException();
+        float width = 0f;
+        for (int i = 0; i <= index && i < list.Count; i++)
+        {
+            SpriteRoot item = list.GetItem(i) as SpriteRoot;
+            if (item != null)
+            {
+                width += item.width;
+            }
+        }
+        return width;
     }
 
+    /// <summary>
+    /// Puts the reward view at the end of the list, in a list item sized to the view.
+    /// </summary>
     public void AddItem(GameObject item)
     {
-        throw new System.NotImplementedException();
+        UIListItemContainer container = new GameObject(item.name).AddComponent<UIListItemContainer>();
+        container.gameObject.layer = scrollList.gameObject.layer;
+        item.transform.parent = container.transform;
+        item.transform.localPosition = Vector3.zero;
+        container.ScanChildren();
+        scrollList.AddItem(container);
     }
 
+    /// <summary>
+    /// Lays the items out side by side from the left of the list, scrolled to its start.
+    /// </summary>
     public void LineUpItems()
     {
-        throw new System.NotImplementedException();
+        scrollList.ScrollListTo(0f);
     }
 }

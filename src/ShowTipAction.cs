@@ -177,7 +177,7 @@ public class ShowTipAction : GameAction
 		
 		private Behaviour _behaviour = Behaviour.DESTROY_BY_CALL;
 		
-		public Profile(Camera uiCamera, Behaviour finishBehaviour = Behaviour.DESTROY_BY_CALL)
+		public Profile(Camera uiCamera, Behaviour finishBehaviour = Behaviour.DESTROY_BY_TOUCH)
 		{
 			_uiCamera = uiCamera;
 			_behaviour = finishBehaviour;

@@ -222,16 +222,20 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(name)) return null;
             bool rootOnly = name[0] == '/';
-            string path = rootOnly ? name.Substring(1) : name;
-            int slash = path.IndexOf('/');
-            string first = slash < 0 ? path : path.Substring(0, slash);
+            string[] parts = (rootOnly ? name.Substring(1) : name).Split('/');
+            // An active object named as the path ends whose parents are named as the path goes, so that of
+            // children sharing a name the active one is found.
             foreach (GameObject g in LiveObjects())
             {
-                if (!g.activeInHierarchy || g.name != first) continue;
-                if (rootOnly && (object)g.transform._parent != null) continue;
-                if (slash < 0) return g;
-                Transform t = g.transform.Find(path.Substring(slash + 1));
-                if ((object)t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                if (!g.activeInHierarchy || g.name != parts[parts.Length - 1]) continue;
+                Transform t = g.transform;
+                int i = parts.Length - 2;
+                for (; i >= 0; i--)
+                {
+                    t = t._parent;
+                    if ((object)t == null || t.gameObject.name != parts[i]) break;
+                }
+                if (i < 0 && (!rootOnly || (object)t._parent == null)) return g;
             }
             return null;
         }

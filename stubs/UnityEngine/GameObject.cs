@@ -54,6 +54,15 @@ namespace UnityEngine
         [Obsolete("use SetActive on each object")]
         public void SetActiveRecursively(bool state)
         {
+            // In the engine version of this call an object's own flag made it active, so a subtree made active
+            // under an inactive parent was active. Here activity follows the parents: they are made active
+            // themselves first, their other children keeping their own flags.
+            if (state)
+            {
+                var parents = new List<GameObject>();
+                for (Transform p = _transform._parent; (object)p != null; p = p._parent) parents.Insert(0, p.gameObject);
+                foreach (GameObject parent in parents) parent.SetActive(true);
+            }
             Engine.ChangeActive(this, () => SetSelfRecursive(_transform, state));
         }
 

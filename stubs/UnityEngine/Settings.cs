@@ -3,9 +3,10 @@ namespace UnityEngine
 {
     public static class QualitySettings
     {
-        private static int s_level = 3;
+        private static int s_level = 2;
 
-        public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
+        // The project's quality levels of its Android build, by the names the game picks them by.
+        public static string[] names => new[] { "AndroidLow", "AndroidMedium", "AndroidHigh" };
         public static int GetQualityLevel() => s_level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = Mathf.Clamp(index, 0, names.Length - 1); }
     }
