@@ -21,7 +21,8 @@ public class HeroPortraitStd : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the hero class (null shows an empty portrait).
+    /// Shows the hero class (null shows an empty portrait): the class's standard portrait texture,
+    /// "<portrait>Std", or "NoneStd" for no hero, stretched over the whole sprite.
     /// </summary>
     public void SetContent(ClassHeroRef heroRef)
     {
