@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The world map, booted as the Player boots it on a save: the one a fresh start writes, changed
+/// as a player's progress would have changed it.
+/// </summary>
+public class MapTests : IDisposable
+{
+    readonly string _files = Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"));
+
+    public MapTests()
+    {
+        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Directory.Delete(_files, true);
+    }
+
+    /// <summary>
+    /// Writes a fresh save, changes its text, and boots on it until the map has opened.
+    /// </summary>
+    MapContext BootOnTheMap(Func<string, string> change)
+    {
+        Boot.Open();
+        EngineLoop.RunFrames(5);
+        EngineLoop.Reset();
+        string save = Path.Combine(_files, "files", App.saveFileName);
+        File.WriteAllText(save, change(File.ReadAllText(save)));
+        foreach (string backup in Directory.GetFiles(Path.GetDirectoryName(save), App.saveFileName + "_*"))
+        {
+            File.Delete(backup);
+        }
+        Boot.Open();
+        EngineLoop.RunFrames(600);
+        Assert.True(App.Instance().mapCtx.started);
+        return App.Instance().mapCtx;
+    }
+
+    /// <summary>A save past the tutorial: it has no tutorial any more.</summary>
+    static string PastTheTutorial(string save)
+    {
+        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline);
+    }
+
+    /// <summary>One finger down on the world object's collider, lifted the next frame.</summary>
+    static void Tap(string name)
+    {
+        Vector2 point = ScreenListing.ScreenPoint(GameObject.Find(name).GetComponent<Collider>()).Value;
+        Input.BeginTouch(0, point);
+        EngineLoop.RunFrame();
+        Input.EndTouch(0);
+        EngineLoop.RunFrame();
+    }
+
+    [Fact]
+    public void TutorialStage3EndsInTheCityWithTheTutorialAtStage4()
+    {
+        // The save stage 2 leaves: its stage completed.
+        BootOnTheMap(save => save.Replace("<stage>STAGE_1_DUNGEON</stage>", "<stage>STAGE_2_UI</stage>")
+            .Replace("<stageCompleted>STAGE_UNDEF</stageCompleted>", "<stageCompleted>STAGE_2_UI</stageCompleted>"));
+        Assert.Equal(Tutorial.Stage.STAGE_3_MAP, App.Instance().coreCtx.tutorial.stage);
+
+        Tap("city_1");
+        EngineLoop.RunFrames(150);
+
+        Assert.Equal(Tutorial.Stage.STAGE_4_DUNGEON, App.Instance().coreCtx.tutorial.stage);
+        Assert.Contains("<stageCompleted>STAGE_3_MAP</stageCompleted>", File.ReadAllText(Path.Combine(_files, "files", App.saveFileName)));
+    }
+
+    [Fact]
+    public void AMineTapWalksTheHeroThereAndGrabsItsGold()
+    {
+        MapContext map = BootOnTheMap(PastTheTutorial);
+        MapMine mine = map.entities.Get<MapMine>("mine_1");
+        // Won by its mission's battle.
+        mine.Conquer(map);
+        int soft = App.Instance().coreCtx.player.soft;
+
+        Tap("Map_mine(Clone)");
+        EngineLoop.RunFrames(150);
+
+        Assert.Equal(soft + mine.goldIncome, App.Instance().coreCtx.player.soft);
+        Assert.False(mine.CanBeGrabbed(map));
+        Vector3 hero = GameObject.Find("Hero").transform.position;
+        Assert.InRange((hero - GameObject.Find("Map_mine(Clone)").transform.position).magnitude, 0f, 6f);
+    }
+
+    /// <summary>A tap on the UI control at the path, as the toolkit's tap.</summary>
+    static void Press(string path)
+    {
+        Assert.True(GameObject.Find(path).GetComponent<ControlBase>().SimulatePress());
+        EngineLoop.RunFrames(30);
+    }
+
+    [Fact]
+    public void ATappedEncounterWalksTheHeroThereAndItsMissionStartsTheBattle()
+    {
+        BootOnTheMap(PastTheTutorial);
+        Vector3 encounter = GameObject.Find("Map_encounter(Clone)").transform.position;
+
+        Tap("Map_encounter(Clone)");
+        EngineLoop.RunFrames(120);
+        Vector3 hero = GameObject.Find("Hero").transform.position;
+        Assert.InRange((hero - encounter).magnitude, 0f, 6f);
+        Assert.NotNull(GameObject.Find("UICamera/DifficultySelectionDialog(Clone)"));
+
+        Press("UICamera/DifficultySelectionDialog(Clone)/StartButton");
+        Press("UICamera/BattleStartDialog(Clone)/StartButton");
+        EngineLoop.RunFrames(300);
+
+        Assert.True(App.Instance().dungeonCtx.started);
+        Assert.Equal("battle_encounter_1", App.Instance().dungeonCtx.currentBattle.battleId);
+    }
+
+    [Fact]
+    public void AMissionLockedByStarsAsksForThemAtStart()
+    {
+        MapContext map = BootOnTheMap(PastTheTutorial);
+        // The portal's mission needs 2 stars; a fresh player has none.
+        new MapAction_OpenMissionDialog(map, map.missionManager.GetMissionById("mission_portal_1")).Start();
+        EngineLoop.RunFrames(30);
+
+        Press("UICamera/DifficultySelectionDialog(Clone)/StartButton");
+
+        Assert.NotNull(GameObject.Find("UICamera/StarsUnlockDialog(Clone)"));
+        Assert.False(App.Instance().dungeonCtx.started);
+    }
+}
