@@ -8,39 +8,12 @@ using Xunit;
 /// The world map, booted as the Player boots it on a save: the one a fresh start writes, changed
 /// as a player's progress would have changed it.
 /// </summary>
-public class MapTests : IDisposable
+public class MapTests : SaveTests
 {
-    readonly string _files = Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"));
-
-    public MapTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Directory.Delete(_files, true);
-    }
-
-    /// <summary>
-    /// Writes a fresh save, changes its text, and boots on it until the map has opened.
-    /// </summary>
+    /// <summary>Boots on the changed save until the map has opened.</summary>
     MapContext BootOnTheMap(Func<string, string> change)
     {
-        Boot.Open();
-        EngineLoop.RunFrames(5);
-        EngineLoop.Reset();
-        string save = Path.Combine(_files, "files", App.saveFileName);
-        File.WriteAllText(save, change(File.ReadAllText(save)));
-        foreach (string backup in Directory.GetFiles(Path.GetDirectoryName(save), App.saveFileName + "_*"))
-        {
-            File.Delete(backup);
-        }
-        Boot.Open();
-        EngineLoop.RunFrames(600);
+        BootOn(change, 600);
         Assert.True(App.Instance().mapCtx.started);
         return App.Instance().mapCtx;
     }
@@ -51,29 +24,18 @@ public class MapTests : IDisposable
         return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline);
     }
 
-    /// <summary>One finger down on the world object's collider, lifted the next frame.</summary>
-    static void Tap(string name)
-    {
-        Vector2 point = ScreenListing.ScreenPoint(GameObject.Find(name).GetComponent<Collider>()).Value;
-        Input.BeginTouch(0, point);
-        EngineLoop.RunFrame();
-        Input.EndTouch(0);
-        EngineLoop.RunFrame();
-    }
-
     [Fact]
     public void TutorialStage3EndsInTheCityWithTheTutorialAtStage4()
     {
         // The save stage 2 leaves: its stage completed.
-        BootOnTheMap(save => save.Replace("<stage>STAGE_1_DUNGEON</stage>", "<stage>STAGE_2_UI</stage>")
-            .Replace("<stageCompleted>STAGE_UNDEF</stageCompleted>", "<stageCompleted>STAGE_2_UI</stageCompleted>"));
+        BootOnTheMap(AfterStage(Tutorial.Stage.STAGE_2_UI));
         Assert.Equal(Tutorial.Stage.STAGE_3_MAP, App.Instance().coreCtx.tutorial.stage);
 
         Tap("city_1");
         EngineLoop.RunFrames(150);
 
         Assert.Equal(Tutorial.Stage.STAGE_4_DUNGEON, App.Instance().coreCtx.tutorial.stage);
-        Assert.Contains("<stageCompleted>STAGE_3_MAP</stageCompleted>", File.ReadAllText(Path.Combine(_files, "files", App.saveFileName)));
+        Assert.Contains("<stageCompleted>STAGE_3_MAP</stageCompleted>", SaveText);
     }
 
     [Fact]
@@ -92,13 +54,6 @@ public class MapTests : IDisposable
         Assert.False(mine.CanBeGrabbed(map));
         Vector3 hero = GameObject.Find("Hero").transform.position;
         Assert.InRange((hero - GameObject.Find("Map_mine(Clone)").transform.position).magnitude, 0f, 6f);
-    }
-
-    /// <summary>A tap on the UI control at the path, as the toolkit's tap.</summary>
-    static void Press(string path)
-    {
-        Assert.True(GameObject.Find(path).GetComponent<ControlBase>().SimulatePress());
-        EngineLoop.RunFrames(30);
     }
 
     [Fact]

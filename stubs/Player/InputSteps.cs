@@ -65,8 +65,8 @@ public class InputSteps
                 {
                     int colon = argument.LastIndexOf(':');
                     string path = argument.Substring(0, colon);
-                    float[] point = Numbers(argument.Substring(colon + 1));
-                    At(frame, () => Drop(path, new Vector2(point[0], point[1])));
+                    Func<Vector2> point = Points(argument.Substring(colon + 1))[0];
+                    At(frame, () => Drop(path, point()));
                     break;
                 }
             case "tap": Finger(frame, at[0], at[0], 1); break;
