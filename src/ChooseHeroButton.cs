@@ -18,6 +18,10 @@ public class ChooseHeroButton : MonoBehaviour
         public GameObject counterBadge;
         public HeroPortraitStd portrait;
         public ButtonProcessor button;
+        /// <summary>
+        /// The hero's damage, defence and health with the gear he wears.
+        /// </summary>
+        public StatsBoard stats;
 
         public event Action<HeroElement> OnPressed;
 
@@ -146,6 +150,7 @@ public class ChooseHeroButton : MonoBehaviour
             _elements.Add(element);
         }
         selectedHero = _selectedHero;
+        UpdateHeroesStats();
     }
 
     /// <summary>
@@ -153,7 +158,10 @@ public class ChooseHeroButton : MonoBehaviour
     /// </summary>
     public void UpdateHeroesStats()
     {
-        throw new System.NotImplementedException();
+        foreach (HeroElement element in _elements)
+        {
+            element.stats.SetHero(element.hero, _app.coreCtx);
+        }
     }
 
     /// <summary>

@@ -695,7 +695,6 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 		public Action_ShowUpgradeOverlay(App app, UIButton overlayButton, float duration, bool show) : base(app)
 		{
 			_overlayButton = overlayButton;
-			_overlay = overlayButton.GetComponentInChildren<PackedSprite>();
 			_duration = duration;
 			_show = show;
 		}
@@ -703,9 +702,11 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 		public override void Start()
 		{
 			base.Start();
+			UnityUtils.SetVisible(_overlayButton.gameObject, true);
+			// Looked up once the button shows: the children of a hidden button are not searched.
+			_overlay = _overlayButton.GetComponentInChildren<PackedSprite>();
 			_color.a = GetAlpha();
 			_overlay.SetColor(_color);
-			UnityUtils.SetVisible(_overlayButton.gameObject, true);
 		}
 
 		private float GetAlpha()

@@ -11,6 +11,10 @@ public class EquipingSlot
 {
 	public ItemSlotGUI guiSlot;
 	public SpriteText slotLabel;
+	/// <summary>
+	/// The slot's button; hidden with the slot.
+	/// </summary>
+	public ButtonProcessor button;
 
 	private MetaItem _item;
 	private bool _selected;
@@ -32,14 +36,25 @@ public class EquipingSlot
 		set { _selected = value; }
 	}
 
+	/// <summary>
+	/// Starts reporting the button's presses.
+	/// </summary>
 	public void Init()
 	{
-		throw new NotImplementedException();
+		button.OnButtonPressed += Handle_ButtonPressed;
 	}
 
+	/// <summary>
+	/// Hides the slot's button, or shows it again.
+	/// </summary>
 	public void SetHided(bool hided)
 	{
-		throw new NotImplementedException();
+		UnityUtils.SetVisible(button.gameObject, !hided);
+	}
+
+	private void Handle_ButtonPressed()
+	{
+		LangUtils.InvokeEvent(OnGUISlotPressed, guiSlot);
 	}
 
 	/// <summary>
@@ -85,6 +100,22 @@ public class EquipingSlot
 	/// </summary>
 	public static ItemCategory AccordingDefaultCategory(ItemSlotGUI guiSlot)
 	{
-		throw new NotImplementedException();
+		switch (guiSlot)
+		{
+		case ItemSlotGUI.HEAD:
+			return ItemCategory.HELMET;
+		case ItemSlotGUI.BODY:
+			return ItemCategory.ARMOR;
+		case ItemSlotGUI.FEETS:
+			return ItemCategory.BOOTS;
+		case ItemSlotGUI.MAIN_HAND:
+			return ItemCategory.WEAPON;
+		case ItemSlotGUI.OFF_HAND:
+			return ItemCategory.OFF_HAND;
+		case ItemSlotGUI.JEWEL_1:
+		case ItemSlotGUI.JEWEL_2:
+			return ItemCategory.JEWEL;
+		}
+		return ItemCategory.NONE;
 	}
 }

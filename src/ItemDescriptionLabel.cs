@@ -1,3 +1,4 @@
+using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -8,19 +9,65 @@ public class ItemDescriptionLabel : MonoBehaviour
     public SpriteText label;
 
     /// <summary>
-    /// The symbol that stands for the property in description texts.
+    /// The symbol that stands for the property in description texts: the labels' font draws these
+    /// characters as the property's icon, as on the heroes' stats board. Empty for a property
+    /// without an icon.
     /// </summary>
     public static string GetPropertySymbol(ActorProperty property)
     {
-        throw new System.NotImplementedException();
+        switch (property)
+        {
+        case ActorProperty.DAMAGE:
+            return "{";
+        case ActorProperty.MAGIC_DAMAGE:
+            return "|";
+        case ActorProperty.DEFENCE:
+            return "}";
+        case ActorProperty.MAXHP:
+            return "~";
+        }
+        return string.Empty;
     }
 
     /// <summary>
-    /// Text of the item's effects, compared with the other item's when one is given.
+    /// Text of the item's effects, compared with the other item's when one is given: the effect's
+    /// name and its values, each with its change against the other item's same effect. Empty for
+    /// an item without an effect.
     /// </summary>
     public static string EffectDescription(ItemProperties properties, ItemProperties compareProperties, bool showName, bool showEffects)
     {
-        throw new System.NotImplementedException();
+        if (properties.itemEffectRef == null)
+        {
+            return string.Empty;
+        }
+
+        StringBuilder text = new StringBuilder();
+        if (showName)
+        {
+            text.Append(properties.itemEffectRef.name);
+        }
+        if (showEffects)
+        {
+            bool compare = compareProperties != null && compareProperties.itemEffectRef == properties.itemEffectRef;
+            for (int i = 0; i < properties.effectValues.Length; ++i)
+            {
+                float value = properties.effectValues[i];
+                if (value == 0)
+                {
+                    continue;
+                }
+                if (text.Length > 0)
+                {
+                    text.Append(' ');
+                }
+                text.Append(value);
+                if (compare)
+                {
+                    text.Append(Difference(value - compareProperties.effectValues[i]));
+                }
+            }
+        }
+        return text.ToString();
     }
 
     public void SetItem(ItemProperties properties)
@@ -28,9 +75,44 @@ public class ItemDescriptionLabel : MonoBehaviour
         SetItem(properties, null);
     }
 
+    /// <summary>
+    /// The main property with its value (and its change against the other item when both have
+    /// the same property), then the effects on the next line.
+    /// </summary>
     public void SetItem(ItemProperties properties, ItemProperties compareProperties)
     {
-        throw new System.NotImplementedException();
+        string text = string.Empty;
+        if (properties.mainProperty != ActorProperty.UNDEFINED)
+        {
+            text = GetPropertySymbol(properties.mainProperty) + properties.mainPropertyValue;
+            if (compareProperties != null && compareProperties.mainProperty == properties.mainProperty)
+            {
+                text += Difference(properties.mainPropertyValue - compareProperties.mainPropertyValue);
+            }
+        }
+
+        string effects = EffectDescription(properties, compareProperties, true, true);
+        if (effects.Length > 0)
+        {
+            text = text.Length > 0 ? text + "\n" + effects : effects;
+        }
+        label.Text = text;
+    }
+
+    /// <summary>
+    /// A change as " (+3)" or " (-3)"; nothing for no change.
+    /// </summary>
+    private static string Difference(float difference)
+    {
+        if (difference > 0)
+        {
+            return " (+" + difference + ")";
+        }
+        if (difference < 0)
+        {
+            return " (" + difference + ")";
+        }
+        return string.Empty;
     }
 
     public void SetText(string text)

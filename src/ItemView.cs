@@ -15,6 +15,18 @@ public class ItemView : MonoBehaviour
         STAR,
     }
 
+    public PackedSprite background;
+    public SimpleSprite image;
+    /// <summary>
+    /// Plate with the upgrade level; shown once the item is upgraded.
+    /// </summary>
+    public GameObject upgradePlate;
+    public SpriteText upgradeLabel;
+    public PackedSprite itemTierLabel;
+
+    private string _currentItemTextureName = string.Empty;
+    private static Rect rect = new Rect(0.0f, 0.0f, 1.0f, 1.0f);
+
     /// <summary>
     /// The highest upgrade level the player can reach for the item with what he owns.
     /// </summary>
@@ -25,12 +37,48 @@ public class ItemView : MonoBehaviour
 
     public void SetItem(Item item)
     {
-        throw new System.NotImplementedException();
+        ItemRef itemRef = item.GetReference();
+        SetItemParameters("Items/" + itemRef.texture, itemRef.rarity, itemRef.level, item.upgrade);
     }
 
+    /// <summary>
+    /// The owned item when there is one, else the item the entry offers at no upgrade; nothing
+    /// for an entry without an item (a box, the store's placeholder).
+    /// </summary>
     public void SetMetaItem(MetaItem metaItem)
     {
-        throw new System.NotImplementedException();
+        if (metaItem.state.Has(MetaItem.State.RUNIC))
+        {
+            // Runic items are at the tier the player has unlocked.
+            MetaRunicItem runicItem = metaItem.runicItem;
+            int tier = metaItem.coreContext.app.uiCtx.itemUnlockedLevel;
+            if (runicItem.state.Has(MetaRunicItem.State.OWNED))
+            {
+                ItemRef itemRef = runicItem.item.GetItemRef();
+                SetItemParameters("Items/" + itemRef.texture, itemRef.rarity, tier, runicItem.item.upgrade);
+            }
+            else if (!runicItem.state.Has(MetaRunicItem.State.EMPTY))
+            {
+                ItemRef itemRef = runicItem.reference.components[0].itemRef;
+                SetItemParameters("Items/" + itemRef.texture, itemRef.rarity, tier, 0);
+            }
+            else
+            {
+                ResetItem();
+            }
+        }
+        else if (metaItem.state.Has(MetaItem.State.OWNED))
+        {
+            SetItem(metaItem.item);
+        }
+        else if (!metaItem.state.Has(MetaItem.State.EMPTY))
+        {
+            SetItemParameters("Items/" + metaItem.itemRef.texture, metaItem.itemRef.rarity, metaItem.itemRef.level, 0);
+        }
+        else
+        {
+            ResetItem();
+        }
     }
 
     public void SetIItemRef(IItemRef itemRef, UIContext uiContext)
@@ -48,6 +96,43 @@ public class ItemView : MonoBehaviour
     /// </summary>
     public void ResetItem()
     {
-        throw new System.NotImplementedException();
+        ReleaseTexture();
+        UnityUtils.SetVisible(image.gameObject, false);
+        UnityUtils.SetVisible(upgradePlate, false);
+        UnityUtils.SetVisible(itemTierLabel.gameObject, false);
+    }
+
+    /// <summary>
+    /// The background takes the rarity's colour; the plate shows the upgrade level once there is
+    /// one. The texture is held until the view shows another.
+    /// </summary>
+    private void SetItemParameters(string textureName, ItemRarity rarity, int tier, int upgrade)
+    {
+        ReleaseTexture();
+        _currentItemTextureName = textureName;
+
+        UnityUtils.SetVisible(image.gameObject, true);
+        UnityUtils.SetVisible(itemTierLabel.gameObject, true);
+        background.Color = App.Conf().shopConfig.rarityItemsColours[(int)rarity];
+        image.SetTexture(Texture2DCache.GetTexture(textureName));
+        image.SetUVs(rect);
+        itemTierLabel.PlayAnim(tier);
+
+        UnityUtils.SetVisible(upgradePlate, upgrade > 0);
+        upgradeLabel.Text = upgrade.ToString();
+    }
+
+    private void ReleaseTexture()
+    {
+        if (_currentItemTextureName != string.Empty)
+        {
+            Texture2DCache.ReleaseTexture(_currentItemTextureName);
+            _currentItemTextureName = string.Empty;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        ReleaseTexture();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Scroll list of many same rows that keeps only the rows in view: EventFillData asks for a row
@@ -11,11 +12,37 @@ public class PageScrollList : UIScrollList
     public Action<IUIObject, int> EventFreeData;
 
     /// <summary>
+    /// UI prefab of one row; its root is the list item that holds the row's controls.
+    /// </summary>
+    public string itemPrefabName;
+
+    private int _count;
+    private int _firstIndex;
+
+    /// <summary>
     /// Makes the list hold count rows.
     /// </summary>
     public void Init(int count)
     {
-        throw new System.NotImplementedException();
+        FreeItems();
+        _count = count;
+        _firstIndex = 0;
+
+        // Rows are made until they cover the view (the last one partly in view); rows with no size
+        // all fit.
+        float extent = 0f;
+        while (Count < _count && extent <= viewableArea.x)
+        {
+            GameObject row = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + itemPrefabName);
+            IUIListObject item = row.GetComponent(typeof(IUIListObject)) as IUIListObject;
+            AddItem(item);
+            extent += RowExtent(item);
+        }
+
+        for (int i = 0; i < Count; ++i)
+        {
+            LangUtils.InvokeEvent(EventFillData, GetItem(i), _firstIndex + i);
+        }
     }
 
     /// <summary>
@@ -23,7 +50,13 @@ public class PageScrollList : UIScrollList
     /// </summary>
     public void FreeItems()
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < Count; ++i)
+        {
+            LangUtils.InvokeEvent(EventFreeData, GetItem(i), _firstIndex + i);
+        }
+        ClearList(true);
+        _count = 0;
+        _firstIndex = 0;
     }
 
     /// <summary>
@@ -31,11 +64,35 @@ public class PageScrollList : UIScrollList
     /// </summary>
     public int GetCurrentIndex()
     {
-        throw new System.NotImplementedException();
+        return _firstIndex;
     }
 
+    /// <summary>
+    /// Brings the row at index to the start of the view, as far as the rows after it allow, and
+    /// fills the rows with the data they show from there.
+    /// </summary>
     public void ScrollToItemIndexInstantly(int index)
     {
-        throw new System.NotImplementedException();
+        int firstIndex = Mathf.Clamp(index, 0, Mathf.Max(0, _count - Count));
+        if (firstIndex == _firstIndex)
+        {
+            return;
+        }
+
+        for (int i = 0; i < Count; ++i)
+        {
+            LangUtils.InvokeEvent(EventFreeData, GetItem(i), _firstIndex + i);
+        }
+        _firstIndex = firstIndex;
+        for (int i = 0; i < Count; ++i)
+        {
+            LangUtils.InvokeEvent(EventFillData, GetItem(i), _firstIndex + i);
+        }
+    }
+
+    private static float RowExtent(IUIListObject item)
+    {
+        SpriteRoot sprite = item as SpriteRoot;
+        return sprite == null ? 0f : sprite.width;
     }
 }

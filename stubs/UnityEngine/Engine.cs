@@ -383,7 +383,35 @@ namespace UnityEngine
                 foreach (object item in src) copy.Add(Remap(item, map));
                 return copy;
             }
+            if (!vt.IsValueType && vt.Assembly != typeof(object).Assembly && vt.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(vt)) return CopySerializable(value, map);
             return value;
+        }
+
+        /// <summary>A copy of an object of a [Serializable] class, which the engine keeps by value: each copy of a component
+        /// holds its own, with the fields the engine keeps (every field of engine types) copied the same way.</summary>
+        private static object CopySerializable(object value, Dictionary<Object, Object> map)
+        {
+            Type vt = value.GetType();
+            object copy = Activator.CreateInstance(vt, true);
+            Assembly engine = typeof(Object).Assembly;
+            for (Type t = vt; t != null && t != typeof(object); t = t.BaseType)
+            {
+                bool engineType = t.Assembly == engine;
+                foreach (FieldInfo f in t.GetFields(AllInstance))
+                {
+                    if (f.IsLiteral) continue;
+                    if (!engineType)
+                    {
+#pragma warning disable SYSLIB0050
+                        if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+#pragma warning restore SYSLIB0050
+                        if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+                        if (!IsSerializable(f.FieldType)) continue;
+                    }
+                    f.SetValue(copy, Remap(f.GetValue(value), map));
+                }
+            }
+            return copy;
         }
 
         // ---------------- destruction ----------------
