@@ -81,9 +81,15 @@ public class ItemView : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The item the reference offers, at no upgrade; a runic one at the tier the player has
+    /// unlocked, in the picture of its first component.
+    /// </summary>
     public void SetIItemRef(IItemRef itemRef, UIContext uiContext)
     {
-        throw new System.NotImplementedException();
+        ItemRef item = itemRef.GetItemRef();
+        int tier = itemRef.IsRunic() ? uiContext.itemUnlockedLevel : item.level;
+        SetItemParameters("Items/" + item.texture, item.rarity, tier, 0);
     }
 
     public void SetSpecialContent(SpecialContent content)
