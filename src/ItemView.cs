@@ -92,9 +92,18 @@ public class ItemView : MonoBehaviour
         SetItemParameters("Items/" + item.texture, item.rarity, tier, 0);
     }
 
+    /// <summary>
+    /// The question mark or the star in place of an item: no tier, no upgrade.
+    /// </summary>
     public void SetSpecialContent(SpecialContent content)
     {
-        throw new System.NotImplementedException();
+        ReleaseTexture();
+        _currentItemTextureName = "Items/" + (SpecialContent.STAR == content ? "star" : "question");
+        UnityUtils.SetVisible(image.gameObject, true);
+        UnityUtils.SetVisible(itemTierLabel.gameObject, false);
+        UnityUtils.SetVisible(upgradePlate, false);
+        image.SetTexture(Texture2DCache.GetTexture(_currentItemTextureName));
+        image.SetUVs(rect);
     }
 
     /// <summary>

@@ -14,6 +14,16 @@ public class ReferenceView : MonoBehaviour
     public GameObject frame;
     public SpriteText counterText;
     public SpriteText counterTextShadow;
+    /// <summary>
+    /// The picture of an item, or the special picture shown in place of a reference.
+    /// </summary>
+    public ItemView itemView;
+    /// <summary>
+    /// The picture of any other reference (currency, money, box, hero pack) on its rarity's
+    /// background.
+    /// </summary>
+    public SimpleSprite image;
+    public PackedSprite background;
 
     private ReferenceItem _reference;
     private bool _selected = true;
@@ -62,7 +72,9 @@ public class ReferenceView : MonoBehaviour
 
     public static ReferenceView CreateItem(IItemRef itemRef, Transform parent, CoreContext core)
     {
-        throw new System.NotImplementedException();
+        ReferenceView view = Create(parent);
+        view.ShowItem(itemRef, core.app.uiCtx);
+        return view;
     }
 
     public static ReferenceView CreateCurrency(PlayerData.Currency currency)
@@ -107,32 +119,98 @@ public class ReferenceView : MonoBehaviour
 
     public void SetReference(ReferenceItem reference)
     {
-        throw new System.NotImplementedException();
+        SetReference(reference, 0);
     }
 
+    /// <summary>
+    /// An item shows its picture; a currency, box or hero pack its own, on its rarity's colour. An
+    /// amount above 0 shows in the counter.
+    /// </summary>
     public void SetReference(ReferenceItem reference, int amount)
     {
-        throw new System.NotImplementedException();
+        if (reference is IItemRef)
+        {
+            SetItem(reference as IItemRef);
+        }
+        else
+        {
+            _reference = reference;
+            if (reference is BaseCurrencyRef)
+            {
+                BaseCurrencyRef currency = reference as BaseCurrencyRef;
+                ShowPicture("Currency/" + currency.texture, currency.GetRarityIdx());
+            }
+            else if (reference is HeroPackRef)
+            {
+                ShowPicture("Heroes/" + Reference.Get<ClassHeroRef>((reference as HeroPackRef).heroRef).texturePortrait + "Std", (int)ItemRarity.RARITY_1);
+            }
+            else
+            {
+                ShowPicture("Boxes/" + reference.id, (int)ItemRarity.RARITY_1);
+            }
+        }
+        SetCounter(amount);
     }
 
     public void SetItem(IItemRef itemRef)
     {
-        throw new System.NotImplementedException();
+        ShowItem(itemRef, App.Instance().uiCtx);
+        SetCounter(0);
     }
 
+    /// <summary>
+    /// Gems or coins, as the loot shows them, with the amount in the counter.
+    /// </summary>
     public void SetMoney(bool hard, int amount)
     {
-        throw new System.NotImplementedException();
+        _reference = null;
+        ShowPicture(hard ? "Currency/HC" : "Currency/coins_icon", hard ? 2 : 0);
+        SetCounter(amount);
     }
 
     public void SetRarity(ItemRarity rarity)
     {
-        throw new System.NotImplementedException();
+        Color colour = App.Conf().shopConfig.rarityItemsColours[(int)rarity];
+        background.Color = colour;
+        itemView.background.Color = colour;
     }
 
     public void SetSpecialContent(ItemView.SpecialContent content)
     {
-        throw new System.NotImplementedException();
+        _reference = null;
+        UnityUtils.SetVisible(image.gameObject, false);
+        UnityUtils.SetVisible(itemView.gameObject, true);
+        itemView.SetSpecialContent(content);
+        SetCounter(0);
+    }
+
+    private void ShowItem(IItemRef itemRef, UIContext uiContext)
+    {
+        _reference = itemRef as ReferenceItem;
+        UnityUtils.SetVisible(image.gameObject, false);
+        UnityUtils.SetVisible(itemView.gameObject, true);
+        itemView.SetIItemRef(itemRef, uiContext);
+    }
+
+    private void ShowPicture(string textureName, int rarity)
+    {
+        UnityUtils.SetVisible(itemView.gameObject, false);
+        UnityUtils.SetVisible(image.gameObject, true);
+        image.SetTexture(AssetBundlesUtils.CheckLoadAndInstantiateTexture(App.uiTexturesPath + textureName));
+        image.SetUVs(new Rect(0f, 0f, 1f, 1f));
+        background.Color = App.Conf().shopConfig.rarityItemsColours[rarity];
+    }
+
+    /// <summary>
+    /// The counter shows an amount above 0 and hides otherwise.
+    /// </summary>
+    private void SetCounter(int amount)
+    {
+        bool shown = amount > 0;
+        UnityUtils.SetVisible(counterText.gameObject, shown);
+        UnityUtils.SetVisible(counterTextShadow.gameObject, shown);
+        counterText.Text = amount.ToString();
+        counterTextShadow.Text = amount.ToString();
     }
 
     void Awake()
