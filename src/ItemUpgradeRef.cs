@@ -8,11 +8,11 @@ using System.Xml;
 public class ItemUpgradeRef : ReferenceItem
 {
 	/// <summary>
-	/// First upgrade level that raises the item's effect values.
+	/// First upgrade level that raises the item's effect values: every upgrade does.
 	/// </summary>
 	public static int NUMBER_UPGRADE_WITH_EFFECT
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return 1; }
 	}
 
 	public int number;

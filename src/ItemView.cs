@@ -32,7 +32,41 @@ public class ItemView : MonoBehaviour
     /// </summary>
     public static int GetAvailableUpgradeLevel(Item item, App app)
     {
-        throw new System.NotImplementedException();
+        // Step by step from the item's level: each step takes its soft price and its reagents (for
+        // the item's rarity) from what is left of the player's coins and currencies.
+        PlayerData player = app.coreCtx.player;
+        int rarity = (int)item.GetReference().rarity;
+        int soft = player.soft;
+        var reagents = new System.Collections.Generic.Dictionary<string, int>();
+        int level = (int)item.upgrade;
+        while (level < Reference.cache.upgradeRefs.Count && null != Reference.cache.upgradeRefs[level])
+        {
+            ItemUpgradeRef step = Reference.cache.upgradeRefs[level];
+            if (soft < step.softPrices[rarity])
+            {
+                break;
+            }
+            bool enough = true;
+            foreach (PlayerData.Currency reagent in step.currencies[rarity])
+            {
+                if (!reagents.ContainsKey(reagent.refId))
+                {
+                    reagents[reagent.refId] = player.GetCurrency(reagent.refId);
+                }
+                enough = enough && reagents[reagent.refId] >= reagent.amount;
+            }
+            if (!enough)
+            {
+                break;
+            }
+            soft -= step.softPrices[rarity];
+            foreach (PlayerData.Currency reagent in step.currencies[rarity])
+            {
+                reagents[reagent.refId] -= reagent.amount;
+            }
+            level++;
+        }
+        return level;
     }
 
     public void SetItem(Item item)
