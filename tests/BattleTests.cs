@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The tutorial's first battle on a fresh save, booted as the Player boots it.
 /// </summary>
-public class BattleTests : IDisposable
+public class BattleTests : SaveTests
 {
     /// <summary>The input steps of the README's command that plays the first battle.</summary>
     public static readonly string[] FirstBattleSteps =
@@ -16,21 +16,6 @@ public class BattleTests : IDisposable
         "2400:press:UICamera/CombatUI(Clone)/AbilitiesAnchor/AbilityButton(Clone)/Button",
         "2700:press:UICamera/TipWindowPortrait(Clone)/Panel/ContinueButton",
     };
-
-    readonly string _files = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
-
-    public BattleTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Directory.Delete(_files, true);
-    }
 
     /// <summary>
     /// Boots and runs to the attack tip of COMBAT_2, where the warrior and the goblin stand held.
@@ -43,16 +28,6 @@ public class BattleTests : IDisposable
         warrior = resolver.ActorByRefId("Warrior");
         goblin = resolver.allMonsters[0];
         return resolver;
-    }
-
-    /// <summary>Runs frames until the condition holds; false when it did not within the frames.</summary>
-    static bool RunUntil(Func<bool> condition, int frames)
-    {
-        for (int i = 0; i < frames && !condition(); i++)
-        {
-            EngineLoop.RunFrame();
-        }
-        return condition();
     }
 
     [Fact]

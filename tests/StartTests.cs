@@ -3,23 +3,8 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class StartTests : IDisposable
+public class StartTests : SaveTests
 {
-    readonly string _files = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-
-    public StartTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Directory.Delete(_files, true);
-    }
-
     [Fact]
     public void FreshBootStartsTheTutorialAndARestartLoadsTheSave()
     {

@@ -4,23 +4,8 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class TimeTests : IDisposable
+public class TimeTests : SaveTests
 {
-    readonly string _files = Path.Combine(Path.GetTempPath(), "time-tests-" + Guid.NewGuid().ToString("N"));
-
-    public TimeTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Directory.Delete(_files, true);
-    }
-
     [Fact]
     public void ATimerRunsOutOnTheTimeServersClock()
     {

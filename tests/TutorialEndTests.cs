@@ -7,7 +7,7 @@ using Xunit;
 /// The tutorial's last stage (the inventory and the upgrade of the reward bow) on a save brought
 /// to it, booted as the Player boots it.
 /// </summary>
-public class TutorialEndTests : IDisposable
+public class TutorialEndTests : SaveTests
 {
     const string Screen = "UICamera/ItemsScreen(Clone)";
     const string Crafting = "UICamera/CraftingDialog(Clone)";
@@ -25,24 +25,9 @@ public class TutorialEndTests : IDisposable
         "510:press:" + Crafting + "/UpgradeOverlayButton",
     };
 
-    readonly string _files = Path.Combine(Path.GetTempPath(), "tutorial-end-tests-" + Guid.NewGuid().ToString("N"));
-
-    public TutorialEndTests()
-    {
-        Environment.SetEnvironmentVariable("GAME_FILES_PATH", Path.Combine(_files, "files"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(_files, "data"));
-        EngineLoop.Reset();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-        Directory.Delete(_files, true);
-    }
-
     /// <summary>
-    /// A fresh save given the Ranger as the first battle's end gives her and the two bows the
-    /// battles' loot gives, then marked as past stage 4.
+    /// A fresh save given the Ranger as the first battle's end gives her (with her pack's bow) and
+    /// the reward bow the second battle's loot gives, then marked as past stage 4.
     /// </summary>
     void WriteStage5Save()
     {
@@ -50,7 +35,6 @@ public class TutorialEndTests : IDisposable
         EngineLoop.RunFrames(30);
         CoreContext core = App.Instance().coreCtx;
         core.tutorial.ChangeCore(core, Tutorial.Stage.STAGE_1_DUNGEON);
-        core.AddItemToInventory("bow_0", "Loot", true);
         core.AddItemToInventory(core.tutorial.GetCfg().rewardBowID, "Loot", true);
         App.Instance().Save(SaveManager.SaveType.All);
 
