@@ -1,7 +1,8 @@
 // Stand-in for the host program: opens the Boot scene as the engine does at launch, then runs
 // the given number of frames of the engine stand-in's loop, doing the input steps given after
 // it (see InputSteps) at the start of their frames. The engine's log goes to the console; at the
-// end the screen listing (see ScreenListing) is printed.
+// end the screen listing (see ScreenListing) is printed. "export <layout> <target>" runs the editor's export
+// command instead (see LayoutExport).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -10,6 +11,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "export") return LayoutExport.Run(args[1], args[2]);
         int frames = args.Length > 0 ? int.Parse(args[0]) : 300;
         InputSteps steps = new InputSteps(args.Skip(1), frames);
         string save = System.IO.Path.Combine(Application.persistentDataPath, App.saveFileName);

@@ -6,6 +6,7 @@ namespace Zenmetor.Localization
 	/// A string id kept in configurations (serialized as the element's text) that reads as its text
 	/// in the current locale when converted to string.
 	/// </summary>
+	[System.Serializable]
 	public class LocalizedString
 	{
 		[XmlText]
