@@ -48,9 +48,14 @@ public class BoxRef : ReferenceItem
 		specialSumWeight = randomRewards.Sum(r => r.specialProbability);
 	}
 
+	/// <summary>
+	/// Type of the boxes the store lists; boxes of other types come only as rewards.
+	/// </summary>
+	public const string STORE_TYPE = "store";
+
 	public static bool IsStoreBoxType(string type)
 	{
-		throw new System.NotImplementedException();
+		return type == STORE_TYPE;
 	}
 
 	/// <summary>

@@ -14,6 +14,7 @@ public static class GameAnalytics
     /// </summary>
     public enum FAUCET
     {
+        DailyBonus,
         Dungeon,
         EventReward,
         IAP,
@@ -59,11 +60,12 @@ public static class GameAnalytics
     }
 
     /// <summary>
-    /// Short form of a store product id for event parameters.
+    /// Short form of a store product id for event parameters: its last part, without the
+    /// package's dotted prefix ("com.studio.game.gems_pack_1" gives "gems_pack_1").
     /// </summary>
     public static string ZipIAPName(string productId)
     {
-        throw new System.NotImplementedException();
+        return productId.Substring(productId.LastIndexOf('.') + 1);
     }
 
     public static void Log_HERO_DEATH(DungeonContext ctx, Actor actor)

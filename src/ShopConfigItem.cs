@@ -29,11 +29,25 @@ public abstract class ShopConfigItem
 	public bool? defaultIsOnSale;
 
 	/// <summary>
-	/// Time left until the store override that changed this item ends.
+	/// When the store override that changed this item ends (trusted time); MinValue when no
+	/// override changed it.
+	/// </summary>
+	[XmlIgnore]
+	public DateTime overrideEndTime = DateTime.MinValue;
+
+	/// <summary>
+	/// Time left until the store override that changed this item ends; zero when none did or it
+	/// has ended.
 	/// </summary>
 	public TimeSpan overrideTimeLeft
 	{
-		get { throw new NotImplementedException(); }
+		get
+		{
+			if (overrideEndTime == DateTime.MinValue)
+				return TimeSpan.Zero;
+			TimeSpan timeLeft = overrideEndTime - App.GetTrustedCurrentTime();
+			return timeLeft > TimeSpan.Zero ? timeLeft : TimeSpan.Zero;
+		}
 	}
 
 	/// <summary>
@@ -43,6 +57,7 @@ public abstract class ShopConfigItem
 	{
 		dest.id = id;
 		dest.defaultIsOnSale = defaultIsOnSale;
+		dest.overrideEndTime = overrideEndTime;
 	}
 
 	public abstract ShopConfigItem Clone();

@@ -10,6 +10,13 @@ using System.Xml.Serialization;
 [XmlRoot("storeOverride")]
 public class ShopOverride
 {
+	/// <summary>
+	/// When the override's changes end (UTC, on the trusted clock), parsed with the invariant
+	/// culture, e.g. "2014-01-08 00:00:00".
+	/// </summary>
+	[XmlAttribute("endDate")]
+	public string endDate;
+
 	[XmlElement("group")]
 	public List<ShopConfigGroup> groups = new List<ShopConfigGroup>();
 

@@ -18,10 +18,11 @@ public class MapTests : SaveTests
         return App.Instance().mapCtx;
     }
 
-    /// <summary>A save past the tutorial: it has no tutorial any more.</summary>
+    /// <summary>A save past the tutorial: it has no tutorial any more (and today's daily bonus is taken, so that its dialog doesn't stop the map).</summary>
     static string PastTheTutorial(string save)
     {
-        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline);
+        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline)
+            .Replace("<lastDBSavedTime>0001-01-01T00:00:00</lastDBSavedTime>", "<lastDBSavedTime>" + DateTime.Now.ToString("s") + "</lastDBSavedTime>");
     }
 
     [Fact]

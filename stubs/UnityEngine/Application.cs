@@ -88,7 +88,11 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        /// <summary>
+        /// The device reaches the Internet (the game's online services are stand-ins that answer here) unless
+        /// GAME_INTERNET_REACHABILITY says otherwise (NotReachable for a device offline).
+        /// </summary>
+        public static NetworkReachability internetReachability => ParseEnv("GAME_INTERNET_REACHABILITY", NetworkReachability.ReachableViaLocalAreaNetwork);
         public static string unityVersion => "4.6.0f3";
         public static int targetFrameRate { get; set; } = -1;
 

@@ -7,6 +7,16 @@ using System.Collections.Generic;
 public class SpriteAnimation
 {
 	public string name;
+	/// <summary>Frames per second the animation plays at.</summary>
+	public float framerate = 15f;
+	/// <summary>Number of frames (from the atlas data).</summary>
+	public int frameCount;
+
+	/// <summary>Seconds one play of the animation lasts.</summary>
+	public float GetDuration()
+	{
+		return framerate > 0f ? frameCount / framerate : 0f;
+	}
 }
 
 public abstract class PackableSprite : SpriteRoot
