@@ -48,26 +48,26 @@ public class StoreTests : SaveTests
     public void ABuyTakesThePriceAndAddsTheItemAndTooLittleCurrencyRefusesIt()
     {
         BootOn(BonusTaken, 600);
-        OpenTheStoreWithGems(13);
+        OpenTheStoreWithGems(5);
         int bows = Count("bow_0");
 
-        // The featured bow costs 8 gems.
+        // The featured bow costs 4 gems.
         Press(Featured);
         Press("UICamera/ItemBuyConfirmationDialog(Clone)/BuyButton");
-        Assert.Equal(5, GWalletHelper.GetBalance());
+        Assert.Equal(1, GWalletHelper.GetBalance());
         Assert.Equal(bows + 1, Count("bow_0"));
 
-        // 5 gems are too few: no confirmation, the purchase dialog asks for 3 more.
+        // 1 gem is too few: no confirmation, the purchase dialog asks for 3 more.
         Press(Featured);
         Assert.Null(GameObject.Find("UICamera/ItemBuyConfirmationDialog(Clone)"));
         Assert.Equal("You need 3 more gems", GameObject.Find("UICamera/IAPDialog(Clone)/TitleLabel").GetComponent<SpriteText>().Text);
-        Assert.Equal(5, GWalletHelper.GetBalance());
+        Assert.Equal(1, GWalletHelper.GetBalance());
         Assert.Equal(bows + 1, Count("bow_0"));
 
         // The billing answers unpaid: the purchase delivers nothing.
         Press("UICamera/IAPDialog(Clone)/RecommendedPlate/BuyButton");
         Assert.Equal("Delivery failed", GameObject.Find("UICamera/StandardDialog(Clone)/TitleText").GetComponent<SpriteText>().Text);
-        Assert.Equal(5, GWalletHelper.GetBalance());
+        Assert.Equal(1, GWalletHelper.GetBalance());
     }
 
     [Fact]
