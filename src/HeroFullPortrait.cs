@@ -6,7 +6,10 @@ using UnityEngine;
 /// </summary>
 public class HeroFullPortrait : MonoBehaviour
 {
+    public SimpleSprite portrait;
     public GameObject frame;
+
+    private TintColorFlash _flash = new TintColorFlash();
 
     private bool _selected = true;
 
@@ -20,13 +23,25 @@ public class HeroFullPortrait : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the hero class (null shows the empty cell's portrait): the class's full portrait
+    /// texture, "<portrait>Full", or "EmptyFull", stretched over the whole sprite.
+    /// </summary>
     public void SetContent(ClassHeroRef heroRef)
     {
-        throw new System.NotImplementedException();
+        string textureName = heroRef == null ? "Empty" : heroRef.texturePortrait;
+        textureName = App.uiTexturesPath + "Heroes/" + textureName + "Full";
+        portrait.SetTexture(AssetBundlesUtils.CheckLoadAndInstantiateTexture(textureName));
+        portrait.SetUVs(new Rect(0, 0, 1, 1));
     }
 
     public void Flash()
     {
-        throw new System.NotImplementedException();
+        _flash.Start(App.Instance(), portrait.gameObject);
+    }
+
+    void Update()
+    {
+        _flash.Update();
     }
 }

@@ -108,20 +108,21 @@ public class ItemStoreElement : MonoBehaviour
         nameText.Text = metaItem.itemProperties.GetFullItemNameLocalized(false);
         descriptionLabel.SetItem(metaItem.itemProperties, compareItem == null || compareItem.state.Has(MetaItem.State.EMPTY) ? null : compareItem.itemProperties);
 
-        if (metaItem.state.Has(MetaItem.State.OWNED))
+        bool runic = metaItem.state.Has(MetaItem.State.RUNIC);
+        if (metaItem.state.Has(MetaItem.State.OWNED) || (runic && metaItem.runicItem.state.Has(MetaRunicItem.State.OWNED)))
         {
             // An owned item is worn (a worn one comes off); a plain one is also upgraded or sold.
             bool putOn = metaItem.iequipable.slot != ItemSlot.INVENTORY;
             SetButton(_bottomButton, putOn ? "unequip" : "equip", putOn ? "Unequip" : "Equip");
-            if (!metaItem.state.Has(MetaItem.State.RUNIC))
+            if (!runic)
             {
                 SetButton(_middleButton, "upgrade", "Upgrade");
                 SetButton(_topButton, "sell", "Sell");
             }
         }
-        else if (metaItem.state.Has(MetaItem.State.INSHOP))
+        else if (metaItem.state.Has(MetaItem.State.INSHOP) || (runic && metaItem.runicItem.state.Has(MetaRunicItem.State.INSHOP)))
         {
-            priceText.Text = (metaItem.state.Has(MetaItem.State.RUNIC) ? metaItem.runicItem.shopItem.price : metaItem.shopItem.price).ToString();
+            priceText.Text = (runic ? metaItem.runicItem.shopItem.price : metaItem.shopItem.price).ToString();
             SetButton(_bottomButton, "buy", "Buy");
         }
     }

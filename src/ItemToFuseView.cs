@@ -10,8 +10,17 @@ public class ItemToFuseView : MonoBehaviour
     public event Action<ItemToFuseView> OnCloseButtonPressed;
 
     public ButtonProcessor closeButton;
+    /// <summary>
+    /// The picture of the item put in.
+    /// </summary>
+    public ItemView itemView;
+    /// <summary>
+    /// Shade over the place.
+    /// </summary>
+    public GameObject darkOverlay;
 
     private MetaItem _item;
+    private TintColorFlash _flash = new TintColorFlash();
 
     /// <summary>
     /// The item in this place, or null when it is empty.
@@ -26,20 +35,38 @@ public class ItemToFuseView : MonoBehaviour
     /// </summary>
     public bool dark
     {
-        set { throw new System.NotImplementedException(); }
+        set { UnityUtils.SetVisible(darkOverlay, value); }
     }
 
     /// <summary>
-    /// Puts the item in (null empties the place).
+    /// Puts the item in (null empties the place): its picture and the close button that takes it
+    /// out show only while the place holds one.
     /// </summary>
     public void SetItem(MetaItem metaItem)
     {
-        throw new System.NotImplementedException();
+        _item = metaItem;
+        if (metaItem == null)
+        {
+            itemView.ResetItem();
+        }
+        else
+        {
+            itemView.SetMetaItem(metaItem);
+        }
+        UnityUtils.SetVisible(closeButton.gameObject, metaItem != null);
     }
 
+    /// <summary>
+    /// The item's picture flashes.
+    /// </summary>
     public void Flash()
     {
-        throw new System.NotImplementedException();
+        _flash.Start(App.Instance(), itemView.image.gameObject);
+    }
+
+    void Update()
+    {
+        _flash.Update();
     }
 
     void Awake()

@@ -32,7 +32,30 @@ public class ItemView : MonoBehaviour
     /// </summary>
     public static int GetAvailableUpgradeLevel(Item item, App app)
     {
-        throw new System.NotImplementedException();
+        CoreContext core = app.coreCtx;
+        // What the player owns, as a price: every reagent he holds.
+        CoreContext.UpgradePrice owned = new CoreContext.UpgradePrice();
+        foreach (PlayerData.Currency currency in core.player.currencies)
+        {
+            if (currency.GetCurrencyReference() != null)
+            {
+                owned.AddCurrency(currency);
+            }
+        }
+
+        // The steps from the item's upgrade on, as long as their summed coins and reagents are
+        // covered.
+        int level = item.upgrade;
+        for (int upgradeTo = item.upgrade + 1; upgradeTo <= Reference.cache.upgradeRefs.Count; upgradeTo++)
+        {
+            CoreContext.UpgradePrice price = core.GetUpgradePrice(item.upgrade, upgradeTo, item.GetReference().rarity);
+            if (price.sumSoftPrice > core.player.soft || owned < price)
+            {
+                break;
+            }
+            level = upgradeTo;
+        }
+        return level;
     }
 
     public void SetItem(Item item)

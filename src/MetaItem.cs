@@ -55,7 +55,8 @@ public class MetaItem
 	public CoreContext coreContext { get { return _coreContext; } }
 	//---------------------------------------------------------------------
 	/// <summary>
-	/// The item reference; for a runic item, the reference of its current rarity.
+	/// The item reference; for a runic item, the reference of its current rarity (the fusing list's
+	/// entries hold an empty runic part beside their plain item).
 	/// </summary>
 	public ItemRef itemRef
 	{
@@ -65,7 +66,7 @@ public class MetaItem
 			{
 				if (_runicItem.item != null)
 					return _runicItem.item.GetItemRef();
-				return _runicItem.reference != null ? _runicItem.reference.GetItemRef() : null;
+				return _runicItem.reference != null ? _runicItem.reference.GetItemRef() : _itemRef;
 			}
 			return _itemRef;
 		}
@@ -184,8 +185,8 @@ public class MetaItem
 	{
 		bool runic = _runicItem != null;
 		_state.Set(State.EMPTY, itemRef == null);
-		_state.Set(State.INSHOP, runic ? _runicItem.state.Has(MetaRunicItem.State.INSHOP) : _shopItem != null);
-		_state.Set(State.OWNED, runic ? _runicItem.state.Has(MetaRunicItem.State.OWNED) : _item != null);
+		_state.Set(State.INSHOP, _shopItem != null);
+		_state.Set(State.OWNED, _item != null);
 		_state.Set(State.BOX, _box != null);
 		_state.Set(State.RUNIC, runic);
 	}

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// One flash of an object's tint: from Start, the "_TintColor" of its material rises from none
-/// to half white and falls back over the flash time; the owner calls Update every frame, and
-/// OnFinish is raised when the flash is over.
+/// to half white and falls back over the flash time, in real time (dialogs flash while the game's
+/// time stands still); the owner calls Update every frame, and OnFinish is raised when the flash
+/// is over.
 /// </summary>
 public class TintColorFlash
 {
@@ -14,13 +15,13 @@ public class TintColorFlash
     public Action OnFinish;
 
     private Renderer _renderer;
-    private float _timeLeft;
+    private float _startTime;
     private bool _flashing;
 
     public void Start(App app, GameObject target)
     {
         _renderer = target.GetComponent<Renderer>();
-        _timeLeft = FLASH_TIME;
+        _startTime = Time.realtimeSinceStartup;
         _flashing = true;
     }
 
@@ -30,13 +31,13 @@ public class TintColorFlash
         {
             return;
         }
-        _timeLeft -= Time.deltaTime;
-        float amount = _timeLeft > 0f ? Mathf.Sin(_timeLeft / FLASH_TIME * Mathf.PI) * MAX_SATURATION : 0f;
+        float timeLeft = FLASH_TIME - (Time.realtimeSinceStartup - _startTime);
+        float amount = timeLeft > 0f ? Mathf.Sin(timeLeft / FLASH_TIME * Mathf.PI) * MAX_SATURATION : 0f;
         if (_renderer != null)
         {
             _renderer.material.SetColor("_TintColor", new Color(amount, amount, amount, 0f));
         }
-        if (_timeLeft <= 0f)
+        if (timeLeft <= 0f)
         {
             _flashing = false;
             LangUtils.InvokeEvent(OnFinish);
