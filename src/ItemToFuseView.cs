@@ -51,7 +51,7 @@ public class ItemToFuseView : MonoBehaviour
         }
         else
         {
-            itemView.SetMetaItem(metaItem);
+            itemView.SetItem(metaItem.item);
         }
         UnityUtils.SetVisible(closeButton.gameObject, metaItem != null);
     }
