@@ -32,39 +32,28 @@ public class ItemView : MonoBehaviour
     /// </summary>
     public static int GetAvailableUpgradeLevel(Item item, App app)
     {
-        // Step by step from the item's level: each step takes its soft price and its reagents (for
-        // the item's rarity) from what is left of the player's coins and currencies.
-        PlayerData player = app.coreCtx.player;
-        int rarity = (int)item.GetReference().rarity;
-        int soft = player.soft;
-        var reagents = new System.Collections.Generic.Dictionary<string, int>();
-        int level = (int)item.upgrade;
-        while (level < Reference.cache.upgradeRefs.Count && null != Reference.cache.upgradeRefs[level])
+        CoreContext core = app.coreCtx;
+        // What the player owns, as a price: every reagent he holds.
+        CoreContext.UpgradePrice owned = new CoreContext.UpgradePrice();
+        foreach (PlayerData.Currency currency in core.player.currencies)
         {
-            ItemUpgradeRef step = Reference.cache.upgradeRefs[level];
-            if (soft < step.softPrices[rarity])
+            if (currency.GetCurrencyReference() != null)
+            {
+                owned.AddCurrency(currency);
+            }
+        }
+
+        // The steps from the item's upgrade on, as long as their summed coins and reagents are
+        // covered.
+        int level = item.upgrade;
+        for (int upgradeTo = item.upgrade + 1; upgradeTo <= Reference.cache.upgradeRefs.Count; upgradeTo++)
+        {
+            CoreContext.UpgradePrice price = core.GetUpgradePrice(item.upgrade, upgradeTo, item.GetReference().rarity);
+            if (price.sumSoftPrice > core.player.soft || owned < price)
             {
                 break;
             }
-            bool enough = true;
-            foreach (PlayerData.Currency reagent in step.currencies[rarity])
-            {
-                if (!reagents.ContainsKey(reagent.refId))
-                {
-                    reagents[reagent.refId] = player.GetCurrency(reagent.refId);
-                }
-                enough = enough && reagents[reagent.refId] >= reagent.amount;
-            }
-            if (!enough)
-            {
-                break;
-            }
-            soft -= step.softPrices[rarity];
-            foreach (PlayerData.Currency reagent in step.currencies[rarity])
-            {
-                reagents[reagent.refId] -= reagent.amount;
-            }
-            level++;
+            level = upgradeTo;
         }
         return level;
     }

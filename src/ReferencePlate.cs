@@ -19,8 +19,8 @@ public class ReferencePlate : MonoBehaviour
     }
 
     /// <summary>
-    /// A box's reward shows what it gives (item, currency, money or hero pack) with the reward's
-    /// amount; any other reference (item, currency, box, hero pack) shows itself with the amount.
+    /// A box's reward and an event store's offer show what they give with its amount; any other
+    /// reference (item, currency, box, hero pack) shows itself with the amount.
     /// </summary>
     public void SetReference(ReferenceItem reference, int amount)
     {
@@ -49,6 +49,34 @@ public class ReferencePlate : MonoBehaviour
                 break;
             }
             nameText.Text = rewardRef.name;
+            return;
+        }
+
+        // An event store's offer shows what it gives, with its amount.
+        EventRewardRef eventReward = reference as EventRewardRef;
+        if (eventReward != null)
+        {
+            switch (eventReward.type)
+            {
+            case EventRewardRef.Type.ITEM:
+                SetReference(Reference.FindIItemRef(eventReward.rewardId) as ReferenceItem, 0);
+                break;
+            case EventRewardRef.Type.REAGENT:
+                SetReference(Reference.Get<BaseCurrencyRef>(eventReward.rewardId), eventReward.amount);
+                break;
+            case EventRewardRef.Type.MONEY:
+                // The "hard" money is gems, any other is coins.
+                bool hard = eventReward.rewardId == "hard";
+                _view = ReferenceView.CreateMoney(hard, eventReward.amount, viewPlaceholder);
+                nameText.Text = Zenmetor.Localization.Strings.GetString(hard ? "Gems" : "Coins");
+                break;
+            case EventRewardRef.Type.BOX:
+                SetReference(Reference.Get<BoxRef>(eventReward.rewardId), 0);
+                break;
+            case EventRewardRef.Type.HERO:
+                SetReference(Reference.Get<HeroPackRef>(eventReward.rewardId), 0);
+                break;
+            }
             return;
         }
 
