@@ -45,6 +45,7 @@ public abstract class AchievementsWindowController : GameProcess
             tipProfile.title = value.name;
             tipProfile.description = value.description;
             tipProfile.portraitTexturePath = App.uiTexturesPath + "Achievements/" + value.texture;
+            _app.tipWindowQueue.AddProfileToQueue(tipProfile, null);
             i += 1;
             // Same element as achData, since i is incremented once per iteration before the
             // lookup.
@@ -66,6 +67,7 @@ public abstract class AchievementsWindowController : GameProcess
         tipProfile.title = value.name;
         tipProfile.description = value.description;
         tipProfile.portraitTexturePath = App.uiTexturesPath + "Achievements/" + value.texture;
+        _app.tipWindowQueue.AddProfileToQueue(tipProfile, null);
         achivmentData.shown = true;
         _app.Save(SaveManager.SaveType.Core);
     }

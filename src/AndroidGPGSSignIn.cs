@@ -1,17 +1,32 @@
 using UnityEngine;
 
 /// <summary>
-/// Top bar button of the device's game service sign-in.
+/// Top bar button of the device's game service sign-in: a tap opens the game services menu
+/// (achievements, leaderboards) under the top bar, which signs the player in first.
 /// </summary>
 public class AndroidGPGSSignIn : MonoBehaviour
 {
+    public ButtonProcessor button;
+
+    private App _app;
+    private Transform _parentTransform;
+
     public void Init(App app)
     {
-        throw new System.NotImplementedException();
+        _app = app;
+        button.OnButtonPressed += Handle_ButtonPressed;
     }
 
+    /// <summary>
+    /// The transform the menu opens under.
+    /// </summary>
     public void SetParentTransform(Transform parent)
     {
-        throw new System.NotImplementedException();
+        _parentTransform = parent;
+    }
+
+    private void Handle_ButtonPressed()
+    {
+        AndroidGPGSDialog.ShowDialog(_app, _parentTransform);
     }
 }

@@ -21,6 +21,10 @@ public class BossButton : MonoBehaviour
     public ButtonProcessor bossButton;
     public ButtonProcessor infoButton;
     public GameObject frame;
+    public SimpleSprite portrait;
+    public SpriteText titleText;
+    public GameObject lockedMark;
+    public GameObject completedMark;
 
     private Mission _mission;
     private State _state;
@@ -46,14 +50,29 @@ public class BossButton : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the boss of the mission: its picture (the mission's right image) and the title of
+    /// its battle.
+    /// </summary>
     public void SetMission(Mission mission)
     {
-        throw new System.NotImplementedException();
+        _mission = mission;
+
+        Texture2D texture = AssetBundlesUtils.LoadTexture(App.texturesPath + "UIBosses/" + mission.reference.rightImage) as Texture2D;
+        portrait.SetTexture(texture);
+        portrait.SetUVs(new Rect(0, 0, 1, 1));
+
+        titleText.Text = mission.Battles(0).title;
     }
 
+    /// <summary>
+    /// A locked boss shows its lock, a beaten one its mark.
+    /// </summary>
     public void SetState(State state)
     {
-        throw new System.NotImplementedException();
+        _state = state;
+        UnityUtils.SetVisible(lockedMark, state == State.LOCKED);
+        UnityUtils.SetVisible(completedMark, state == State.COMPLETE);
     }
 
     void Awake()

@@ -4,10 +4,11 @@
 public static class BuildInfo
 {
     /// <summary>
-    /// Version of the app bundle, as shown in the about box.
+    /// Version of the app bundle, as shown in the about box: the version name the device knows
+    /// the installed app by.
     /// </summary>
     public static string bundleVersion
     {
-        get { throw new System.NotImplementedException(); }
+        get { return AJavaTools.GameInfo.GetVersionName(); }
     }
 }

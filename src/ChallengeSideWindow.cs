@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Zenmetor.Localization;
 
 /// <summary>
 /// Side window of the battle result that offers to challenge friends: the player's event points,
@@ -11,10 +12,27 @@ public class ChallengeSideWindow : MonoBehaviour
 
     public UIAnimationCurves appearAnimation;
     public ButtonProcessor challengeButton;
+    public SpriteText pointsText;
+    public SpriteText pointsToAddText;
+    public SpriteText rewardText;
+    /// <summary>
+    /// The reward line: its coin and amount.
+    /// </summary>
+    public GameObject reward;
 
+    /// <summary>
+    /// Shows the window beside the battle result; it is a root object, so it goes with the
+    /// battle's level. A zero reward is not shown.
+    /// </summary>
     public static ChallengeSideWindow ShowChallengeSideWindow(int userPoints, int pointsToAdd, int rewardSoft)
     {
-        throw new System.NotImplementedException();
+        ChallengeSideWindow window = AssetBundlesUtils.LoadAndInstantiateUIPrefab<ChallengeSideWindow>();
+        window.pointsText.Text = userPoints.ToString();
+        window.pointsToAddText.Text = Strings.GetStringFormat("IDS_CHALLENGE_POINTS_ADDED", pointsToAdd);
+        window.rewardText.Text = rewardSoft.ToString();
+        UnityUtils.SetVisible(window.reward, rewardSoft > 0);
+        window.appearAnimation.Play(1);
+        return window;
     }
 
     /// <summary>
@@ -22,7 +40,7 @@ public class ChallengeSideWindow : MonoBehaviour
     /// </summary>
     public void HideReward()
     {
-        throw new System.NotImplementedException();
+        UnityUtils.SetVisible(reward, false);
     }
 
     void Awake()

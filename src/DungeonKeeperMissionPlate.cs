@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Zenmetor.Localization;
 
 /// <summary>
 /// Mission of the dungeon keeper event: its boss, state and start button, which raises
@@ -16,6 +17,11 @@ public class DungeonKeeperMissionPlate : MonoBehaviour
     public event Action<DungeonKeeperMissionPlate> OnMissionStartTaped;
 
     public ButtonProcessor startButton;
+    public SpriteText titleText;
+    /// <summary>
+    /// The medals the battle gives at the event's difficulty, or the day a locked mission opens.
+    /// </summary>
+    public SpriteText infoText;
 
     private Mission _mission;
     private State _currentState;
@@ -35,7 +41,32 @@ public class DungeonKeeperMissionPlate : MonoBehaviour
     /// </summary>
     public void SetContent(Mission mission, App app, GameEvent gameEvent, bool isUnlocked, int unlockEventDayIndex)
     {
-        throw new System.NotImplementedException();
+        _mission = mission;
+        _currentState = isUnlocked ? State.Available : State.Locked;
+
+        BattleRef battle = mission.Battles(0);
+        titleText.Text = battle.title;
+
+        if (isUnlocked)
+        {
+            // The event's medals of the battle, times the multiplier of the event's difficulty.
+            int medals = 0;
+            foreach (PlayerData.Currency currency in battle.lootConf.lootCurrencies)
+            {
+                if (currency.refId == gameEvent.eventRef.eventCurrencies[0])
+                {
+                    float multiplier = gameEvent.eventRef.currencyMultipliers[gameEvent.GetSpecific().subTierDifficulty];
+                    medals += Mathf.CeilToInt(currency.amount * multiplier);
+                }
+            }
+            infoText.Text = Strings.GetStringFormat("IDS_DUNGEON_KEEPER_MISSION_REWARD", medals);
+        }
+        else
+        {
+            DayOfWeek unlockDay = app.coreCtx.gameEventManager.EventDayToWeekDay(unlockEventDayIndex);
+            infoText.Text = Strings.GetStringFormat("IDS_DUNGEON_KEEPER_MISSION_LOCKED", Strings.GetString("IDS_ON_" + unlockDay.ToString()));
+        }
+        startButton.buttonEnebled = isUnlocked;
     }
 
     void Awake()

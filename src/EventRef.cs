@@ -44,10 +44,23 @@ public class EventRef : ReferenceItem
 	}
 
 	/// <summary>
-	/// Rewards the event can give at the given tier.
+	/// Rewards the event can give at the given tier: what the boxes of its store made for that
+	/// tier (the box's level) hold.
 	/// </summary>
 	public static List<RewardRef> GetPossibleRewards(EventRef eventRef, int tier)
 	{
-		throw new NotImplementedException();
+		var rewards = new List<RewardRef>();
+		EventStoreRef store = Reference.Find<EventStoreRef>(eventRef.storeId);
+		if (store == null)
+			return rewards;
+		foreach (EventRewardRef offer in store.GetItems())
+		{
+			if (offer.type != EventRewardRef.Type.BOX)
+				continue;
+			BoxRef box = Reference.Find<BoxRef>(offer.rewardId);
+			if (box != null && box.level == tier)
+				rewards.AddRange(box.randomRewards);
+		}
+		return rewards;
 	}
 }

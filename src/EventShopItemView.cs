@@ -5,11 +5,26 @@ using UnityEngine;
 /// </summary>
 public class EventShopItemView : MonoBehaviour
 {
+    public Transform referenceViewPlace;
+    public SpriteText priceText;
+
     private ReferenceView _referenceView;
 
+    /// <summary>
+    /// Makes the tile of the reward (its amount in the counter; the tile's reference is the
+    /// reward itself) and shows its price, the amounts of its currencies.
+    /// </summary>
     public void SetRewardRef(EventRewardRef rewardRef)
     {
-        throw new System.NotImplementedException();
+        _referenceView = ReferenceView.Create(referenceViewPlace);
+        _referenceView.SetReference(rewardRef, rewardRef.amount);
+
+        string price = string.Empty;
+        foreach (PlayerData.Currency currency in rewardRef.eventCurrencies)
+        {
+            price += (price.Length > 0 ? " " : string.Empty) + currency.amount;
+        }
+        priceText.Text = price;
     }
 
     /// <summary>

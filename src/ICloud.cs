@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenmetor.Plugins.ASocial;
 
 /// <summary>
 /// The device's cloud storage for the save: it exists on the phone platform that has it.
@@ -11,10 +12,11 @@ public class ICloud
     }
 
     /// <summary>
-    /// True when the player is signed in to the cloud storage.
+    /// True when the player is signed in to the cloud storage: the game services' account,
+    /// which keeps the save.
     /// </summary>
     public bool IsAvailable
     {
-        get { throw new System.NotImplementedException(); }
+        get { return PlayGameServices.IsSignedIn; }
     }
 }

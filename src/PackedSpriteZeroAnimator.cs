@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -7,18 +8,46 @@ using UnityEngine;
 [RequireComponent(typeof(PackedSprite))]
 public class PackedSpriteZeroAnimator : MonoBehaviour
 {
+    private Coroutine _animation;
+
     public void StartAnimation(float delay)
     {
-        throw new System.NotImplementedException();
+        StartAnimation(delay, false, 0f);
     }
 
+    /// <summary>
+    /// A new start replaces the one under way.
+    /// </summary>
     public void StartAnimation(float delay, bool loop, float loopPause)
     {
-        throw new System.NotImplementedException();
+        Stop();
+        _animation = StartCoroutine(Animate(delay, loop, loopPause));
     }
 
     public void Reset()
     {
-        throw new System.NotImplementedException();
+        Stop();
+        GetComponent<PackedSprite>().SetState(0);
+    }
+
+    private void Stop()
+    {
+        if (_animation != null)
+        {
+            StopCoroutine(_animation);
+            _animation = null;
+        }
+    }
+
+    private IEnumerator Animate(float delay, bool loop, float loopPause)
+    {
+        yield return new WaitForSeconds(delay);
+        PackedSprite sprite = GetComponent<PackedSprite>();
+        sprite.PlayAnim(0);
+        while (loop)
+        {
+            yield return new WaitForSeconds(loopPause);
+            sprite.PlayAnim(0);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Zenmetor.Plugins.ASocial;
+using Zenmetor.Plugins.AChallenges;
 using EventTypeConf = App.Configuration.Events.EventTypeConf;
 
 /// <summary>
@@ -18,6 +19,7 @@ public class SocialHandler
     /// </summary>
     public class Player
     {
+        public string id;
         public string name;
         public int score;
         public bool gameInstalled;
@@ -37,6 +39,18 @@ public class SocialHandler
 
     private CoreContext _core;
 
+    /// <summary>
+    /// Who waits for the friends' leaderboards asked for by GetFriendsForChallenge.
+    /// </summary>
+    private Action<ILeaderboard, ILeaderboard> _onFriendsFilled;
+    private Action _onFriendsFail;
+
+    /// <summary>
+    /// The last leaderboards loaded for a challenge, kept until ClearTmpVariables.
+    /// </summary>
+    private ILeaderboard _friendsLeaderboard;
+    private ILeaderboard _friendsStarsLeaderboard;
+
     public SocialHandler(CoreContext core)
     {
         _core = core;
@@ -47,7 +61,7 @@ public class SocialHandler
     /// </summary>
     public string username
     {
-        get { throw new System.NotImplementedException(); }
+        get { return PlayGameServices.PlayerName; }
     }
 
     /// <summary>
@@ -94,41 +108,94 @@ public class SocialHandler
         return Zenmetor.Plugins.AChallenges.Challenges.Supported;
     }
 
+    /// <summary>
+    /// The completed achievements of the context that were not shown to the player yet.
+    /// </summary>
     public List<AchievementGCData> GetCompletedAchievementsForContext(AchievementContext context)
     {
-        return _core.analytics.achievements.FindAll(a => a.IsCompleted() && null != a.GetReference() && a.GetReference().context == context);
+        return _core.analytics.achievements.FindAll(a => a.IsCompleted() && !a.IsShown() && null != a.GetReference() && a.GetReference().context == context);
     }
 
     /// <summary>
     /// Loads the event's leaderboards of the player's friends; onFilled gets them, onFail is
-    /// called when they cannot be had.
+    /// called when they cannot be had. Both stay subscribed until
+    /// UnSubscribeFromFriendsForChallengeActions. Leaderboards loaded before and not cleared
+    /// by ClearTmpVariables are given at once.
     /// </summary>
     public void GetFriendsForChallenge(EventTypeConf eventType, Action<ILeaderboard, ILeaderboard> onFilled, Action onFail)
     {
-        throw new System.NotImplementedException();
+        _onFriendsFilled += onFilled;
+        _onFriendsFail += onFail;
+        if (null != _friendsLeaderboard)
+        {
+            onFilled(_friendsLeaderboard, _friendsStarsLeaderboard);
+            return;
+        }
+        Challenges.LoadFriendsScores(eventType.GCLeaderBoardId, Handle_FriendsScoresLoaded, Handle_FriendsScoresFailed);
     }
 
     public void UnSubscribeFromFriendsForChallengeActions(Action<ILeaderboard, ILeaderboard> onFilled, Action onFail)
     {
-        throw new System.NotImplementedException();
-    }
-
-    public List<Player> GetFriendsForChallengeByLeaderboard(ILeaderboard leaderboard, ILeaderboard leaderboardStars)
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public void ClearTmpVariables()
-    {
-        throw new System.NotImplementedException();
+        _onFriendsFilled -= onFilled;
+        _onFriendsFail -= onFail;
     }
 
     /// <summary>
-    /// Sends the challenge of the event to the friends.
+    /// The friends on the event's leaderboard, with their scores; a friend who is also on the
+    /// game's own leaderboard has the game installed.
+    /// </summary>
+    public List<Player> GetFriendsForChallengeByLeaderboard(ILeaderboard leaderboard, ILeaderboard leaderboardStars)
+    {
+        List<Player> players = new List<Player>();
+        Leaderboard board = leaderboard as Leaderboard;
+        Leaderboard starsBoard = leaderboardStars as Leaderboard;
+        if (null == board)
+        {
+            return players;
+        }
+
+        foreach (Leaderboard.Score score in board.scores)
+        {
+            players.Add(new Player
+            {
+                id = score.userId,
+                name = score.userName,
+                score = (int)score.value,
+                gameInstalled = null != starsBoard && starsBoard.scores.Exists(s => s.userId == score.userId),
+                portrait = score.image
+            });
+        }
+        return players;
+    }
+
+    /// <summary>
+    /// Forgets the leaderboards loaded for the last challenge.
+    /// </summary>
+    public void ClearTmpVariables()
+    {
+        _friendsLeaderboard = null;
+        _friendsStarsLeaderboard = null;
+    }
+
+    /// <summary>
+    /// Sends the challenge of the event to the friends: beat the player's points of the event.
     /// </summary>
     public void ChallengesPlayersDialog(App app, EventTypeConf eventType, List<Player> players, Action onSent)
     {
-        throw new System.NotImplementedException();
+        List<string> ids = players.ConvertAll(p => p.id);
+        Challenges.Send(eventType.GCLeaderBoardId, ids, app.coreCtx.player.GetCurrency(eventType.currencyPointId), onSent);
+    }
+
+    private void Handle_FriendsScoresLoaded(ILeaderboard leaderboard, ILeaderboard leaderboardStars)
+    {
+        _friendsLeaderboard = leaderboard;
+        _friendsStarsLeaderboard = leaderboardStars;
+        LangUtils.InvokeEvent(_onFriendsFilled, _friendsLeaderboard, _friendsStarsLeaderboard);
+    }
+
+    private void Handle_FriendsScoresFailed()
+    {
+        LangUtils.InvokeEvent(_onFriendsFail);
     }
 
     public void SendProgress()

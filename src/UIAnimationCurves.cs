@@ -134,6 +134,24 @@ public class UIAnimationCurves : MonoBehaviour
         direction = way < 0 ? -1 : 1;
         _playing = true;
         Sample(direction > 0 ? 0f : _length);
+        // A hidden object doesn't update: its play ends on the next tick, as nothing of it shows.
+        if (!gameObject.activeInHierarchy && UnityApplication.IsInitialized())
+        {
+            UnityApplication.Instance().OnUpdate -= FinishHidden;
+            UnityApplication.Instance().OnUpdate += FinishHidden;
+        }
+    }
+
+    private void FinishHidden()
+    {
+        UnityApplication.Instance().OnUpdate -= FinishHidden;
+        if (this == null || !_playing || gameObject.activeInHierarchy)
+        {
+            return;
+        }
+        Sample(direction > 0 ? _length : 0f);
+        _playing = false;
+        LangUtils.InvokeEvent(OnFinish);
     }
 
     /// <summary>

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.IO;
 using UnityEngine;
+using Zenmetor.Plugins.ASocial;
 
 /// <summary>
 /// The application object of the boot scene: the one place that hands out engine ticks to plain
@@ -98,7 +101,47 @@ public class UnityApplication : MonoBehaviour
     /// </summary>
     public void LoadFromICloud(float timeout, Action<bool> onResult)
     {
-        throw new System.NotImplementedException();
+        loadingFromCloudDone = false;
+        cloudLoadError = false;
+        bool answered = false;
+        PlayGameServices.LoadFromCloud(data =>
+        {
+            if (answered)
+            {
+                return;
+            }
+            answered = true;
+            // A save found in the cloud replaces the local one; the game reads it when it
+            // relaunches.
+            bool success = null != data && 0 < data.Length;
+            if (success)
+            {
+                string file = Path.Combine(AJavaTools.GameInfo.GetFilesPath(), App.saveFileName);
+                StorageManager.WriteToLocation(file, file, data);
+            }
+            onResult(success);
+        });
+        if (!answered)
+        {
+            StartCoroutine(GiveUpCloudLoad(timeout, () => answered, () => { answered = true; onResult(false); }));
+        }
+    }
+
+    private IEnumerator GiveUpCloudLoad(float timeout, Func<bool> answered, Action giveUp)
+    {
+        float end = Time.realtimeSinceStartup + timeout;
+        while (Time.realtimeSinceStartup < end)
+        {
+            if (answered())
+            {
+                yield break;
+            }
+            yield return null;
+        }
+        if (!answered())
+        {
+            giveUp();
+        }
     }
 
     /// <summary>

@@ -88,7 +88,8 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        /// <summary>env GAME_NETWORK (a NetworkReachability name), else NotReachable: the device is offline unless told otherwise.</summary>
+        public static NetworkReachability internetReachability => ParseEnv("GAME_NETWORK", NetworkReachability.NotReachable);
         public static string unityVersion => "4.6.0f3";
         public static int targetFrameRate { get; set; } = -1;
 

@@ -9,5 +9,5 @@ namespace UnityEngine
         HideAndDontSave = 61
     }
 
-    public enum NetworkReachability { NotReachable = 0 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 }

@@ -1,5 +1,7 @@
 // Stands in for the phone's game services (sign-in, achievements, leaderboards, cloud save): the
-// user is never signed in; sign-in is refused, and what needs an account is refused too.
+// user is never signed in; sign-in is refused, and what needs an account is refused too (the cloud
+// save has nothing to load).
+using System;
 using Zenmetor.Plugins.AZenmetor;
 
 namespace Zenmetor.Plugins.ASocial
@@ -9,6 +11,14 @@ namespace Zenmetor.Plugins.ASocial
         public static bool IsSignedIn
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// The signed-in user's name; empty, as nobody is signed in.
+        /// </summary>
+        public static string PlayerName
+        {
+            get { return string.Empty; }
         }
 
         public static void SignIn()
@@ -34,6 +44,16 @@ namespace Zenmetor.Plugins.ASocial
         public static void SaveToCloud(byte[] data)
         {
             PluginLog.Log("GameServices", "cloud save refused: not signed in");
+        }
+
+        /// <summary>
+        /// Loads the save kept in the cloud; onLoaded gets its bytes, or null when there is none.
+        /// Nobody is signed in here, so there is nothing to load.
+        /// </summary>
+        public static void LoadFromCloud(Action<byte[]> onLoaded)
+        {
+            PluginLog.Log("GameServices", "cloud load: nothing to load, not signed in");
+            if (onLoaded != null) onLoaded(null);
         }
     }
 }
