@@ -15,7 +15,7 @@ public class HeroesAndItemsTests : SaveTests
     /// <summary>A save past the tutorial that opens on the UI screen, changed further.</summary>
     static Func<string, string> OnScreen(string screen, Func<string, string> change)
     {
-        return save => change(Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline)
+        return save => change(PastTheTutorial(save)
             .Replace("<firstContext>MAP</firstContext>", "<firstContext>UI</firstContext><firstUIContextScreen>" + screen + "</firstUIContextScreen>"));
     }
 

@@ -18,13 +18,6 @@ public class MapTests : SaveTests
         return App.Instance().mapCtx;
     }
 
-    /// <summary>A save past the tutorial: it has no tutorial any more (and today's daily bonus is taken, so that its dialog doesn't stop the map).</summary>
-    static string PastTheTutorial(string save)
-    {
-        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline)
-            .Replace("<lastDBSavedTime>0001-01-01T00:00:00</lastDBSavedTime>", "<lastDBSavedTime>" + DateTime.Now.ToString("s") + "</lastDBSavedTime>");
-    }
-
     [Fact]
     public void TutorialStage3EndsInTheCityWithTheTutorialAtStage4()
     {
@@ -42,7 +35,7 @@ public class MapTests : SaveTests
     [Fact]
     public void AMineTapWalksTheHeroThereAndGrabsItsGold()
     {
-        MapContext map = BootOnTheMap(PastTheTutorial);
+        MapContext map = BootOnTheMap(BonusTaken);
         MapMine mine = map.entities.Get<MapMine>("mine_1");
         // Won by its mission's battle.
         mine.Conquer(map);
@@ -60,7 +53,7 @@ public class MapTests : SaveTests
     [Fact]
     public void ATappedEncounterWalksTheHeroThereAndItsMissionStartsTheBattle()
     {
-        BootOnTheMap(PastTheTutorial);
+        BootOnTheMap(BonusTaken);
         Vector3 encounter = GameObject.Find("Map_encounter(Clone)").transform.position;
 
         Tap("Map_encounter(Clone)");
@@ -80,7 +73,7 @@ public class MapTests : SaveTests
     [Fact]
     public void AMissionLockedByStarsAsksForThemAtStart()
     {
-        MapContext map = BootOnTheMap(PastTheTutorial);
+        MapContext map = BootOnTheMap(BonusTaken);
         // The portal's mission needs 2 stars; a fresh player has none.
         new MapAction_OpenMissionDialog(map, map.missionManager.GetMissionById("mission_portal_1")).Start();
         EngineLoop.RunFrames(30);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,19 @@ public abstract class SaveTests : IDisposable
     {
         return save => save.Replace("<stage>STAGE_1_DUNGEON</stage>", "<stage>" + stage + "</stage>")
             .Replace("<stageCompleted>STAGE_UNDEF</stageCompleted>", "<stageCompleted>" + stage + "</stageCompleted>");
+    }
+
+    /// <summary>A save past the tutorial: it has no tutorial any more.</summary>
+    protected static string PastTheTutorial(string save)
+    {
+        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline);
+    }
+
+    /// <summary>A save past the tutorial whose daily bonus is taken today, so that its dialog doesn't stop the map.</summary>
+    protected static string BonusTaken(string save)
+    {
+        return PastTheTutorial(save).Replace("<lastDBSavedTime>0001-01-01T00:00:00</lastDBSavedTime>",
+            "<lastDBSavedTime>" + DateTime.Now.ToString("s") + "</lastDBSavedTime>");
     }
 
     /// <summary>One finger down on the world object's collider, lifted the next frame.</summary>

@@ -13,19 +13,6 @@ public class StoreTests : SaveTests
     const string Featured = "UICamera/ItemsScreen(Clone)/FeaturedItem/BuyPlaceholder/CustomButton(Clone)";
     const string FirstRowButton = "UICamera/ItemsScreen(Clone)/ItemsList/ScrollList/ItemStoreElement(Clone)/Buttons/Bottom/CustomButton(Clone)";
 
-    /// <summary>A save past the tutorial: it has no tutorial any more.</summary>
-    static string PastTheTutorial(string save)
-    {
-        return Regex.Replace(save, @"\s*<Entity xsi:type=""Tutorial"">.*?</Entity>", "", RegexOptions.Singleline);
-    }
-
-    /// <summary>Today's daily bonus already taken, so that its dialog doesn't open on the map.</summary>
-    static string BonusTaken(string save)
-    {
-        return PastTheTutorial(save).Replace("<lastDBSavedTime>0001-01-01T00:00:00</lastDBSavedTime>",
-            "<lastDBSavedTime>" + DateTime.Now.ToString("s") + "</lastDBSavedTime>");
-    }
-
     /// <summary>
     /// On the map, with the Ranger's pack bought (as the tutorial buys it, so that the Ranger's bow is
     /// featured) and that many gems, opens the store from the map.
