@@ -4,7 +4,11 @@
 // for each room in that file, an object named after the room with its RoomViewController and the
 // "Camera" dummy the room's view is taken from, above the room and looking down along +z; and the room's
 // intro ("intro[<room>]", an IntroViewController) with the same camera dummy and the heroes' dummies
-// "Hero1".."Hero4" where the room's entry formation stands. No clip moves the dummies (no art).
+// "Hero1".."Hero4" where the room's entry formation stands. No clip moves those dummies (no art). Each
+// corridor between two rooms (a corridor's first two tags name the rooms it leads from and to) has its
+// transition view ("transition[<corridor>]", a TransitionViewController) whose clip runs the heroes' dummies
+// from the first room's exit formation to the second room's entry formation and the "Camera" dummy along
+// with them, over the time a walk takes.
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -43,22 +47,75 @@ public static class DungeonScene
             introCamera.rotation = dummy.rotation;
             for (int slot = 1; slot <= 4; slot++)
             {
-                Vector3? entry = EntryPoint(file, room, "Hero" + slot);
+                Vector3? entry = FormationPoint(file, room, "Entry", "Hero" + slot);
                 if (!entry.HasValue) continue;
                 Transform hero = new GameObject("Hero" + slot).transform;
                 hero.parent = intro.transform;
                 hero.position = entry.Value;
             }
         }
+
+        foreach (XElement corridor in XDocument.Load(file).Root.Elements().Where(e => (string)e.Attribute(xsi + "type") == "DungeonCorridor.Configuration"))
+        {
+            string[] joins = corridor.Element("tags") == null ? new string[0] : corridor.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+            if (joins.Length < 2) continue;
+            BuildTransition(file, (string)corridor.Element("id"), joins[0], joins[1]);
+        }
     }
 
-    /// <summary>Where the room's entry spawn of the hero slot stands, if the room has one.</summary>
-    static Vector3? EntryPoint(string file, string room, string slot)
+    /// <summary>Units a second the corridor's camera moves at.</summary>
+    const float TRANSITION_PACE = 5f;
+
+    /// <summary>The corridor's view: one clip moving each hero slot's dummy from the exit point of the room it leaves
+    /// to the entry point of the room it enters, and the camera dummy above the middle of them.</summary>
+    static void BuildTransition(string file, string corridor, string fromRoom, string toRoom)
+    {
+        GameObject view = new GameObject("transition[" + corridor + "]");
+        view.AddComponent<TransitionViewController>();
+        var clip = new AnimationClip();
+        clip.name = "transition";
+        var runs = new System.Collections.Generic.List<(string slot, Vector3 from, Vector3 to)>();
+        for (int slot = 1; slot <= 4; slot++)
+        {
+            Vector3? from = FormationPoint(file, fromRoom, "Exit", "Hero" + slot), to = FormationPoint(file, toRoom, "Entry", "Hero" + slot);
+            if (from.HasValue && to.HasValue) runs.Add(("Hero" + slot, from.Value, to.Value));
+        }
+        if (runs.Count == 0) return;
+        Vector3 offset = new Vector3(0f, 18f, -16f);
+        Vector3 cameraFrom = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.from) / runs.Count + offset;
+        Vector3 cameraTo = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.to) / runs.Count + offset;
+        float length = (cameraTo - cameraFrom).magnitude / TRANSITION_PACE;
+        foreach (var run in runs)
+        {
+            Transform hero = new GameObject(run.slot).transform;
+            hero.parent = view.transform;
+            hero.position = run.from;
+            Move(clip, run.slot, run.from, run.to, length);
+        }
+        Transform camera = new GameObject("Camera").transform;
+        camera.parent = view.transform;
+        camera.position = cameraFrom;
+        camera.rotation = Quaternion.Euler(48f, 0f, 0f) * Quaternion.Euler(0f, 90f, 0f);
+        Move(clip, "Camera", cameraFrom, cameraTo, length);
+        Animation animation = view.AddComponent<Animation>();
+        animation.AddClip(clip, clip.name);
+        animation.clip = clip;
+    }
+
+    /// <summary>Curves moving the dummy at the path in a straight line over the time.</summary>
+    static void Move(AnimationClip clip, string path, Vector3 from, Vector3 to, float length)
+    {
+        for (int axis = 0; axis < 3; axis++)
+            clip.SetCurve(path, typeof(Transform), "m_LocalPosition." + "xyz"[axis], new AnimationCurve(new Keyframe(0f, from[axis]), new Keyframe(length, to[axis])));
+    }
+
+    /// <summary>Where the room's spawn of the formation (Entry, Exit...) for the hero slot stands, if the room has one.</summary>
+    static Vector3? FormationPoint(string file, string room, string formation, string slot)
     {
         foreach (XElement e in XDocument.Load(file).Root.Elements())
         {
             var tags = e.Element("tags") == null ? new string[0] : e.Element("tags").Elements("string").Select(t => (string)t).ToArray();
-            if ((string)e.Element("outterEntityId") != room || !tags.Contains("Entry") || !tags.Contains(slot) || e.Element("location") == null) continue;
+            if ((string)e.Element("outterEntityId") != room || !tags.Contains(formation) || !tags.Contains(slot) || e.Element("location") == null) continue;
             XElement p = e.Element("location").Element("position");
             return new Vector3((float)p.Element("x"), (float)p.Element("y"), (float)p.Element("z"));
         }

@@ -1,6 +1,6 @@
 // Stand-in for the screen: nothing is drawn, so the Player prints what the screen would show, a line each:
 // the active UI controls and texts (path, type, text, whether a button takes taps), the active colliders in
-// the view of the current world camera (path, screen point), the player's currencies and the current context.
+// the view of the current world camera (path, screen point), the player's currencies (coins, gems and the others) and the current context.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,7 +39,7 @@ public static class ScreenListing
 
         App app = App.Instance();
         if (app == null) return;
-        var currencies = new List<string>();
+        var currencies = new List<string> { "soft=" + app.coreCtx.player.soft, "hard=" + GWalletHelper.GetBalance() };
         foreach (PlayerData.Currency c in app.coreCtx.player.currencies) currencies.Add(c.refId + "=" + c.amount);
         Console.WriteLine("  currencies: " + string.Join(", ", currencies));
         Console.WriteLine("  context: " + Program.DescribeContext(app));
