@@ -116,8 +116,8 @@ public class BattleFromMapTests : SaveTests
         DungeonContext dungeon = EnterTheBattleOf("Map_encounter(Clone)");
         DungeonLootResolver loot = dungeon.processes.Get<DungeonLootResolver>();
 
-        // The corridor's treasure: counted only when it is touched.
-        Func<DungeonLoot> treasure = () => loot.filter_allLoot.Get().FirstOrDefault(l => l.canBeLost
+        // The corridor's treasure (a bag of coins): counted only when it is touched.
+        Func<DungeonLoot> treasure = () => loot.filter_allLoot.Get().FirstOrDefault(l => l.canBeLost && DungeonLoot.LootType.SOFT == l.type
             && ScreenListing.ScreenPoint(dungeon.filter_allTokens.Get().First(t => t.outterEntityId == l.id).GetCollider()).HasValue);
         Assert.True(RunUntil(() => treasure() != null, 2000));
         DungeonLoot bag = treasure();
