@@ -188,7 +188,7 @@ public class DungeonFlowResolver : GameProcess
     public Spawn[][] GetHeroesDirectPathToSpecifiedRoom(string roomId)
     {
         var entry = GetFormation(roomId, "Entry", currentRoomId);
-        return HERO_SLOTS.Select(slot => entry.Where(s => s.HasTags(new[] { slot })).ToArray()).ToArray();
+        return PathsPerSlot(entry);
     }
 
     /// <summary>
@@ -438,6 +438,14 @@ public class DungeonFlowResolver : GameProcess
         var steps = new Spawn[FORMATION_RUN_STEPS][];
         for (int i = 0; i < FORMATION_RUN_STEPS; i++)
             steps[i] = SampleFormation(view, (i + 1) / (float)FORMATION_RUN_STEPS);
-        return HERO_SLOTS.Select(slot => steps.SelectMany(step => step.Where(s => s.HasTags(new[] { slot }))).ToArray()).ToArray();
+        return PathsPerSlot(steps.SelectMany(step => step));
+    }
+
+    /// <summary>
+    /// One path per hero slot: the spawns tagged with the slot, in their order.
+    /// </summary>
+    private static Spawn[][] PathsPerSlot(IEnumerable<Spawn> spawns)
+    {
+        return HERO_SLOTS.Select(slot => spawns.Where(s => s.HasTags(new[] { slot })).ToArray()).ToArray();
     }
 }

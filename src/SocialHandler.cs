@@ -79,19 +79,14 @@ public class SocialHandler
     /// </summary>
     public void Handle_Update(App app)
     {
-        if (!PlayGameServices.IsSignedIn || _core.analytics == null)
+        if (_core.analytics == null)
         {
             return;
         }
 
-        foreach (AchievementGCData data in _core.analytics.achievements)
+        if (SendCompleted())
         {
-            if (data.IsCompleted() && !data.IsSent())
-            {
-                PlayGameServices.UnlockAchievement(data.GetReference().gcId);
-                data.sent = true;
-                app.saveFlags.Set(SaveManager.SaveType.Core);
-            }
+            app.saveFlags.Set(SaveManager.SaveType.Core);
         }
     }
 
@@ -200,9 +195,19 @@ public class SocialHandler
 
     public void SendProgress()
     {
+        SendCompleted();
+    }
+
+    /// <summary>
+    /// While signed in, passes each completed achievement not sent yet on to the game services;
+    /// true when one was sent.
+    /// </summary>
+    private bool SendCompleted()
+    {
+        bool sent = false;
         if (!PlayGameServices.IsSignedIn)
         {
-            return;
+            return sent;
         }
         foreach (AchievementGCData data in _core.analytics.achievements)
         {
@@ -210,8 +215,10 @@ public class SocialHandler
             {
                 PlayGameServices.UnlockAchievement(data.GetReference().gcId);
                 data.sent = true;
+                sent = true;
             }
         }
+        return sent;
     }
 
     public void ReportTutorialFinished(bool reportToSocialManager)

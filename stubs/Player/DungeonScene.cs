@@ -22,7 +22,8 @@ public static class DungeonScene
         string file = Path.Combine(UnityEngine.Application.dataPath, "Configs", "Encounters", level + ".xml");
         if (!File.Exists(file)) return;
         XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
-        var rooms = XDocument.Load(file).Root.Elements()
+        XElement[] entities = XDocument.Load(file).Root.Elements().ToArray();
+        var rooms = entities
             .Where(e => (string)e.Attribute(xsi + "type") == "DungeonRoom.Configuration")
             .Select(e => (string)e.Element("id")).ToList();
         if (rooms.Count == 0) return;
@@ -35,9 +36,8 @@ public static class DungeonScene
             view.AddComponent<RoomViewController>();
             Transform dummy = new GameObject("Camera").transform;
             dummy.parent = view.transform;
-            dummy.position = RoomCenter(file, room) + new Vector3(0f, 18f, -16f);
-            // The game turns a camera dummy by -90 degrees about Y to get the camera's forward.
-            dummy.rotation = Quaternion.Euler(48f, 0f, 0f) * Quaternion.Euler(0f, 90f, 0f);
+            dummy.position = RoomCenter(entities, room) + CAMERA_OFFSET;
+            dummy.rotation = CameraRotation;
 
             GameObject intro = new GameObject("intro[" + room + "]");
             intro.AddComponent<IntroViewController>();
@@ -47,7 +47,7 @@ public static class DungeonScene
             introCamera.rotation = dummy.rotation;
             for (int slot = 1; slot <= 4; slot++)
             {
-                Vector3? entry = FormationPoint(file, room, "Entry", "Hero" + slot);
+                Vector3? entry = FormationPoint(entities, room, "Entry", "Hero" + slot);
                 if (!entry.HasValue) continue;
                 Transform hero = new GameObject("Hero" + slot).transform;
                 hero.parent = intro.transform;
@@ -55,12 +55,21 @@ public static class DungeonScene
             }
         }
 
-        foreach (XElement corridor in XDocument.Load(file).Root.Elements().Where(e => (string)e.Attribute(xsi + "type") == "DungeonCorridor.Configuration"))
+        foreach (XElement corridor in entities.Where(e => (string)e.Attribute(xsi + "type") == "DungeonCorridor.Configuration"))
         {
-            string[] joins = corridor.Element("tags") == null ? new string[0] : corridor.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+            string[] joins = Tags(corridor);
             if (joins.Length < 2) continue;
-            BuildTransition(file, (string)corridor.Element("id"), joins[0], joins[1]);
+            BuildTransition(entities, (string)corridor.Element("id"), joins[0], joins[1]);
         }
+    }
+
+    /// <summary>Where a camera dummy stands from the middle of what it looks at.</summary>
+    static readonly Vector3 CAMERA_OFFSET = new Vector3(0f, 18f, -16f);
+
+    /// <summary>A camera dummy's turn: the game turns it by -90 degrees about Y to get the camera's forward.</summary>
+    static Quaternion CameraRotation
+    {
+        get { return Quaternion.Euler(48f, 0f, 0f) * Quaternion.Euler(0f, 90f, 0f); }
     }
 
     /// <summary>Units a second the corridor's camera moves at.</summary>
@@ -68,7 +77,7 @@ public static class DungeonScene
 
     /// <summary>The corridor's view: one clip moving each hero slot's dummy from the exit point of the room it leaves
     /// to the entry point of the room it enters, and the camera dummy above the middle of them.</summary>
-    static void BuildTransition(string file, string corridor, string fromRoom, string toRoom)
+    static void BuildTransition(XElement[] entities, string corridor, string fromRoom, string toRoom)
     {
         GameObject view = new GameObject("transition[" + corridor + "]");
         view.AddComponent<TransitionViewController>();
@@ -77,13 +86,12 @@ public static class DungeonScene
         var runs = new System.Collections.Generic.List<(string slot, Vector3 from, Vector3 to)>();
         for (int slot = 1; slot <= 4; slot++)
         {
-            Vector3? from = FormationPoint(file, fromRoom, "Exit", "Hero" + slot), to = FormationPoint(file, toRoom, "Entry", "Hero" + slot);
+            Vector3? from = FormationPoint(entities, fromRoom, "Exit", "Hero" + slot), to = FormationPoint(entities, toRoom, "Entry", "Hero" + slot);
             if (from.HasValue && to.HasValue) runs.Add(("Hero" + slot, from.Value, to.Value));
         }
         if (runs.Count == 0) return;
-        Vector3 offset = new Vector3(0f, 18f, -16f);
-        Vector3 cameraFrom = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.from) / runs.Count + offset;
-        Vector3 cameraTo = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.to) / runs.Count + offset;
+        Vector3 cameraFrom = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.from) / runs.Count + CAMERA_OFFSET;
+        Vector3 cameraTo = runs.Aggregate(Vector3.zero, (sum, r) => sum + r.to) / runs.Count + CAMERA_OFFSET;
         float length = (cameraTo - cameraFrom).magnitude / TRANSITION_PACE;
         foreach (var run in runs)
         {
@@ -95,7 +103,7 @@ public static class DungeonScene
         Transform camera = new GameObject("Camera").transform;
         camera.parent = view.transform;
         camera.position = cameraFrom;
-        camera.rotation = Quaternion.Euler(48f, 0f, 0f) * Quaternion.Euler(0f, 90f, 0f);
+        camera.rotation = CameraRotation;
         Move(clip, "Camera", cameraFrom, cameraTo, length);
         Animation animation = view.AddComponent<Animation>();
         animation.AddClip(clip, clip.name);
@@ -110,28 +118,39 @@ public static class DungeonScene
     }
 
     /// <summary>Where the room's spawn of the formation (Entry, Exit...) for the hero slot stands, if the room has one.</summary>
-    static Vector3? FormationPoint(string file, string room, string formation, string slot)
+    static Vector3? FormationPoint(XElement[] entities, string room, string formation, string slot)
     {
-        foreach (XElement e in XDocument.Load(file).Root.Elements())
+        foreach (XElement e in entities)
         {
-            var tags = e.Element("tags") == null ? new string[0] : e.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+            string[] tags = Tags(e);
             if ((string)e.Element("outterEntityId") != room || !tags.Contains(formation) || !tags.Contains(slot) || e.Element("location") == null) continue;
-            XElement p = e.Element("location").Element("position");
-            return new Vector3((float)p.Element("x"), (float)p.Element("y"), (float)p.Element("z"));
+            return Position(e);
         }
         return null;
     }
 
     /// <summary>The middle of the room's spawns.</summary>
-    static Vector3 RoomCenter(string file, string room)
+    static Vector3 RoomCenter(XElement[] entities, string room)
     {
-        var points = XDocument.Load(file).Root.Elements()
+        var points = entities
             .Where(e => (string)e.Element("outterEntityId") == room && e.Element("location") != null)
-            .Select(e => e.Element("location").Element("position"))
-            .Select(p => new Vector3((float)p.Element("x"), (float)p.Element("y"), (float)p.Element("z"))).ToList();
+            .Select(Position).ToList();
         if (points.Count == 0) return Vector3.zero;
         Vector3 sum = Vector3.zero;
         foreach (Vector3 p in points) sum += p;
         return sum / points.Count;
+    }
+
+    /// <summary>An entity configuration's tags, none when it has no tags element.</summary>
+    internal static string[] Tags(XElement entity)
+    {
+        return entity.Element("tags") == null ? new string[0] : entity.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+    }
+
+    /// <summary>Where the entity configuration's location stands.</summary>
+    static Vector3 Position(XElement entity)
+    {
+        XElement p = entity.Element("location").Element("position");
+        return new Vector3((float)p.Element("x"), (float)p.Element("y"), (float)p.Element("z"));
     }
 }

@@ -21,19 +21,20 @@ public static class MapScene
     {
         string file = Path.Combine(UnityEngine.Application.dataPath, "Configs", "Encounters", Level + ".xml");
         XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
-        var tokens = XDocument.Load(file).Root.Elements()
+        XElement[] entities = XDocument.Load(file).Root.Elements().ToArray();
+        var tokens = entities
             .Where(e => (string)e.Attribute(xsi + "type") == "Token.Configuration")
             .Where(e => ((string)e.Element("type") ?? "SceneObject") == "SceneObject" && !string.IsNullOrEmpty((string)e.Element("scenePath")))
             .ToList();
 
-        var questTriggers = XDocument.Load(file).Root.Elements()
+        var questTriggers = entities
             .Where(e => (string)e.Attribute(xsi + "type") == "MapQuestTrigger.Configuration")
             .Select(e => (string)e.Element("id")).ToList();
 
         Transform ground = null;
         foreach (XElement token in tokens)
         {
-            string[] tags = token.Element("tags") == null ? new string[0] : token.Element("tags").Elements("string").Select(t => (string)t).ToArray();
+            string[] tags = DungeonScene.Tags(token);
             Transform t = CreatePath((string)token.Element("scenePath"));
             XElement location = token.Element("location");
             if (location != null)
