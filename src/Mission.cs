@@ -393,14 +393,12 @@ public class Mission
 }
 
 /// <summary>
-/// A daily mission. It shares the portal timer, never records completion or stars, and reports wins
-/// by battle index.
+/// A daily mission. It never records completion or stars, and reports wins by battle index.
 /// </summary>
 public class DailyMission : Mission
 {
     public DailyMission(MissionRef reference, MissionManager mgr) : base(reference, mgr)
     {
-        _timerId = MissionManager.PortalTimerId;
     }
 
     public override MissionDifficulty completedDifficulty
@@ -427,7 +425,7 @@ public class DailyMission : Mission
     {
         get
         {
-            return MissionManager.PortalTimerId;
+            return _timerId;
         }
     }
 
