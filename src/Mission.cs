@@ -421,14 +421,6 @@ public class DailyMission : Mission
         }
     }
 
-    public override string timerId
-    {
-        get
-        {
-            return _timerId;
-        }
-    }
-
     public BattleInfo GetActiveEncounterInfo()
     {
         return GetEncounterInfo(activeBattle);
