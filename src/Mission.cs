@@ -393,12 +393,14 @@ public class Mission
 }
 
 /// <summary>
-/// A daily mission. It never records completion or stars, and reports wins by battle index.
+/// A daily mission. It shares the portal timer, never records completion or stars, and reports wins
+/// by battle index.
 /// </summary>
 public class DailyMission : Mission
 {
     public DailyMission(MissionRef reference, MissionManager mgr) : base(reference, mgr)
     {
+        _timerId = MissionManager.PortalTimerId;
     }
 
     public override MissionDifficulty completedDifficulty
@@ -418,6 +420,14 @@ public class DailyMission : Mission
         get
         {
             return 0;
+        }
+    }
+
+    public override string timerId
+    {
+        get
+        {
+            return MissionManager.PortalTimerId;
         }
     }
 

@@ -277,7 +277,7 @@ public class MissionManager
         // timerId and missionId became nonidentical. mission.id = "Mission39", timerId = "111_97"
         // so this code hasn't been removed, else there will be a NRE inside MissionManager.GetMissionByTimerId
 
-		string missionId = timerId.Remove(0, 8);
+		string missionId = timerId.Length > 8 ? timerId.Remove(0, 8) : timerId;
 		Mission bossMission = GetMissionById(missionId);
 		
 		if (bossMission == null)

@@ -83,4 +83,16 @@ public class MapTests : SaveTests
         Assert.NotNull(GameObject.Find("UICamera/StarsUnlockDialog(Clone)"));
         Assert.False(App.Instance().dungeonCtx.started);
     }
+
+    [Fact]
+    public void AWonPortalBattleEndsThePortalTimer()
+    {
+        MapContext map = BootOnTheMap(BonusTaken);
+        Mission mission = map.missionManager.GetMissionById("mission_portal_1");
+        mission.HandleBattleResult(mission.Battles(0), BattleResult.Win);
+        EngineLoop.RunFrames(30);
+
+        bool finished;
+        Assert.Equal(TimerState.NotPresent, map.app.globalTimers.CheckTimer(mission.timerId, out finished));
+    }
 }
