@@ -228,7 +228,7 @@ public class AbilityButton : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// Adds input delegates on each call, so calling SetAbility again registers them a second time.
+	/// Registers the input delegates; calling SetAbility again keeps a single registration.
 	/// </summary>
 	private void Init()
 	{
@@ -240,6 +240,7 @@ public class AbilityButton : MonoBehaviour
 		this._button.width = this.abilitySprite.width;
 		this._button.height = this.abilitySprite.height;
 		this._button.GetComponent<MeshRenderer>().enabled = false;
+		this._button.RemoveInputDelegate(new EZInputDelegate(this.ButtonTaped));
 		this._button.AddInputDelegate(new EZInputDelegate(this.ButtonTaped));
 		this._button.IsDraggable = this._dragable;
 		if (this._dragable)
@@ -345,6 +346,11 @@ public class AbilityButton : MonoBehaviour
 	{
 		if (!this._active)
 		{
+			if (parms.evt == EZDragDropEvent.Dropped || parms.evt == EZDragDropEvent.Cancelled)
+			{
+				this.DestroyMarker();
+				AbilityButton._activeButtons.Remove(this);
+			}
 			return;
 		}
 		switch (parms.evt)
@@ -405,6 +411,7 @@ public class AbilityButton : MonoBehaviour
 			component.startSize = this._originStartSize;
 		}
 		GameObjectCache.Destroy(this._markerTransform.gameObject);
+		this._markerTransform = null;
 	}
 	/// <summary>
 	/// Unhooks the delegates and clears the callbacks; the button is unusable after this call.
