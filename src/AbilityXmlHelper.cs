@@ -597,7 +597,7 @@ public static class AbilityXmlHelper
         // Without parent checking the duration defaults to infinity when no "d" is given, so an
         // untimed effect stays as a permanent satellite.
         ActorTimeEffect atr = GetActorTimeEffect(effects, data, nodeName, false);
-        if (atr != null)
+        if (atr != null && data.SelectSingleNode(nodeName) != null)
         {
             // Infinite satellites are added directly; finite ones are wrapped with their duration.
             bool infiniteTime = Single.IsPositiveInfinity(atr.duration);
@@ -621,7 +621,7 @@ public static class AbilityXmlHelper
                                        string nodeName, ref List<IInfluenceSatelite> satelites)
     {
         ActorTimeSFX atsfx = GetActorTimeSFX(data, nodeName, false);
-        if (atsfx != null)
+        if (atsfx != null && data.SelectSingleNode(nodeName) != null)
         {
             bool infiniteTime = Single.IsPositiveInfinity(atsfx.duration);
             SFXSatelite ss = new SFXSatelite(atsfx.soundId, infiniteTime)
