@@ -56,12 +56,15 @@ public class ActionWaitFirst : GameAction
     public override void Start()
     {
         base.Start();
+        actionsDone = 0;
 
         if (actions.Count == 0)
             Finish();
         
         foreach (GameAction action in actions)
         {
+            if (actionsDone > 0)
+                break;
             action.OnFinish += ActionDone;
             action.Start();
         }
@@ -91,6 +94,7 @@ public class ActionWaitFirst : GameAction
     {
         if (actionState == ActionState.Terminated)
             return;
+        actionsDone++;
 
         // Every child is unsubscribed before terminating, so a terminated child cannot re-enter
         // here.
