@@ -35,6 +35,17 @@ public class ActorActionHitByProjectile : ActorActionSequence
         }
     }
 
+    private void AddEffectAction(GameObject effect, Func<Vector3> position)
+    {
+        if (null != effect)
+        {
+            cmds.Add(new ActionCall(() => {
+                var fx = new ActorFX(effect);
+                fx.Start(position());
+            }));
+        }
+    }
+
     override public void Start()
     {
         if (!_actor.isAlive || !_target.isAlive)
@@ -59,9 +70,9 @@ public class ActorActionHitByProjectile : ActorActionSequence
             }));
         }
         
-        AddEffectAction(profile.projectile.effectPrefab, _targetPosition);
+        AddEffectAction(profile.projectile.effectPrefab, () => _targetPosition);
 
-        AddEffectAction(profile.projectile.effectFinishPrefab, _finishPosition);
+        AddEffectAction(profile.projectile.effectFinishPrefab, () => _finishPosition);
 
         if (0 < profile.projectile.delay)
         {
