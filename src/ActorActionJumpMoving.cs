@@ -95,10 +95,10 @@ public class ActorActionJumpMoving : ActorAction
         float distance = (new Vector2(differenceVector.x, differenceVector.z)).magnitude;
         float movementDistanceOfThisFrame = _speed * Time.deltaTime;
 
+        _curElevation = _elevation;
+
         // UpdateVelocity divides by _distance, which the 0.001 check in Start keeps from being
         // used when it is near zero.
-        _curElevation = _elevation * (_distance - distance) / _distance;
-
         float percent = (_distance - distance) / _distance;
         // Goes from +0.5 to -0.5 over the flight, so the actor rises in the first half and sinks
         // in the second, giving an arc.
