@@ -75,8 +75,8 @@ public class ActorActionStunSpawn : ActorActionDelay
         {
             if (_actor.isAlive) { 
                 _actor.GetView().ForceHealthBar(HealthBar.ForcingMode.DONT_FORCE);
-                _resolver.events.OnUpdate -= Handle_Update;
             }
+            _resolver.events.OnUpdate -= Handle_Update;
         }
     }
 }
