@@ -152,6 +152,10 @@ public class ActorConfMgr
 	/// </summary>
 	public void ApplyModifications()
 	{
+		if(!actor.isAlive)
+		{
+			return;
+		}
 		CommitModifications();
 		_modifiedConf.CopyTo(_originalConf);
 		for(int i = 0; i < _modifications.Count; i++)
