@@ -134,6 +134,7 @@ public class ActorHitOneHandProfile : ICachedObject
         attackSoundId = string.Empty;
         applySoundId = string.Empty;
         empty = -1;
+        mainDamageType = DamageType.UNDEF;
     }
 
     public void Destroy()
