@@ -33,6 +33,7 @@ public class ActorSateliteTurnToEvil : ActorAction, IInfluence, IInfluenceSateli
     private bool _originIsConrollable;
     private float _originAutoAttackCooldown;
     private float _originAutoAttackDistance;
+    private bool _isTurned;
 
     private ActorFX _actorFx;
     
@@ -78,6 +79,7 @@ public class ActorSateliteTurnToEvil : ActorAction, IInfluence, IInfluenceSateli
         this._originIsConrollable = _actor.GetState().isControllable;
         this._originAutoAttackCooldown = _actor.GetState().autoAttackCooldownSec;
         this._originAutoAttackDistance = _actor.GetState().autoAttackDistance;
+        this._isTurned = true;
         
         // Исходно не злой монстр стреляет по своим
         if(_actor.GetState().team == Team.MONSTERS) {
@@ -112,7 +114,7 @@ public class ActorSateliteTurnToEvil : ActorAction, IInfluence, IInfluenceSateli
     {
         // Restores only a live actor that was actually turned. A start that terminated early
         // changes nothing.
-        if (_actor.isAlive && actionState == ActionState.Started)
+        if (_actor.isAlive && actionState == ActionState.Started && this._isTurned)
         {
             _actor.GetState().team = _actor.GetState().originTeam;
             // underControl is not restored and stays false after the turn.
