@@ -250,9 +250,9 @@ public class BoxDialog : AbstractClosableButtonsDialog
         UnityUtils.SetVisible(randomItemsEnumerating, false);
         UnityUtils.SetVisible(moreRewardsSelectionFrame.gameObject, false);
         UnityUtils.SetVisible(selectedRewardPreview.gameObject, true);
-        // Assumes a reward is already selected; if no preview reward exists, _selectedReward is
-        // null and this throws.
-        _selectedReward.selected = false;
+        // If no preview reward exists, _selectedReward may still be null here.
+        if (_selectedReward != null)
+            _selectedReward.selected = false;
         _selectedReward = rewardView;
         _selectedReward.selected = true;
         selectedRewardPreview.SetContent(rewardView.reference as RewardRef, _app.coreCtx);
@@ -260,7 +260,8 @@ public class BoxDialog : AbstractClosableButtonsDialog
 
     private void Handle_moreItemsPressed()
     {
-        _selectedReward.selected = false;
+        if (_selectedReward != null)
+            _selectedReward.selected = false;
         UnityUtils.SetVisible(selectedRewardPreview.gameObject, false);
         UnityUtils.SetVisible(randomItemsEnumerating, true);
         UnityUtils.SetVisible(moreRewardsSelectionFrame.gameObject, true);
