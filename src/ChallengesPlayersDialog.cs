@@ -95,7 +95,7 @@ public class ChallengesPlayersDialog : AbstractClosableButtonsDialog
 	{
 		if (0 < (_amountPlayersForChallenge)) {
 			List<Player> playersForChallenge = new List<Player>();
-			_friendsPlates.ForEach(plate => { if(plate.GetPlayer().check) { playersForChallenge.Add(plate.GetPlayer());} });
+			_friendsPlates.ForEach(plate => { if(plate != null && plate.GetPlayer().check) { playersForChallenge.Add(plate.GetPlayer());} });
 			_app.socialHandler.ChallengesPlayersDialog (_app, _eventTypeConf, playersForChallenge, null);
 			GameAnalytics.Log_CHALLENGE_SENT(_eventTypeConf, _app.dungeonCtx.started? "dungeon":"map", _rewardSoft, playersForChallenge.Count);
 			
