@@ -700,13 +700,16 @@ public class CoreContext
 	public bool ConfigurationEntities(List<Entity> entities_){
 		entities.Clear();
 		UnsetPlayer();
+		player = null;
+		tutorial = null;
+		analytics = null;
 		features = null;
 		eventsData = null;
 
 		// Only the first PlayerData, Tutorial, AnalyticsData, Features and EventsData are taken;
 		// later duplicates are dropped. Heroes whose refId has no ClassHeroRef are dropped as
-		// well. Analytics and tutorial are not cleared beforehand, so ones that are already set
-		// block the loaded ones.
+		// well. Everything is cleared first, so a load retried from a backup takes that file's
+		// entities.
 		entities_.ForEach(e => {
 			Hero hero = e as Hero;
 			Item item = e as Item;
