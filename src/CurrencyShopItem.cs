@@ -216,9 +216,9 @@ public class CurrencyShopItem : IAPShopConfigItem
     {
         if (OnSale())
         {
-            // With no previous config, OldQuantity is -1; any positive quantity then passes this
-            // test.
-            if (Quantity() > OldQuantity())
+            // OldQuantity is -1 with no previous config and 0 on a clone; neither gives a sale
+            // percentage.
+            if (OldQuantity() > 0 && Quantity() > OldQuantity())
             {
                 float nValue = (float)Quantity();
                 float oValue = (float)OldQuantity();
