@@ -339,9 +339,9 @@ public class CustomButton : MonoBehaviour
             _blinking = value;
 
             // Blinking starts only when no flash is running and the button is enabled.
-            // _flashTimeLeft >= 0 holds even at rest (0) and after a flash ends (negative), so it
-            // does not stop a mid-flash start.
-            if (_blinking && _flashTimeLeft >= 0 && buttonEnebled)
+            // _flashTimeLeft <= 0 holds at rest (0) and after a flash ends (negative); a running
+            // flash restarts the blink itself when it ends.
+            if (_blinking && _flashTimeLeft <= 0 && buttonEnebled)
                 StartBlinking ();
             else
                 StopBlinking ();
