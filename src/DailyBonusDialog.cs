@@ -78,7 +78,7 @@ public class DailyBonusDialog : AbstractDialog
             element.SetRewardReceived(i + 1 < day);
 
             // Adjust shadow
-            UnityUtils.SetVisible(element.Shadow, i > day);
+            UnityUtils.SetVisible(element.Shadow, i + 1 > day);
 
             // Only the current day's slot gets the animation, parented under the element so it
             // moves with it.

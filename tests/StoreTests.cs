@@ -64,7 +64,9 @@ public class StoreTests : SaveTests
         CoreContext core = App.Instance().coreCtx;
         int soft = core.player.soft;
 
-        // The map opened it by itself: day 1 gives 100 coins.
+        // The map opened it by itself: day 1 gives 100 coins; the days to come are shadowed.
+        Assert.True(UnityUtils.GetVisible(GameObject.Find("UICamera/DailyBonusDialog(Clone)/Items/Day2/Shadow")));
+        Assert.False(UnityUtils.GetVisible(GameObject.Find("UICamera/DailyBonusDialog(Clone)/Items/Day1/Shadow")));
         Press("UICamera/DailyBonusDialog(Clone)/CollectButton");
         Assert.NotNull(GameObject.Find("UICamera/DailyBonusRewardDialog(Clone)"));
         Assert.Equal(soft + 100, core.player.soft);
