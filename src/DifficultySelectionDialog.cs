@@ -637,7 +637,7 @@ public class DifficultySelectionDialog : AbstractDialog
         // Escape is ignored during the tutorial and once the shown flag has been cleared.
         if (Input.GetKeyUp(KeyCode.Escape) && !_app.coreCtx.isTutorial && _app.difficultySelectionShown)
         {
-            CloseDialog();
+            OnCloseButtonPressed();
         }
         
         if (_updateTimer)

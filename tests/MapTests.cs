@@ -95,4 +95,20 @@ public class MapTests : SaveTests
         bool finished;
         Assert.Equal(TimerState.NotPresent, map.app.globalTimers.CheckTimer(mission.timerId, out finished));
     }
+
+    [Fact]
+    public void TheBackKeyClosesTheMissionDialogAsItsCloseButtonDoes()
+    {
+        MapContext map = BootOnTheMap(BonusTaken);
+        var open = new MapAction_OpenMissionDialog(map, map.missionManager.GetMissionById("mission_encounter_1"));
+        open.Start();
+        EngineLoop.RunFrames(30);
+
+        Input.ReleaseKey(KeyCode.Escape);
+        EngineLoop.RunFrames(30);
+
+        Assert.Null(GameObject.Find("UICamera/DifficultySelectionDialog(Clone)"));
+        Assert.False(map.app.difficultySelectionShown);
+        Assert.NotEqual(ActionState.Started, open.actionState);
+    }
 }
