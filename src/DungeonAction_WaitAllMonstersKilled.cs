@@ -27,7 +27,7 @@ public class DungeonAction_WaitAllMonstersKilled : GameAction
 	{
 		base.Start();
 
-		// With no list, an empty resolver finishes at once, and the kill-all event finishes it
+		// With no list, an empty resolver finishes at once, otherwise the kill-all event finishes it
 		// later.
 		if (_monsters == null)
 		{
@@ -35,6 +35,7 @@ public class DungeonAction_WaitAllMonstersKilled : GameAction
 			if (ar.monstersAmount == 0)
 			{
 				Finish();
+				return;
 			}
 			ar.events.OnAllMonstersKill += Finish;
 		}
@@ -55,7 +56,10 @@ public class DungeonAction_WaitAllMonstersKilled : GameAction
             });
 
             if (_monstersWait.Count == 0)
+			{
 				Finish();
+				return;
+			}
 
 			_ctx.processes.Get<ActorsResolver>().events.
                 OnActorKilled += Handle_ActorKilled;
