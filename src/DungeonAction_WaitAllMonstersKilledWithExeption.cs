@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -45,8 +46,8 @@ public class DungeonAction_WaitAllMonstersKilledWithExeption : GameAction
 		}
 		else
 		{
-			// Exceptions keep only monsters alive at start; if none of them are alive there is
-			// nothing to exclude, so it finishes.
+			// Exceptions keep only monsters alive at start; if every living monster is an exception
+			// there is nothing to wait for, so it finishes.
 			_monstersExeptions = new List<Actor>();
 			_monsters.ForEach( m =>
 			{
@@ -56,7 +57,7 @@ public class DungeonAction_WaitAllMonstersKilledWithExeption : GameAction
 				}
 			});
 
-			if (_monstersExeptions.Count == 0)
+			if (monstersAlive.All(m => _monstersExeptions.Contains(m)))
 				Finish();
 		}
 	}
