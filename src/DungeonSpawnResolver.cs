@@ -386,7 +386,7 @@ public class DungeonSpawnResolver : GameProcess
 
 		// Ожидание начала зачистки спавна:
 		ActionAccord actionConditionsForPreSpawns = new ActionAccord();
-		for (int i = 0; i < combat.preSpawns.Length; i++)
+		for (int i = 0; combat.preSpawns != null && i < combat.preSpawns.Length; i++)
 		{
 			actionConditionsForPreSpawns.Add(GeneratePassingConditionForSpecifiedSpawn(combat.preSpawns[i]));
 		}
@@ -554,6 +554,11 @@ public class DungeonSpawnResolver : GameProcess
 	
 	public static  void AddAllNewMonstersRef(List<ClassMonsterRef> monsters, CombatStage.Spawn[] spawns)
 	{
+		if (null == spawns)
+		{
+			return;
+		}
+
 		foreach(CombatStage.Spawn spawn in spawns) {
 			List<ClassMonsterRef> monstersBySpawn = DeserializeMonsters(spawn.monstersEssential);
 			monstersBySpawn.ForEach((m) => { if (!monsters.Contains(m)) monsters.Add(m); });
