@@ -101,7 +101,8 @@ public class DungeonStagesResolver : GameProcess
 				this.stagesSequence.Add(new DungeonAction_ProcessCombatStage(ctx, stage as CombatStage));
 			}
 			
-			// Added after every stage, of any kind, so currentStage stays an index into stages.
+			// Added after every stage, of any kind; after the last one currentStage equals the
+			// stage count, which GetLastCombat and GetCurrentStage clamp.
 			this.stagesSequence.Add(new ActionCall(()=>{ currentStage++; }));
 		}
 
@@ -110,7 +111,7 @@ public class DungeonStagesResolver : GameProcess
 
 	public CombatStage GetLastCombat()
 	{
-		for (int i = this.currentStage; i >= 0; i--)
+		for (int i = Math.Min(this.currentStage, this.stages.Count - 1); i >= 0; i--)
 		{
 			CombatStage result = this.stages[i] as CombatStage;
 			if (null != result)
@@ -149,7 +150,7 @@ public class DungeonStagesResolver : GameProcess
 	
 	public DungeonStage GetCurrentStage()
 	{
-		return this.stages[this.currentStage];
+		return this.stages[Math.Min(this.currentStage, this.stages.Count - 1)];
 	}
 	
 	public CombatStage GetComingCombatStage()
