@@ -175,7 +175,7 @@ public class FeaturedItemGui : MonoBehaviour
 		ApplyItem(metaItem);
 
 		// Without compareItem, the plain description set by ApplyItem stays.
-		if (compareItem != null)
+		if (compareItem != null && metaItem.state.Has(MetaItem.State.INSHOP))
 		{
 			descriptionLabel.SetItem(metaItem.itemProperties, compareItem.itemProperties);
 		}
