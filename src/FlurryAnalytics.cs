@@ -31,10 +31,10 @@ public static class FlurryAnalytics
             // The formatted string is built but never passed on; only the dictionary is sent.
             StringBuilder parameters = new StringBuilder(eventName);
             parameters.Append(": {");
-            // A null eventParams or a null value throws here.
+            // A null eventParams throws here.
             foreach (var param in eventParams)
             {
-                parameters.Append(string.Format(" {0}='{1}', ", param.Key, param.Value.ToString()));
+                parameters.Append(string.Format(" {0}='{1}', ", param.Key, param.Value));
             }
             parameters.Append(" }");
             
