@@ -66,8 +66,12 @@ public class FusingGui : MonoBehaviour
 
         fusingLab.SetItem(metaRunic);
 
-        // These handlers are added on every accepted SetItem call, while Shutdown removes each of
-        // them once.
+        // These handlers are removed and added again on every accepted SetItem call, so each stays
+        // attached once and Shutdown removes each of them once.
+        itemsList.OnItemAddToFusePressed         -= Handle_AddToFuse;
+        fusingLab.itemsToFuse.OnItemRemoveFromFuse -= Handle_RemoveFromFuse;
+        fusingLab.itemsToFuse.OnFuseButtonPressed  -= Handle_Fuse;
+        fusingLab.evolutionPreview.OnEvolvePressed -= Handle_Evolve;
         itemsList.OnItemAddToFusePressed         += Handle_AddToFuse;
         fusingLab.itemsToFuse.OnItemRemoveFromFuse += Handle_RemoveFromFuse;
         fusingLab.itemsToFuse.OnFuseButtonPressed  += Handle_Fuse;
