@@ -8,6 +8,8 @@ public class ActionLoop : GameAction
 {
     GameAction _childAction;
 
+    ActionWait1Frame _waitAction;
+
     ActionCreator _actionCreator;
 
     public ActionLoop(ActionCreator actionCreator)
@@ -46,9 +48,12 @@ public class ActionLoop : GameAction
             // The one-frame gap stops a child that finishes instantly from restarting forever
             // within a single frame.
             var temp = new ActionWait1Frame();
+            _waitAction = temp;
             
             temp.OnFinish += (obj) =>
             {
+                if (_waitAction != temp) return;
+                _waitAction = null;
                 StartAction();
             };
 
@@ -65,6 +70,16 @@ public class ActionLoop : GameAction
                 _childAction.OnTerminate -= Handle_Terminate;
                 _childAction.OnFinish -= Handle_Finish;
                 _childAction.Terminate();
+            }
+        }
+
+        if (_waitAction != null)
+        {
+            var wait = _waitAction;
+            _waitAction = null;
+            if (wait.actionState == ActionState.Started)
+            {
+                wait.Terminate();
             }
         }
         
