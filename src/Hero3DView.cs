@@ -203,6 +203,16 @@ public class Hero3DView : MonoBehaviour
         // Dummies are rebuilt on every spawn so that they refer to the current hero object.
         equipDummiesMgr	= new DummyMgr(heroGO.transform);
 
+        foreach (var oldModel in extraModelsInstantiated.Values)
+        {
+            if (oldModel != null)
+            {
+                oldModel.transform.parent = null;
+                GameObjectCache.Destroy(oldModel);
+            }
+        }
+        extraModelsInstantiated.Clear();
+
         foreach (var model in ActorViewHelper.GetExtraModels(heroItems))
             EquipExtraModel(model);
     }
