@@ -158,6 +158,10 @@ public class HeroStartItemSmall : MonoBehaviour {
                 this.heroRightLevel.Text = (hero.level + 1).ToString ();
                 this.heroLeftLevel.Text = hero.level.ToString ();
                 this.messageText.Text = Strings.GetString ("Hero is Training!");
+                UnityUtils.SetVisible (this.messageText.gameObject , true);
+                UnityUtils.SetVisible (this.timerObject , true);
+                UnityUtils.SetVisible (this.heroLeftLevelObject , true);
+                UnityUtils.SetVisible (this.heroRightLevelObject , true);
                 this.messageText.transform.localPosition = new Vector3 (0f , 9f , -1.5f);
                 UnityUtils.SetVisible (extraButton.gameObject , false);
                 UnityUtils.SetVisible (buyButton.gameObject , false);
@@ -166,6 +170,8 @@ public class HeroStartItemSmall : MonoBehaviour {
                 UnityUtils.SetVisible (this.heroLeftLevelObject , false);
                 UnityUtils.SetVisible (this.timerObject , false);
                 this.messageText.Text = Strings.GetString ("Spend Points!");
+                UnityUtils.SetVisible (this.messageText.gameObject , true);
+                UnityUtils.SetVisible (this.heroRightLevelObject , true);
                 this.messageText.transform.localPosition = new Vector3 (0f , -8f , -1.5f);
                 extraButton.Text = Strings.GetString ("Spend");
                 extraButtonScale.Scale ();
@@ -178,6 +184,9 @@ public class HeroStartItemSmall : MonoBehaviour {
                 this.heroRightLevel.Text = (hero.level + 1).ToString ();
                 this.heroLeftLevel.Text = hero.level.ToString ();
                 this.messageText.Text = Strings.GetString ("Train Your Hero!");
+                UnityUtils.SetVisible (this.messageText.gameObject , true);
+                UnityUtils.SetVisible (this.heroLeftLevelObject , true);
+                UnityUtils.SetVisible (this.heroRightLevelObject , true);
                 this.messageText.transform.localPosition = new Vector3 (0f , -8f , -1.5f);
                 extraButton.Text = Strings.GetString ("Train");
 
@@ -188,6 +197,7 @@ public class HeroStartItemSmall : MonoBehaviour {
                 UnityUtils.SetVisible (extraButton.gameObject , false);
                 UnityUtils.SetVisible (buyButton.gameObject , false);
                 heroRightLevel.Text = hero.level.ToString ();
+                UnityUtils.SetVisible (this.heroRightLevelObject , true);
                 UnityUtils.SetVisible (this.heroLeftLevelObject , false);
                 UnityUtils.SetVisible (this.messageText.gameObject , false);
                 UnityUtils.SetVisible (this.timerObject , false);
