@@ -155,6 +155,10 @@ public class HeroesGrid : MonoBehaviour
 		{
 			item.gui.transform.parent = _itemsCache.transform;
 		}
+		if (_emptyGridCell != null)
+		{
+			_emptyGridCell.gui.transform.parent = _itemsCache.transform;
+		}
 		Grid.ClearList(true);
 		int count = rows[0].Count;
 		for (int i = 0; i < count; i++)
