@@ -416,8 +416,8 @@ public class HeroesGridCell : MonoBehaviour
 
 	/// <summary>
 	/// Starts with the first matching pack, then replaces it with a cheaper pack of the same
-	/// currency. Any later soft-currency pack also replaces it even when it costs more, so the
-	/// result depends on list order.
+	/// currency. A soft-currency pack also replaces a pack held in another currency, even when it
+	/// costs more.
 	/// </summary>
 	private HeroPackShopItem CheapestPack(ClassHeroRef heroRef) {
 		HeroPackRef cheapest = null;
@@ -427,7 +427,7 @@ public class HeroesGridCell : MonoBehaviour
 					cheapest = packRef;
 				} else if (cheapest.currency == packRef.currency && cheapest.price > packRef.price) {
 					cheapest = packRef;
-				} else if (packRef.currency == "soft") {
+				} else if (packRef.currency == "soft" && cheapest.currency != "soft") {
 					cheapest = packRef;
 				}
 			}
