@@ -57,6 +57,21 @@ public class TimeContextAsyncOperation : IContextAsyncOperation
 /// </summary>
 public static class ICloudDialog
 {
+    private class CloudLoadWaiter : MonoBehaviour
+    {
+        private void Update()
+        {
+            if (UnityApplication.loadingFromCloudDone)
+            {
+                Destroy(gameObject);
+                if (!UnityApplication.cloudLoadError)
+                {
+                    AJavaTools.Util.RelaunchGame();
+                }
+            }
+        }
+    }
+
     private static StandardDialog ShowICloudLoadConfirmDlg(App app)
     {
         List<DialogButtonData> buttons = new List<DialogButtonData>();
@@ -209,14 +224,12 @@ public static class ICloudDialog
                                             {
                                                 UnityApplication.Instance().LoadFromICloud(10f, UnityApplication.Instance().LoadICloudResult);
                                                 
-                                                // Spins on the main thread until the cloud load flag
+                                                // Checks the cloud load flag once per frame until it
                                                 // is set. The relaunch happens only when the load
                                                 // finished without an error.
-                                                while(!UnityApplication.loadingFromCloudDone) {}
-                                                if (!UnityApplication.cloudLoadError)
-                                                {
-                                                    AJavaTools.Util.RelaunchGame();
-                                                }
+                                                GameObject waiter = new GameObject("CloudLoadWaiter");
+                                                UnityEngine.Object.DontDestroyOnLoad(waiter);
+                                                waiter.AddComponent<CloudLoadWaiter>();
                                             }
                                         }
                                     }
