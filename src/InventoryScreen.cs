@@ -8,6 +8,22 @@ public class InventoryScreen : UIItemsScreen
 {
 	public InventoryScreen(UIContext context) : base(context) {}
 
+	ButtonProcessor _equipTutorialButton;
+	ActionTutorialFinger _equipTutorialFinger;
+	ShowTipAction _equipTutorialTip;
+
+	void RemoveEquipTutorialHandlers() {
+		if (_equipTutorialButton == null) {
+			return;
+		}
+		_equipTutorialButton.OnButtonPressed -= _equipTutorialFinger.Terminate;
+		_equipTutorialButton.OnButtonPressed -= _equipTutorialTip.Terminate;
+		_equipTutorialButton.OnButtonPressed -= UpgradeTutorialStep;
+		_equipTutorialButton = null;
+		_equipTutorialFinger = null;
+		_equipTutorialTip = null;
+	}
+
 
 	public override void Init (Transform uiCamera)
 	{
@@ -112,14 +128,19 @@ public class InventoryScreen : UIItemsScreen
 		
 		// The next step is added after the finger and tip terminate handlers, so those run first
 		// on the same press.
+		RemoveEquipTutorialHandlers();
 		buttonProcessor.OnButtonPressed +=  fingerAction.Terminate;
 		buttonProcessor.OnButtonPressed +=  tipAction.Terminate;
 		fingerAction.Start();
 		tipAction.Start();	
 		buttonProcessor.OnButtonPressed += UpgradeTutorialStep;
+		_equipTutorialButton = buttonProcessor;
+		_equipTutorialFinger = fingerAction;
+		_equipTutorialTip = tipAction;
 	}
 
 	void UpgradeTutorialStep() {
+		RemoveEquipTutorialHandlers();
 		GameAnalytics.Log_TUTORIAL_ACTION(Tutorial.TutorialEvent._13_EQUIP);
 		var button = _screenGui.slotsContainer.itemPreview.buttonPlaceholder.GetComponentInChildren<ButtonProcessor>();
 		button.SetUILockUntilClick();
