@@ -36,7 +36,7 @@ public class ItemBuyConfirmationDialog : AbstractButtonsDialog
         Color color = _app.conf.shopConfig.rarityTextColors[(int)metaItem.iitemRef.GetItemRef().rarity];
         // Color channels are floats in 0..1, so the tag holds values like RGBA(0.5,1,0,1) rather
         // than 0..255.
-        string tagColor = string.Format("RGBA({0},{1},{2},1)", color.r, color.g, color.b);
+        string tagColor = string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},1)", color.r, color.g, color.b);
         mainText.Text = Zenmetor.Localization.Strings.GetStringFormat("IDS_ITEM_BUY_CONFIRMATION_DIALOG", tagColor, metaItem.iitemRef.GetItemRef().name);
         // Runic items are priced by their runic shop item and all others by their own shop item;
         // the same choice is used for the symbol and the price.
