@@ -293,6 +293,7 @@ public class MapContext : Context
         });
         entities.Add(trigger);
 
+        encounter.UpdateLinks(this);
         interactiveObjects.Add(new MapInteractiveObject(this, encounter));
 
         // The list is never empty right after Add, so this returns the object just created.
