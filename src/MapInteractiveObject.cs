@@ -85,7 +85,7 @@ public class MapInteractiveObject
     /// </summary>
     public void DisappearFromMap()
     {
-        if (!_ctx.started || !visible)
+        if (!_ctx.started || !visible || token == null)
         {
             return;
         }
