@@ -93,8 +93,8 @@ public class PartyLevelUpDialog : AbstractClosableButtonsDialog
     public override void CloseDialog()
     {
         // Closing is what grants the reward: lastRewardedPartyLevel is advanced before the
-        // currency is added, so a second close does not grant it again, since the recalculated
-        // step count would then be zero.
+        // currency is added, so a second close does not grant it again, since the cached
+        // reward is cleared once granted.
         _app.saveFlags.Set(SaveManager.SaveType.Core);
         _app.coreCtx.player.lastRewardedPartyLevel = _level;
         if (_reward > 0)
@@ -107,6 +107,7 @@ public class PartyLevelUpDialog : AbstractClosableButtonsDialog
                 GameAnalytics.FAUCET.PartyLevelUp,
                 "hard", 
                 _reward, _app.coreCtx.partyLevel.ToString());
+            _reward = 0;
         }
 
         // The dialog is only removed after the out-animation finishes.

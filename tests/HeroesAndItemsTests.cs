@@ -164,4 +164,22 @@ public class HeroesAndItemsTests : SaveTests
         Assert.Equal("Mage", GameObject.Find("UICamera/HeroPackScreen(Clone)/HeroName").GetComponent<SpriteText>().Text);
         Assert.Null(GameObject.Find("UICamera/HeroPackScreen(Clone)/Packs/HeroPackPlate(Clone)/BuyButton"));
     }
+
+    [Fact]
+    public void ThePartyLevelUpsRewardIsGivenOnceWhenTheBackKeyFollowsItsCloseButton()
+    {
+        // The heroes are at level 2, one party level-up step when each level is one.
+        BootOn(OnScreen("Heroes", save => save.Replace("<level>1</level>", "<level>2</level>")), 400);
+        App.Instance().conf.player.levelUpHeroStatesEachLevel = 2;
+        Assert.True(RunUntil(() => GameObject.Find("UICamera/PartyLevelUpDialog(Clone)") != null, 300));
+        EngineLoop.RunFrames(120);
+        int gems = GWalletHelper.GetBalance();
+
+        Assert.True(GameObject.Find("UICamera/PartyLevelUpDialog(Clone)/Content/CloseButton").GetComponent<ControlBase>().SimulatePress());
+        EngineLoop.RunFrame();
+        Input.ReleaseKey(KeyCode.Escape);
+        EngineLoop.RunFrames(60);
+
+        Assert.Equal(gems + 1, GWalletHelper.GetBalance());
+    }
 }
