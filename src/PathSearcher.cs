@@ -88,7 +88,7 @@ public class PathSearcher
 		{
 			if(1000 < counter)
 			{
-				DeleteVertexes(openListV, closedList, finish);
+				DeleteVertexes(openListV, closedList);
 				ObjectCache.Delete(finish);
 				return false;
 			}
