@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -581,7 +582,7 @@ public static class Reference {
 			foreach (var scValue in split) {
 				var value = scValue.Trim();
 			    if (!string.IsNullOrEmpty(value)) {
-					rpgValue[index] = (float)Convert.ToDouble(value);
+					rpgValue[index] = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 					++index;
 				}
 				if (limit == index) {
@@ -607,7 +608,7 @@ public static class Reference {
                 var value = scValue.Trim();
                 if (!string.IsNullOrEmpty(value))
                 {
-                    valuesList.Add((float)Convert.ToDouble(value));
+                    valuesList.Add((float)Convert.ToDouble(value, CultureInfo.InvariantCulture));
                 }                
             }
         }
