@@ -34,7 +34,9 @@ public class RunicItemView : MonoBehaviour {
 		ItemRarity rarity = ItemRarity.RARITY_1;
 
 		// Owned items read from the held item; unowned, non-empty ones fall back to the first
-		// component of the reference. Empty slots keep an empty texture and the lowest rarity.
+		// component of the reference. Empty slots show the "transparent" texture and the lowest
+		// rarity.
+		UnityUtils.SetVisible(currentLevelPlate, false);
 		if (runicItem != null && runicItem.state.Has(MetaRunicItem.State.OWNED)) {
 			textureName = "Items/" + runicItem.item.GetItemRef().texture; 
 			rarity = runicItem.item.GetItemRef().rarity;
@@ -58,12 +60,12 @@ public class RunicItemView : MonoBehaviour {
 		if (_currentItemTextureName != string.Empty) {
 			Texture2DCache.ReleaseTexture(_currentItemTextureName);
 		}
-		_currentItemTextureName = textureName;
 
 		string itemTexture = "transparent";
 		if (textureName != string.Empty) {
 			itemTexture = textureName;
 		}
+		_currentItemTextureName = itemTexture;
 		// Without an initialised App there is no shop config, so magenta marks the tile instead of
 		// indexing the rarity colours.
 		if (App.IsInitialized()) {
@@ -71,7 +73,7 @@ public class RunicItemView : MonoBehaviour {
 		} else {
 			background.Color = Color.magenta;
 		}
-		image.SetTexture(Texture2DCache.GetTexture(textureName));
+		image.SetTexture(Texture2DCache.GetTexture(itemTexture));
 		image.SetUVs(rect);
 		itemTierLabel.PlayAnim(tier);
 	}
