@@ -106,10 +106,11 @@ public class ShowTipAction : GameAction
 		if(_profile.behaviour == Profile.Behaviour.DESTROY_BY_TIMER) {
 			_showTime -= Time.deltaTime;
 			// Finish is called from the window's hide callback, so the action ends only after the
-			// hide animation.
-			if (_showTime < 0)
+			// hide animation; the hide waits until the window has rolled on, as Hide ignores a roll.
+			if (_showTime < 0 && _tipWindow.shown)
 			{
 					_showTime = 0;
+					UnityApplication.Instance().OnUpdate -= Handle_Update;
 					_tipWindow.Hide();
 					_tipWindow.OnHideFinish += Finish;
 			}
