@@ -68,7 +68,7 @@ public class Vertex : ICachedObject, System.IComparable<Vertex> {
 	
 	public Vertex Copy()
 	{
-		Vertex newV = ObjectCache.New<Vertex>(vector);
+		Vertex newV = ObjectCache.New<Vertex>().Init(vector.x, vector.y);
 		newV.f = f;
 		newV.g = g;
 		newV.h = h;
