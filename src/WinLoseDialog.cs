@@ -109,8 +109,8 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 			BaseCurrencyRef baseCurrencyRef = Reference.Find<BaseCurrencyRef>(pair.Key);
 			
 			// Event point currencies are left out of the reward list; their amounts reach the
-			// challenge window through currencyRewards instead. Any event currency marks this as
-			// an events mission, which changes the buttons and the close result.
+			// challenge window through currencyRewards instead. An event currency or event points
+			// mark this as an events mission, which changes the buttons and the close result.
 			if (baseCurrencyRef != null && !(baseCurrencyRef is EventPointCurrencyRef))
 			{	
 				GameObject reward = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "CurrencyViewSimple");
@@ -119,11 +119,11 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 				seq.Add(new Action_AnimateScrollListTo(_app, rewardsList.scrollList, rewardsList.scrollList.Count));
 				seq.Add(new Action_AnimateRewardObject(reward));
 				rewardsList.AddItem(reward);
+			}
 			
-				if (baseCurrencyRef is EventCurrencyRef)
-				{
-					_eventsMission = true;
-				}
+			if (baseCurrencyRef is EventCurrencyRef || baseCurrencyRef is EventPointCurrencyRef)
+			{
+				_eventsMission = true;
 			}
 		}
 		
@@ -478,6 +478,7 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 				Strings.GetString("If you leave now, you will lose all of the items and coins you've collected!"),
 				showCloseButton: false);
 				dlg.ButtonPressed += Handle_InventoryLeaveStay;
+				_app.stayOrLeaveDialogShown = true;
 			}
 			else if (buttonID == "RightBtn")
 			{
@@ -489,6 +490,7 @@ public class WinLoseDialog : AbstractClosableButtonsDialog
 				Strings.GetString("If you leave now, you will lose all of the items and coins you've collected!"),
 				showCloseButton: false);
 				dlg.ButtonPressed += Handle_RestartLeaveStay;
+				_app.stayOrLeaveDialogShown = true;
 			}
 			else if (buttonID == "ReviveNow")
 			{

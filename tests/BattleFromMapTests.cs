@@ -147,4 +147,20 @@ public class BattleFromMapTests : SaveTests
         Assert.True(RunUntil(() => actors.ActorByRefId("Warrior") != null && !actors.ActorByRefId("Warrior").GetState().invisibleForAggroList, 150));
         Assert.Equal(10, dungeon.GetHeroReviveHardPriceForCurrentBattle());
     }
+
+    [Fact]
+    public void TheBackKeyUnderTheLoseDialogsLeaveConfirmationLeavesTheLoseDialogUp()
+    {
+        EnterTheBattleOf("city_1");
+        Assert.True(RunUntil(() => TheWinLoseDialog() != null, 2000));
+        EngineLoop.RunFrames(300);
+
+        Press(WinLose + "/LeftBtn");
+        Assert.NotNull(GameObject.Find("UICamera/StandardDialog(Clone)"));
+        Input.ReleaseKey(KeyCode.Escape);
+        EngineLoop.RunFrames(60);
+
+        Assert.NotNull(TheWinLoseDialog());
+        Assert.False(App.Instance().mapCtx.started);
+    }
 }
