@@ -34,6 +34,8 @@ public class ActorActionWaitFirst : ActorAction
 
         foreach (var cmd in cmds)
         {
+            if (actionState != ActionState.Started)
+                break;
             cmd.OnFinish += CommandDone;
             cmd.Start();
         }
