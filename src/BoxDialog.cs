@@ -224,7 +224,7 @@ public class BoxDialog : AbstractClosableButtonsDialog
     public static string GetRarityTextColourCode(ItemRarity rarity)
     {
         UnityEngine.Color colour = App.Conf().shopConfig.rarityTextColors[(int)rarity];
-        return "RGBA(" + colour.r + "," + colour.g + "," + colour.b + "," + colour.a + ")";
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},{3})", colour.r, colour.g, colour.b, colour.a);
     }
 
     /// <summary>

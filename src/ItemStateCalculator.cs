@@ -54,7 +54,7 @@ public static class ItemStateCalculator
         // Indexes colors by the rarity enum value, so rarityTextColors must have an entry for
         // every rarity.
         Color c = app.conf.shopConfig.rarityTextColors[(int)rarity];
-        return "RGBA(" + c.r + "," + c.g + "," + c.b + "," + c.a + ")";
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},{3})", c.r, c.g, c.b, c.a);
     }
 
     public static List<ClassHeroRef> GetAllApplyableHeroesRefs(ItemTypeRef typeRef)

@@ -29,14 +29,14 @@ public class RerollConfirmationDialog : AbstractButtonsDialog
                 Color colorTxtItem = _app.conf.shopConfig.rarityTextColors[itemIRef.IsRunic() ? 0 : (int)itemIRef.GetItemRef().rarity];
                 // Builds the text colour tag from the colour's 0 to 1 channel values; the trailing
                 // "[#]" ends the colouring.
-                string colorItem = string.Format("RGBA({0},{1},{2},1)", colorTxtItem.r, colorTxtItem.g, colorTxtItem.b);
+                string colorItem = string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},1)", colorTxtItem.r, colorTxtItem.g, colorTxtItem.b);
                 rewardName = colorItem + new ItemProperties(itemIRef, _app.coreCtx).GetFullItemNameLocalized(false)+"[#]";
                 break;
 
             case RewardRef.RewardType.CURRENCY:
                 BaseCurrencyRef currencyRef = Reference.Get<BaseCurrencyRef>(rewardRef.rewardId);
                 Color colorTxtcurrency = _app.conf.shopConfig.rarityTextColors[(int)currencyRef.rarity];
-                string colorCurrency = string.Format("RGBA({0},{1},{2},1)", colorTxtcurrency.r, colorTxtcurrency.g, colorTxtcurrency.b);
+                string colorCurrency = string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},1)", colorTxtcurrency.r, colorTxtcurrency.g, colorTxtcurrency.b);
                 rewardName = colorCurrency + currencyRef.name + ": " + rewardRef.amount.ToString()+"[#]";
                 break;
 
@@ -56,7 +56,7 @@ public class RerollConfirmationDialog : AbstractButtonsDialog
                     nameMoney = Zenmetor.Localization.Strings.GetString("IDS_GEMS2_ANDROID");
                 }
                 Color colorMoney = _app.conf.shopConfig.rarityTextColors[rarity];
-                string colorM = string.Format("RGBA({0},{1},{2},1)", colorMoney.r, colorMoney.g, colorMoney.b);
+                string colorM = string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0},{1},{2},1)", colorMoney.r, colorMoney.g, colorMoney.b);
                 rewardName = colorM + nameMoney + ": " + rewardRef.amount.ToString()+"[#]";
                 break;
                 
