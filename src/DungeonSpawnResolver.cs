@@ -105,7 +105,7 @@ public class DungeonSpawnResolver : GameProcess
 			// objectiveParam holds seconds and ActionDelay takes milliseconds, so "30" waits
 			// 30000; the wave ends at the limit or when all monsters die, whichever is first. A
 			// non-numeric param throws here.
-			return new ActionWaitFirst(new ActionDelay(float.Parse(spawn.objectiveParam) * 1000f), new DungeonAction_WaitAllMonstersKilled(_ctx));
+			return new ActionWaitFirst(new ActionDelay(float.Parse(spawn.objectiveParam, System.Globalization.CultureInfo.InvariantCulture) * 1000f), new DungeonAction_WaitAllMonstersKilled(_ctx));
 		}
 
 		// Any objective other than KillAll or TimeLimit throws.
