@@ -404,8 +404,8 @@ public class AbilityResolver : ActorAction, IAbilityResolver
 			float deltaHp = 0;
 
 			// Reflection hands a percentage of each damage type back to the attacker, passed
-			// through the attacker's own defence for that type; dividing by -100 makes it a
-			// negative change, e.g. 50 damage with reflection 20 gives -10 before defence.
+			// through the attacker's own defence for that type; the per-type changes are negative, so
+			// dividing by -100 gives the amount to take off, e.g. -50 with reflection 20 gives 10.
 			if (0 < realDeltaHp && 0 < target_state.conf.damageReflection)
 			{
 				deltaHp -= _resolver.GetDeltaHpAccordingDefence(
