@@ -15,18 +15,18 @@ public class AOEFormSector : AOEFormBase {
         // Segment count scales with arc length, about one segment per two units; radius 4 over 90
         // degrees gives ceil(4*1.571/2) = 4 segments.
         int divisions = Mathf.CeilToInt(radius * fullAngle / 2f);
-        int challks = divisions + 1;
-        int badCount = divisions;
-        int centerCount = challks;
+        int rimVertexCount = divisions + 1;
+        int triangleCount = divisions;
+        int centerIndex = rimVertexCount;
 
         float angle_delta = fullAngle / divisions;
         // Rim vertices plus one centre vertex; the centre is stored last, at index divisions + 1.
-        submesh.Init(challks + 1, badCount);
+        submesh.Init(rimVertexCount + 1, triangleCount);
 
         BoneWeight boneWeight = VisualUtils.SingleBoneWeight(boneIndex);
 
         Vector2 uv_center = new Vector2(0.5f, 0.5f);
-        for (int i = 0; i < challks; i++)
+        for (int i = 0; i < rimVertexCount; i++)
         {
             float d = -halfAngle + angle_delta * i;
             submesh.vertices[i] = center + new Vector3(Mathf.Sin(d), 0, Mathf.Cos(d)) * radius;
@@ -35,15 +35,15 @@ public class AOEFormSector : AOEFormBase {
             submesh.colors[i] = Color.white;
             submesh.weights[i] = boneWeight;
         }
-        submesh.vertices[centerCount] = center;
-        submesh.uvs[centerCount] = uv_center;
-        submesh.colors[centerCount] = Color.white;
-        submesh.weights[centerCount] = boneWeight;
+        submesh.vertices[centerIndex] = center;
+        submesh.uvs[centerIndex] = uv_center;
+        submesh.colors[centerIndex] = Color.white;
+        submesh.weights[centerIndex] = boneWeight;
 
         for (int i = 0; i < divisions; i++)
         {
             // Each triangle fans from the centre to two neighbouring rim vertices.
-            submesh.triangles[i * 3 + 0] = centerCount;
+            submesh.triangles[i * 3 + 0] = centerIndex;
             submesh.triangles[i * 3 + 1] = i;
             submesh.triangles[i * 3 + 2] = i + 1;
         }
