@@ -24,9 +24,9 @@ public class AOEFormInitializer : MonoBehaviour
         profile.distance = radius;
         profile.aoeType = aoeType;
 
-        var formProton = AOEFormBase.CreateForm( profile, transform.position, UnityUtils.CutYAxis(transform.forward), duration );
+        var form = AOEFormBase.CreateForm( profile, transform.position, UnityUtils.CutYAxis(transform.forward), duration );
 
-        formProton.Play();
+        form.Play();
 	}
 
     void Update()
