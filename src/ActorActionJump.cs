@@ -50,7 +50,7 @@ public class ActorActionJump : ActorActionSequence
         ActorActionAccord moveAccrord = new ActorActionAccord(_resolver);
 
         // ANIMATIONS
-        ActorActionSequence sistemLifter = new ActorActionSequence(_resolver);
+        ActorActionSequence jumpAnimationSequence = new ActorActionSequence(_resolver);
         // The 2D target keeps its second coordinate in y, compared here against the view's world
         // z.
         float flightDistance = (new Vector2(_position.x - _actor.GetView().position.x, _position.y - _actor.GetView().position.z)).magnitude;
@@ -62,17 +62,17 @@ public class ActorActionJump : ActorActionSequence
         // and the apex clip is skipped.
         float apexTime = (flightDistance / _speed) - upLenghtTime - fallLenghtTime;
 
-        sistemLifter.Add(new ActorActionPlayAnimationEntirely(_resolver, _actor, _jumpAnimations[1]));
+        jumpAnimationSequence.Add(new ActorActionPlayAnimationEntirely(_resolver, _actor, _jumpAnimations[1]));
 
         if (0 < apexTime)
         {
             // Animations and movement run side by side in the accord, so the clip timing is fitted
             // to the flight time.
-            sistemLifter.Add(new ActorActionPlayAnimation(_resolver, _actor, _jumpAnimations[2], apexTime));
+            jumpAnimationSequence.Add(new ActorActionPlayAnimation(_resolver, _actor, _jumpAnimations[2], apexTime));
         }
-        sistemLifter.Add(new ActorActionPlayAnimationEntirely(_resolver, _actor, _jumpAnimations[3]));
+        jumpAnimationSequence.Add(new ActorActionPlayAnimationEntirely(_resolver, _actor, _jumpAnimations[3]));
 
-        moveAccrord.Add(sistemLifter);
+        moveAccrord.Add(jumpAnimationSequence);
 
         // MOVING
         moveAccrord.Add(new ActorActionJumpMoving(_resolver, _actor, _position, _speed, _trajectoryHeight));
