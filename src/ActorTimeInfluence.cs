@@ -99,15 +99,15 @@ public class ActorTimeInfluence : ActorActionDelay, IInfluence
 
     public virtual bool IsTheSame(IInfluence influence)
     {
-        ActorTimeInfluence lockingMovement = influence as ActorTimeInfluence;
-        if (lockingMovement != null)
+        ActorTimeInfluence other = influence as ActorTimeInfluence;
+        if (other != null)
         {
             IInfluence cmdInfluence = _cmd as IInfluence;
-            IInfluence otherCmdInfluence = lockingMovement._cmd as IInfluence;
+            IInfluence otherCmdInfluence = other._cmd as IInfluence;
             // The match fails when either wrapped action is missing or not an influence, so two
             // empty wrappers are never the same.
-            bool ret2 = otherCmdInfluence != null && otherCmdInfluence.IsTheSame(cmdInfluence);
-            return parent == lockingMovement.parent && ret2;
+            bool sameCommand = otherCmdInfluence != null && otherCmdInfluence.IsTheSame(cmdInfluence);
+            return parent == other.parent && sameCommand;
         }
         return false;
     }
