@@ -92,10 +92,10 @@ public class ActorsResolver : GameProcess
 	EntityClassFilter<Actor> _controllables;
 	List<ActorAction> _actions;
 
-	ActorModification healerToAttacker1;
-	ActorModification healerToAttacker2;
-	ActorModification healerToAttacker3;
-	ActorModification healerToAttacker4;
+	ActorModification healerToAttackerDamage;
+	ActorModification healerToAttackerDamageOffHand;
+	ActorModification healerToAttackerMagicDamage;
+	ActorModification healerToAttackerMagicDamageOffHand;
 
 	float _minDamagePart;
 	static float _debugInfoPadding = 0.0f;
@@ -115,10 +115,10 @@ public class ActorsResolver : GameProcess
 		this._actions = new List<ActorAction>();
 		_debugInfoPadding = 0.0f;
 
-		this.healerToAttacker1 = new ActorModification(ActorProperty.DAMAGE, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
-		this.healerToAttacker2 = new ActorModification(ActorProperty.DAMAGE_OFF_HAND, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
-		this.healerToAttacker3 = new ActorModification(ActorProperty.MAGIC_DAMAGE, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
-		this.healerToAttacker4 = new ActorModification(ActorProperty.MAGIC_DAMAGE_OFF_HAND, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
+		this.healerToAttackerDamage = new ActorModification(ActorProperty.DAMAGE, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
+		this.healerToAttackerDamageOffHand = new ActorModification(ActorProperty.DAMAGE_OFF_HAND, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
+		this.healerToAttackerMagicDamage = new ActorModification(ActorProperty.MAGIC_DAMAGE, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
+		this.healerToAttackerMagicDamageOffHand = new ActorModification(ActorProperty.MAGIC_DAMAGE_OFF_HAND, ActorOperator.PERCENT, -ctx.app.conf.combat.healerToAttackerDecreasePercent);
 
 		this._minDamagePart = this._dungeon.currentBattle.battleRef.GetMinDamage(ctx.eventDifficulty) / 100f;
 	}
@@ -1661,10 +1661,10 @@ public class ActorsResolver : GameProcess
 				state.hitProfile = ObjectCache.New<ActorHitProfile>(state.hitProfile2);
 				ObjectCache.Delete(hitProfile);
 
-				state.confMgr.AddModification(this.healerToAttacker1);
-				state.confMgr.AddModification(this.healerToAttacker2);
-				state.confMgr.AddModification(this.healerToAttacker3);
-				state.confMgr.AddModification(this.healerToAttacker4);
+				state.confMgr.AddModification(this.healerToAttackerDamage);
+				state.confMgr.AddModification(this.healerToAttackerDamageOffHand);
+				state.confMgr.AddModification(this.healerToAttackerMagicDamage);
+				state.confMgr.AddModification(this.healerToAttackerMagicDamageOffHand);
 				state.target = null;
 				UpdateFilters(actor);
 				break;
