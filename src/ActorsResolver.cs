@@ -1623,7 +1623,7 @@ public class ActorsResolver : GameProcess
 
 		string info = GetActorInfo(type);
 
-		var textStyle = GetTextType(type);
+		var textStyle = GetTextStyle(type);
 
 		UIFloatingManager.AddText(info, textPos, textStyle);
 	}
@@ -1635,7 +1635,7 @@ public class ActorsResolver : GameProcess
 		string info = GetActorInfo(type);
 		info = string.Format(info, text);
 
-		var textStyle = GetTextType(type);
+		var textStyle = GetTextStyle(type);
 
 		UIFloatingManager.AddText(info, textPos, textStyle);
 	}
@@ -1694,7 +1694,7 @@ public class ActorsResolver : GameProcess
 		return info;
 	}
 
-	UIFloatingStyle GetTextType(TextType type)
+	UIFloatingStyle GetTextStyle(TextType type)
 	{
 		UIFloatingStyle style = UIFloatingStyle.COMBAT_GENERIC;
 
