@@ -1132,11 +1132,11 @@ public class ActorsResolver : GameProcess
 		return (position - movableTarget.GetState().obstacle.position).magnitude - movableTarget.GetState().obstacle.radius;
 	}
 
-	public float Distance(Actor movable, Vector2 position, float distance)
+	public float Distance(Actor movable, Vector2 position, float radius)
 	{
 		// Distance between edges: centre gap minus both radii; it can go negative when the circles
 		// overlap.
-		return (movable.GetState().obstacle.position - position).magnitude - movable.GetState().obstacle.radius - distance;
+		return (movable.GetState().obstacle.position - position).magnitude - movable.GetState().obstacle.radius - radius;
 	}
 
 	public List<ObstaclePS> GetDynamicObstaclesForApproach(Actor actor, Actor target)
