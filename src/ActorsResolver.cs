@@ -254,14 +254,14 @@ public class ActorsResolver : GameProcess
 				st.shieldHp = 0;
 				st.hp = st.hp + _deltaHp;
 
-				return (int)_deltaHp;
+				return _deltaHp;
 			}
 			else
 			{
 				// The shield absorbs the whole hit, so hp is untouched, but a non-zero value is
 				// still returned so the caller treats the hit as shielded.
 				st.shieldHp = st.shieldHp + deltaHp;
-				return (int)deltaHp;
+				return deltaHp;
 			}
 		}
 		else
@@ -560,7 +560,7 @@ public class ActorsResolver : GameProcess
 			targetBlocked = RandomUtils.RaffleOffPercent(targetState.conf.blockRate, targetState.recovery.block);
 			// Recovery builds up on each failed roll and resets to 0 on success; RecoveryRate caps
 			// it at 100.
-			RecoveryRate(ref targetState.recovery.block, (float)ctx.app.conf.combat.blockRecoveryPercent, targetBlocked);
+			RecoveryRate(ref targetState.recovery.block, ctx.app.conf.combat.blockRecoveryPercent, targetBlocked);
 			if (targetBlocked)
 			{
 				ShowActorInfo(target, TextType.BLOCK);
@@ -572,7 +572,7 @@ public class ActorsResolver : GameProcess
 		if (need)
 		{
 			targetDodged = RandomUtils.RaffleOffPercent(targetState.conf.dodgeRate, targetState.recovery.dodge);
-			RecoveryRate(ref targetState.recovery.dodge, (float)ctx.app.conf.combat.dodgeRecoveryPercent, targetDodged);
+			RecoveryRate(ref targetState.recovery.dodge, ctx.app.conf.combat.dodgeRecoveryPercent, targetDodged);
 			if (targetDodged)
 			{
 				ShowActorInfo(target, TextType.DODGE);
@@ -925,7 +925,7 @@ public class ActorsResolver : GameProcess
 			float missChance = this.ctx.app.conf.combat.defaultMissChancePercent + (100 - state.conf.hitRate);
 			newProfile.miss = RandomUtils.RaffleOffPercent(missChance, state.recovery.miss);
 
-			RecoveryRate(ref state.recovery.miss, (float)ctx.app.conf.combat.missRecoveryPercent, newProfile.miss);
+			RecoveryRate(ref state.recovery.miss, ctx.app.conf.combat.missRecoveryPercent, newProfile.miss);
 		}
 
 		var needCrit = !newProfile.miss && !state.healer;
@@ -939,7 +939,7 @@ public class ActorsResolver : GameProcess
 
 			if (newProfile.alwaysCrit == -1)
 			{
-				RecoveryRate(ref state.recovery.crit, (float)ctx.app.conf.combat.critRecoveryPercent, newProfile.crit);
+				RecoveryRate(ref state.recovery.crit, ctx.app.conf.combat.critRecoveryPercent, newProfile.crit);
 			}
 		}
 
