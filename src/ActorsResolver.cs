@@ -148,17 +148,15 @@ public class ActorsResolver : GameProcess
 
 	public Hero FindHeroByActor(Actor actor)
 	{
-		Hero hero = ctx.app.coreCtx.heroesInParty.SingleOrDefault(h =>
+		return ctx.app.coreCtx.heroesInParty.SingleOrDefault(h =>
 		{
 			return h.refId == actor.GetState().reference.id;
 		});
-		return hero;
 	}
 
 	public Actor CreateActor()
 	{
-		Actor actor = new Actor(statistics.nextId);
-		return actor;
+		return new Actor(statistics.nextId);
 	}
 
 	public void AddActor(Actor actor, GameObject go)
