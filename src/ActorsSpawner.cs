@@ -521,10 +521,10 @@ public class ActorsSpawner : GameProcess {
 		// Skipped while a resurrection is already running or the dungeon has failed; null is
 		// returned then.
 		if(!dungeonEvents.isRessurect && !dungeonEvents.isFail){
-			var res_hero = _ctx.processes.Get<DungeonFlowResolver>().GetResurrectionFormationForCurrentRoom();
+			var resurrectionSpawns = _ctx.processes.Get<DungeonFlowResolver>().GetResurrectionFormationForCurrentRoom();
 			_ctx.processes.Get<ActorsResolver>().RemoveHeroCadavre(hero);
 			// The hero spawns at the first point of the room's resurrection formation.
-			var heroActor = AddHero(hero, res_hero[0]);
+			var heroActor = AddHero(hero, resurrectionSpawns[0]);
 			heroActor.GetState().stunProfile = new ActorStunProfile
 			{
 				rate = 1f, type = ActorStunProfile.Type.RESURRECT,
