@@ -512,8 +512,7 @@ public class ActorsSpawner : GameProcess {
 		{
 			profile.items = previewHeroItems;
 		}
-		var result = AddActor(profile);
-		return result;
+		return AddActor(profile);
 	}
 
 	public Actor ResurrectHero(Hero hero) {
@@ -580,8 +579,7 @@ public class ActorsSpawner : GameProcess {
 			team = Team.MONSTERS,
 			ref_ = reference,
 		};
-		var monster = AddActor(profile);
-		return monster;
+		return AddActor(profile);
 	}
 
 	private class ActorSpawnProfile {
