@@ -106,9 +106,9 @@ public class ActorsStatistics {
 	}
 
 	public Boolean IsTargetForAbilityAttack(Actor target, Actor actor) {
-		Actor tmp = null;
-		_targetsForAbilityAttack.TryGetValue(actor, out tmp);
-		return tmp != null && tmp == target;
+		Actor abilityTarget = null;
+		_targetsForAbilityAttack.TryGetValue(actor, out abilityTarget);
+		return abilityTarget != null && abilityTarget == target;
 	}
 
 	public List<Area> GetAOEBuffer(Actor actor, Boolean random)
