@@ -11,7 +11,7 @@ public static class ActorViewHelper
 		return list;
 	}
 
-	private static void AddTwoHandArtefactItemExtraModels(TwoHandWeaponItemRef reference, ItemSlot slot, System.Collections.Generic.List<ExtraModelData> list)
+	private static void AddTwoHandWeaponItemExtraModels(TwoHandWeaponItemRef reference, ItemSlot slot, System.Collections.Generic.List<ExtraModelData> list)
 	{
 		// A two-handed weapon adds models only when it sits in the main hand or the off hand.
 		if (slot != ItemSlot.MAIN_HAND && slot != ItemSlot.OFF_HAND)
@@ -39,7 +39,7 @@ public static class ActorViewHelper
 	{
 		if (reference is TwoHandWeaponItemRef)
 		{
-			AddTwoHandArtefactItemExtraModels(reference as TwoHandWeaponItemRef, slot, list);
+			AddTwoHandWeaponItemExtraModels(reference as TwoHandWeaponItemRef, slot, list);
 		}
 		else
 		{
