@@ -487,13 +487,13 @@ public class DotMode : ActorItemEffectProfile
     /// <summary>
     /// This shared list is passed to every instance in place of conf.effects.
     /// </summary>
-    private static List<String> _tmpEffects = new List<String>();
+    private static List<String> _noEffects = new List<String>();
 
     private ActorDotProfile _dotProfile;
 
     protected override void Init(ItemEffectRef conf, float[] values)
     {
-		_dotProfile = AbilityXmlHelper.DotProfile(conf.params_, _tmpEffects);
+		_dotProfile = AbilityXmlHelper.DotProfile(conf.params_, _noEffects);
 
         // The damage is rounded up, so 2.1 becomes 3.
         _dotProfile.damageProfile.damage = Mathf.CeilToInt(values[0]);
