@@ -501,8 +501,8 @@ public class DotMode : ActorItemEffectProfile
 
     public override void Apply(Actor actor, ActorsResolver resolver, ItemSlot slot)
     {
-        // The DoT goes straight onto the actor itself, with no source and filtering on.
-        resolver.abilityResolver.Dot(null, actor, _dotProfile, isFiltered: true);
+        // The DoT goes straight onto the actor itself, with no source, as a passive DoT.
+        resolver.abilityResolver.Dot(null, actor, _dotProfile, passive: true);
     }
 }
 

@@ -35,7 +35,7 @@ public interface IAbilityResolver
 
 	void TryAddSatelite(Actor target, List<IInfluenceSatelite> satelites);
 
-	void Dot(Actor actor, Actor target, ActorDotProfile dot, bool isFiltered);
+	void Dot(Actor actor, Actor target, ActorDotProfile dot, bool passive);
 
 	void KnockBack(Vector2 center, Actor actor, Actor target, ActorKnockBackProfile knockBack);
 
