@@ -328,18 +328,18 @@ public static class AbilityXmlHelper
 
     public static ActorChangeTargetProfile ChangeTargetProfile(XmlNode data)
     {
-        XmlNode attack = data.SelectSingleNode("change_target");
+        XmlNode changeTarget = data.SelectSingleNode("change_target");
         ActorChangeTargetProfile base_ = null;
-        if (attack != null)
+        if (changeTarget != null)
         {
             base_ = new ActorChangeTargetProfile
             {
-                lock_              = (1 == XmlHelper.IntOrNegativeAttribute(attack, "lock")),
-                resetAggroList     = (1 == XmlHelper.IntOrNegativeAttribute(attack, "reset_al_before")),
-                resetAggroListThen = (1 == XmlHelper.IntOrNegativeAttribute(attack, "reset_al_after"))
+                lock_              = (1 == XmlHelper.IntOrNegativeAttribute(changeTarget, "lock")),
+                resetAggroList     = (1 == XmlHelper.IntOrNegativeAttribute(changeTarget, "reset_al_before")),
+                resetAggroListThen = (1 == XmlHelper.IntOrNegativeAttribute(changeTarget, "reset_al_after"))
             };
 
-            string type = XmlHelper.StringOrEmptyAttribute(attack, "type");
+            string type = XmlHelper.StringOrEmptyAttribute(changeTarget, "type");
             if (0 < type.Length)
             {
                 base_.type = LangUtils.StringToEnum<ActorChangeTargetProfile.Type>(type);
@@ -351,20 +351,20 @@ public static class AbilityXmlHelper
 
     public static ActorApproachProfile ApproachProfile(XmlNode data)
     {
-        XmlNode attack = data.SelectSingleNode("approach");
+        XmlNode approach = data.SelectSingleNode("approach");
         ActorApproachProfile base_ = null;
-        if (attack != null)
+        if (approach != null)
         {
             base_ = ObjectCache.New<ActorApproachProfile>();
             
-            base_.changeTargetProfile = ChangeTargetProfile(attack);
-            base_.forApproach  = ModList(attack);
-            base_.type         = GetApproachType(attack);
-            base_.attackDistance = XmlHelper.FloatOrNanAttribute(attack, "distance");
+            base_.changeTargetProfile = ChangeTargetProfile(approach);
+            base_.forApproach  = ModList(approach);
+            base_.type         = GetApproachType(approach);
+            base_.attackDistance = XmlHelper.FloatOrNanAttribute(approach, "distance");
             base_.blockAbilityCast = 1;
-            base_.jumpSize     = XmlHelper.IntOrNegativeAttribute(attack, "jump_size");
+            base_.jumpSize     = XmlHelper.IntOrNegativeAttribute(approach, "jump_size");
 
-            string animations = XmlHelper.StringOrEmptyAttribute(attack, "animations");
+            string animations = XmlHelper.StringOrEmptyAttribute(approach, "animations");
             if (0 < animations.Length)
             {
                 base_.animations = animations.Split(AbilityXmlHelper.delimiterChars);
@@ -525,18 +525,18 @@ public static class AbilityXmlHelper
 
     public static ActorDotProfile DotProfile(XmlNode data, List<String> effects)
     {
-        XmlNode attack = data.SelectSingleNode("dot");
+        XmlNode dot = data.SelectSingleNode("dot");
         ActorDotProfile base_ = null;
-        if (attack != null)
+        if (dot != null)
         {
             base_ = new ActorDotProfile
             {
-                forAttack     = ModList(attack),
-                period        = Period(attack),
-                duration      = XmlHelper.FloatOrNanAttribute(attack, "d"),
-                damageProfile = DamageProfile(attack),
-                effect        = GetActorTimeEffectWithoutDuration(effects, attack, "effect"),
-                withEffect    = XmlHelper.IntOrNegativeAttribute(attack, "with_effect")
+                forAttack     = ModList(dot),
+                period        = Period(dot),
+                duration      = XmlHelper.FloatOrNanAttribute(dot, "d"),
+                damageProfile = DamageProfile(dot),
+                effect        = GetActorTimeEffectWithoutDuration(effects, dot, "effect"),
+                withEffect    = XmlHelper.IntOrNegativeAttribute(dot, "with_effect")
             };
         }
 
