@@ -38,9 +38,8 @@ public static class AbilityXmlHelper
 
     public static ActorAnimationProfile AnimationProfile(XmlNode data)
     {
-        var ap = new ActorAnimationProfile(XmlHelper.StringOrEmptyAttribute(data, "animation"),
-                                           XmlHelper.FloatOrNanAttribute(data, "time"));
-        return ap;
+        return new ActorAnimationProfile(XmlHelper.StringOrEmptyAttribute(data, "animation"),
+                                         XmlHelper.FloatOrNanAttribute(data, "time"));
     }
 
     public static int AlwaysCrit(XmlNode data) { return XmlHelper.IntOrNegativeAttribute(data, "always_crit"); }
