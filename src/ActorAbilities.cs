@@ -174,8 +174,7 @@ public class ModificationSatelite : ActorAction, IInfluence, IInfluenceSatelite
 
     public IInfluence MakeTheSame()
     {
-        ModificationSatelite satelite = new ModificationSatelite(modification, _prefabName, _dummy, _soundId);
-        return satelite;
+        return new ModificationSatelite(modification, _prefabName, _dummy, _soundId);
     }
 
     public bool IsStackable
@@ -348,9 +347,7 @@ public class WhirlwindSatelite : ActorAction, IInfluence, IInfluenceSatelite
 	
     public IInfluence MakeTheSame()
     {
-        WhirlwindSatelite satelite = new WhirlwindSatelite();
-
-        return satelite;
+        return new WhirlwindSatelite();
     }
 
     /// <summary>

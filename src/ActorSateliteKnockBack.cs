@@ -184,8 +184,7 @@ public class ActorSateliteKnockBack : ActorActionDelay, IInfluence, IInfluenceSa
 
     public virtual IInfluence MakeTheSame()
     {
-        ActorSateliteKnockBack kb = new ActorSateliteKnockBack(_attacker, _originDirection, _profile);
-        return kb;
+        return new ActorSateliteKnockBack(_attacker, _originDirection, _profile);
     }
 
     public virtual bool IsTheSame(IInfluence affect)

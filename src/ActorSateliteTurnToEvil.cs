@@ -137,8 +137,7 @@ public class ActorSateliteTurnToEvil : ActorAction, IInfluence, IInfluenceSateli
 
     public virtual IInfluence MakeTheSame()
     {
-        ActorSateliteTurnToEvil cmd = new ActorSateliteTurnToEvil();
-        return cmd;
+        return new ActorSateliteTurnToEvil();
     }
 
     public virtual bool IsTheSame(IInfluence influence)
