@@ -41,8 +41,7 @@ public class ActorActionStunKnockUp : ActorActionDelay
 
     override protected void Handle_Update()
     {
-        float startTime = 0;
-        float t = _profile.animProfile.time - timeRest - startTime;
+        float t = _profile.animProfile.time - timeRest;
         
         float dy = _profile.height * Mathf.Sin((t * Mathf.PI) / _profile.animProfile.time);
 
