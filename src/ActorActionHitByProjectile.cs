@@ -92,7 +92,7 @@ public class ActorActionHitByProjectile : ActorActionSequence
 
     override protected void Release()
     {
-        if (2 >= (int)actionState)
+        if (actionState <= ActionState.Finished)
         {
             _actor = null;
             _target = null;
