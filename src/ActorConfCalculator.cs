@@ -64,14 +64,14 @@ public static class ActorConfCalculator
 		System.Collections.Generic.List<float> values = accumulateValues[(int)property_];
 		// Each property row holds three operator slots: index 0 adds, index 1 is a percent and
 		// index 2 overrides. NaN marks an empty slot.
-		bool noOverride = float.IsNaN(values[2]);
-		bool noAdd = float.IsNaN(values[0]);
-		bool noPercent = float.IsNaN(values[1]);
+		bool noOverride = float.IsNaN(values[(int)ActorOperator.ASSIGN]);
+		bool noAdd = float.IsNaN(values[(int)ActorOperator.ABSOLUT]);
+		bool noPercent = float.IsNaN(values[(int)ActorOperator.PERCENT]);
 		// An override replaces the value outright and skips both the add and percent steps and the
 		// curve limit.
 		if (!noOverride)
 		{
-			newConf.propertyByType(property_, values[2]);
+			newConf.propertyByType(property_, values[(int)ActorOperator.ASSIGN]);
 		}
 		else if (!noAdd || !noPercent)
 		{
@@ -80,11 +80,11 @@ public static class ActorConfCalculator
 			// rather than 17.
 			if (!noAdd)
 			{
-				value += values[0];
+				value += values[(int)ActorOperator.ABSOLUT];
 			}
 			if (!noPercent)
 			{
-				value *= 1f + values[1] / 100f;
+				value *= 1f + values[(int)ActorOperator.PERCENT] / 100f;
 			}
 			newConf.propertyByType(property_, value);
 		}
