@@ -152,9 +152,9 @@ public class AbilityButton : MonoBehaviour
 	public void Lock()
 	{
 		UnityUtils.SetVisible(this.lockButton.gameObject, true);
-		Material sharedMaterial = this.abilitySprite.renderer.material;
-		sharedMaterial.shader = Shader.Find("EpicHeroes/UI/Selection");
-		this.abilitySprite.renderer.material = sharedMaterial;
+		Material material = this.abilitySprite.renderer.material;
+		material.shader = Shader.Find("EpicHeroes/UI/Selection");
+		this.abilitySprite.renderer.material = material;
 		this.abilitySprite.Color = AbilityButton.colourOfUnavailable;
 	}
 	/// <summary>
@@ -187,9 +187,9 @@ public class AbilityButton : MonoBehaviour
 	/// </summary>
 	public void SetCooldownProgress(float cooldown, float cooldownLeft)
 	{
-		float num = cooldownLeft / cooldown;
-		this.progressBar.Value = num;
-		this.grayscaleEnabled = (num > 0f);
+		float progress = cooldownLeft / cooldown;
+		this.progressBar.Value = progress;
+		this.grayscaleEnabled = (progress > 0f);
 	}
 	/// <summary>
 	/// Any existing marker is replaced; a particle marker is scaled through startSize, and the
@@ -273,8 +273,8 @@ public class AbilityButton : MonoBehaviour
 			this._flashTimeLeft -= Time.deltaTime;
 			// Runs a cosine tint over flashTime; the progress bar stays hidden until the tint ends
 			// and is reset.
-			float num = Mathf.Cos(-2f * (this._flashTimeLeft / this.flashTime) + 1f) * this.maxSaturation;
-			Color color = new Color(num, num, num, 0f);
+			float tint = Mathf.Cos(-2f * (this._flashTimeLeft / this.flashTime) + 1f) * this.maxSaturation;
+			Color color = new Color(tint, tint, tint, 0f);
 			this._imageMaterial.SetColor("_TintColor", color);
 			if (this._flashTimeLeft < 0f)
 			{
@@ -286,8 +286,8 @@ public class AbilityButton : MonoBehaviour
 		{
 			this._resizeTimeLeft -= Time.deltaTime;
 			// Pulses the icon scale by up to maxSize-1 and then snaps it back to 1.
-			float num2 = Mathf.Cos(-2f * (this._resizeTimeLeft / this.resizeTime) + 1f) * (this.maxSize - 1f) + 1f;
-			this._imageTransform.localScale = new Vector3(num2, num2, 1f);
+			float scale = Mathf.Cos(-2f * (this._resizeTimeLeft / this.resizeTime) + 1f) * (this.maxSize - 1f) + 1f;
+			this._imageTransform.localScale = new Vector3(scale, scale, 1f);
 			if (this._resizeTimeLeft < 0f)
 			{
 				this._imageTransform.localScale = Vector3.one;
