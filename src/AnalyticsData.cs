@@ -92,14 +92,14 @@ public class AnalyticsData : Entity
 		{
 			return;
 		}
-		int num = villageIndex - 1;
+		int index = villageIndex - 1;
 		if (result == BattleResult.Win)
 		{
-			this.perVillageWins[num]++;
+			this.perVillageWins[index]++;
 		}
 		else if (result == BattleResult.Lose)
 		{
-            this.perVillageLoses[num]++;
+            this.perVillageLoses[index]++;
 		}
 		// Both packed strings are rebuilt in full after every result so the serialized copy always
 		// matches the arrays.
@@ -121,8 +121,8 @@ public class AnalyticsData : Entity
 		{
 			return -1;
 		}
-		int num = villageIndex - 1;
-		return this.perVillageWins[num];
+		int index = villageIndex - 1;
+		return this.perVillageWins[index];
 	}
 
 	public int GetVillageLoses(int villageIndex)
@@ -131,8 +131,8 @@ public class AnalyticsData : Entity
 		{
 			return -1;
 		}
-		int num = villageIndex - 1;
-		return this.perVillageLoses[num];
+		int index = villageIndex - 1;
+		return this.perVillageLoses[index];
 	}
     /// <summary>
     /// A new hero or battle id starts at zero before the increment. The packed list is regenerated
