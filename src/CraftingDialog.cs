@@ -144,9 +144,9 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 				// The shortfall is rebuilt on every refresh, since currency views are recreated
 				// and counts may have changed.
 				_currencyNeeded.Clear();
-				int rarityHard = (int) newItem.GetReference().rarity;
-				int precice = _upgradeRef.hardPrices[rarityHard];
-				foreach (var c in _upgradeRef.currencies [rarityHard])
+				int rarityIndex = (int) newItem.GetReference().rarity;
+				int precice = _upgradeRef.hardPrices[rarityIndex];
+				foreach (var c in _upgradeRef.currencies [rarityIndex])
 				{
 					GameObject go = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "CurrencyView");
 					CurrencyView currencyView = go.GetComponent<CurrencyView>();
@@ -204,8 +204,8 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 				hardButton.SetProbability(100);
 
 				CurrencyDialogButton softButton = GetButton("soft").GetComponent<CurrencyDialogButton>();
-				softButton.SetPrice(_upgradeRef.softPrices[rarityHard]);
-				softButton.SetProbability(_upgradeRef.softProbabilities[rarityHard]);
+				softButton.SetPrice(_upgradeRef.softPrices[rarityIndex]);
+				softButton.SetProbability(_upgradeRef.softProbabilities[rarityIndex]);
 				
 				CheckResources();
 			}
@@ -266,8 +266,8 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 		
 		// The premium price is rebuilt from the remaining shortfall instead of reduced by the
 		// purchase price, so it stays equal to what OnButtonPressed will charge.
-		int rarityHard = (int) _currentItem.GetReference().rarity;
-		int precice = _upgradeRef.hardPrices[rarityHard];
+		int rarityIndex = (int) _currentItem.GetReference().rarity;
+		int precice = _upgradeRef.hardPrices[rarityIndex];
 		foreach (var item in _currencyNeeded)
 		{
 			precice += item.Key.price*item.Value;
@@ -467,9 +467,9 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 	// Улучшение предмета.
 	protected sealed override void OnButtonPressed(string buttonID)
 	{
-		int rarityHard = (int) _currentItem.GetReference().rarity;
+		int rarityIndex = (int) _currentItem.GetReference().rarity;
 		// HARD.
-		GameAnalytics.Log_ITEM_UPGRADE_TAP(_currentItem, (int)_currentItem.upgrade, (buttonID == "hard") ? _upgradeRef.hardPrices[rarityHard] : _upgradeRef.softPrices[rarityHard], (buttonID == "hard"));
+		GameAnalytics.Log_ITEM_UPGRADE_TAP(_currentItem, (int)_currentItem.upgrade, (buttonID == "hard") ? _upgradeRef.hardPrices[rarityIndex] : _upgradeRef.softPrices[rarityIndex], (buttonID == "hard"));
 		if (_app.coreCtx.isTutorial)
 		{
 			GameAnalytics.Log_TUTORIAL_ACTION(Tutorial.TutorialEvent._16_UPGRADE_TAP);
@@ -485,7 +485,7 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 			}
 			// The same total as shown on the premium button: base price plus every pack still
 			// missing.
-			precice = _upgradeRef.hardPrices[rarityHard] + precice;
+			precice = _upgradeRef.hardPrices[rarityIndex] + precice;
 
 			if (StandardDialog.CanBuyDialog(_app, true, precice, "Upgrade Reagent purchase"))
 			{
@@ -499,18 +499,18 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 				}
 				_currencyNeeded.Clear();
 
-				TryUpgradeItem(rarityHard, true, _upgradeRef.hardPrices[rarityHard], "hard");
+				TryUpgradeItem(rarityIndex, true, _upgradeRef.hardPrices[rarityIndex], "hard");
 			}
 		}
 		// SOFT
 		else if (buttonID == "soft")
 		{
-			if (StandardDialog.CanBuyDialog(_app, false, _upgradeRef.softPrices[rarityHard], "Upgrade Reagent purchase"))
+			if (StandardDialog.CanBuyDialog(_app, false, _upgradeRef.softPrices[rarityIndex], "Upgrade Reagent purchase"))
 			{
 				// Random.Range with ints excludes the upper bound and returns 0..99, so a
 				// probability of 100 always succeeds and 0 never does.
-				bool goodProbability = _upgradeRef.softProbabilities[rarityHard] > UnityEngine.Random.Range(0, 100);
-				TryUpgradeItem(rarityHard, goodProbability, _upgradeRef.softPrices[rarityHard], "soft");
+				bool goodProbability = _upgradeRef.softProbabilities[rarityIndex] > UnityEngine.Random.Range(0, 100);
+				TryUpgradeItem(rarityIndex, goodProbability, _upgradeRef.softPrices[rarityIndex], "soft");
 			}
 		}
 	}
