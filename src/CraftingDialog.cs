@@ -1185,11 +1185,11 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 			float factor = _time/_duration;
 			// The scale moves linearly from 0 to 1 when showing and from 1 to 0 when hiding,
 			// clamped to that range.
-			float angle = (_show ? factor : 1.0f - factor);
-			angle = Mathf.Clamp01(angle);
+			float scale = (_show ? factor : 1.0f - factor);
+			scale = Mathf.Clamp01(scale);
 			foreach (Transform t in _transforms)
 			{
-				t.localScale = new Vector3(angle, angle, 1);
+				t.localScale = new Vector3(scale, scale, 1);
 			}
 			if (factor >= 1)
 			{
