@@ -827,8 +827,8 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 
 		private void SmoothTangents(AnimationCurve curve)
 		{
-			for (int index = curve.length,
-			     i = 0; i < index; i++)
+			for (int keyCount = curve.length,
+			     i = 0; i < keyCount; i++)
 			{
 				curve.SmoothTangents(i, 0.0f);
 			}
