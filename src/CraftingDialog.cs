@@ -492,10 +492,10 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 				// Начисляем деньги на аккаунт.
 				foreach (var item in _currencyNeeded)
 				{
-					int multi = item.Key.multiplier*item.Value;
+					int boughtAmount = item.Key.multiplier*item.Value;
 					int price = item.Key.price*item.Value;
-					_app.coreCtx.player.AddCurrency(multi, item.Key.id);
-					GameAnalytics.Log_UPGRADE_REAGENT_PURCHASE_SUCCESS(_currentItem, (int)_currentItem.upgrade, item.Key.id, (int)multi, price);
+					_app.coreCtx.player.AddCurrency(boughtAmount, item.Key.id);
+					GameAnalytics.Log_UPGRADE_REAGENT_PURCHASE_SUCCESS(_currentItem, (int)_currentItem.upgrade, item.Key.id, (int)boughtAmount, price);
 				}
 				_currencyNeeded.Clear();
 
