@@ -336,16 +336,16 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 		//    Появляется звезда.
 		//    Падает itemUpgradeDrop.
 		//    Появляется текст.
-		ActionAccord accord1 = new ActionAccord(new Action_MoveCurrenciesToStar(_app, componentsAlligner, 1.0f, GetStarPosition()),
+		ActionAccord starAccord = new ActionAccord(new Action_MoveCurrenciesToStar(_app, componentsAlligner, 1.0f, GetStarPosition()),
 																							new Action_AnimateUpgradeStar(_app, GetStarPosition(), upgradeStar),
 																							new Action_OldItemDropFromTop(_app, this, oldItemDrop));
 		// The success text is shown only when the new level is below the maximum; at the maximum
 		// the item slides to the middle instead.
 		if ((int)oldItemView.metaItem.item.upgrade < Reference.cache.upgradeRefs.Count)
 		{
-			accord1.Add(new Action_AnimateResult(upgradeResultText, true));
+			starAccord.Add(new Action_AnimateResult(upgradeResultText, true));
 		}
-		sequence.Add(accord1);
+		sequence.Add(starAccord);
 		// 4. Старый предмет заменяется на идентичный нвоому с анимацией.
 		//    Через 3 секунды -- Анимация улетания звезды.
 		sequence.Add(new Action_PostUpgradeStar(_app, this));
@@ -371,11 +371,11 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 			// 6. Текст исчезает.
 			sequence.Add(new Action_HideResult(upgradeResultText));
 			// 7. Скрываются старые валюты, показываются новые. Исчезает оверлей.
-			ActionSequence seq1 = new ActionSequence(new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, false),
+			ActionSequence renewCurrenciesSequence = new ActionSequence(new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, false),
 																								new Action_RenewCurrencies(_app, this),
 																								new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, true));
 
-			ActionAccord accord = new ActionAccord(seq1, new Action_ShowUpgradeOverlay(_app, upgradeOverlayButton, 0.35f, false));
+			ActionAccord accord = new ActionAccord(renewCurrenciesSequence, new Action_ShowUpgradeOverlay(_app, upgradeOverlayButton, 0.35f, false));
 			sequence.Add(accord);
 		}
 
@@ -419,11 +419,11 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 		// 4. Текст исчезает.
 		sequence.Add(new Action_HideResult(upgradeResultText));
 		// 5. Скрываются старые валюты, показываются новые. Исчезает оверлей.
-		ActionSequence seq1 = new ActionSequence(new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, false),
+		ActionSequence renewCurrenciesSequence = new ActionSequence(new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, false),
 																							new Action_RenewCurrencies(_app, this),
 																							new Action_ShowCurrencies(_app, componentsAlligner, 0.25f, true));
 
-		ActionAccord accord = new ActionAccord(seq1, new Action_ShowUpgradeOverlay(_app, upgradeOverlayButton, 0.35f, false));
+		ActionAccord accord = new ActionAccord(renewCurrenciesSequence, new Action_ShowUpgradeOverlay(_app, upgradeOverlayButton, 0.35f, false));
 		sequence.Add(accord);
 
 		sequence.Add(new ActionCall(delegate
