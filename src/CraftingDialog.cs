@@ -495,7 +495,7 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 					int boughtAmount = item.Key.multiplier*item.Value;
 					int price = item.Key.price*item.Value;
 					_app.coreCtx.player.AddCurrency(boughtAmount, item.Key.id);
-					GameAnalytics.Log_UPGRADE_REAGENT_PURCHASE_SUCCESS(_currentItem, (int)_currentItem.upgrade, item.Key.id, (int)boughtAmount, price);
+					GameAnalytics.Log_UPGRADE_REAGENT_PURCHASE_SUCCESS(_currentItem, (int)_currentItem.upgrade, item.Key.id, boughtAmount, price);
 				}
 				_currencyNeeded.Clear();
 
