@@ -858,11 +858,11 @@ public class CoreContext
 		// it with level - 1, so a pack level of 0 or below, or one above the table size, would
 		// throw.
 		_generalSpeedUpTrainingCost = new List<int>(Reference.cache.heroLevelRefs.Count);
-		int cheapest = 0;
-		_generalSpeedUpTrainingCost.Add(cheapest);
+		int cumulativeCost = 0;
+		_generalSpeedUpTrainingCost.Add(cumulativeCost);
 		for( int i=1; i<Reference.cache.heroLevelRefs.Count; ++i ) {
-			cheapest = cheapest + CalculateFinishNowPrice((float)Reference.cache.heroLevelRefs[i].timeSec);
-			_generalSpeedUpTrainingCost.Add(cheapest);
+			cumulativeCost = cumulativeCost + CalculateFinishNowPrice((float)Reference.cache.heroLevelRefs[i].timeSec);
+			_generalSpeedUpTrainingCost.Add(cumulativeCost);
 		}
 	}
 
