@@ -190,8 +190,8 @@ public class CoreContext
 		// highest hero at level 9 and a pack at level 3, UNCOMMON gives 4 and RARE gives 9.
 		case HeroPackRef.PackRarity.UNCOMMON: {
 				int level = heroPackRef.level;
-				foreach (Hero iterator in heroes) {
-					int halfLevel = iterator.level / 2;
+				foreach (Hero hero in heroes) {
+					int halfLevel = hero.level / 2;
 					if (halfLevel > level)
 						level = halfLevel;
 				}
@@ -199,9 +199,9 @@ public class CoreContext
 			}
 		case HeroPackRef.PackRarity.RARE: {
 				int level = heroPackRef.level;
-				foreach (Hero iterator in heroes) {
-					if (iterator.level > level)
-						level = iterator.level;
+				foreach (Hero hero in heroes) {
+					if (hero.level > level)
+						level = hero.level;
 				}
 				return level;			
 			}
