@@ -77,14 +77,14 @@ public class DialogButton : MonoBehaviour
 
     // private variables
 	private SpriteText _titleSprite = null;
-    private ButtonProcessor _uiButton = null;
+    private ButtonProcessor _buttonProcessor = null;
 
     // getters
     public ButtonProcessor buttonProcessor
     {
         get
         {
-            return _uiButton;
+            return _buttonProcessor;
         }
     }
 
@@ -96,8 +96,8 @@ public class DialogButton : MonoBehaviour
     {
         _titleSprite = this.gameObject.GetComponentInChildren<SpriteText>();
 
-        _uiButton = GetComponent<ButtonProcessor>();
-        _uiButton.OnButtonPressed += UsualButtonPress;
+        _buttonProcessor = GetComponent<ButtonProcessor>();
+        _buttonProcessor.OnButtonPressed += UsualButtonPress;
     }
 
     // listeners
