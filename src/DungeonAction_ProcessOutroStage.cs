@@ -138,8 +138,8 @@ public class DungeonAction_ProcessOutroStage : ActionSequence
 
     private void HandleGoToPreviewHeroPack()
     {
-        Hero actor = _ctx.processes.Get<ActorsSpawner>().previewHero;
-        if (actor != null)
+        Hero previewHero = _ctx.processes.Get<ActorsSpawner>().previewHero;
+        if (previewHero != null)
         {
         }
         else
