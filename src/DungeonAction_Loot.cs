@@ -116,18 +116,18 @@ public class DungeonAction_Loot : ActionSequence
 		Add(new ActionAccord(cmds));
 
 		//Блинкаем после ожидания
-		var f = new ActionSequence();
+		var collectionTimeout = new ActionSequence();
 		// Blinking is placed to end exactly when the collection delay ends, e.g. 5 s collection
 		// and 2 s blink start the blink at 3 s.
-		f.Add(new ActionDelaySec(App.Conf().loot.delayForCollectionSec - App.Conf().loot.blinkingDuration));
-		f.Add(new DungeonAction_BlinkLoot(_ctx));
-		f.Add(new ActionDelaySec(App.Conf().loot.blinkingDuration));
-		f.Add(new ActionCall(() => lootResolver.GetAllRestLoot()));
+		collectionTimeout.Add(new ActionDelaySec(App.Conf().loot.delayForCollectionSec - App.Conf().loot.blinkingDuration));
+		collectionTimeout.Add(new DungeonAction_BlinkLoot(_ctx));
+		collectionTimeout.Add(new ActionDelaySec(App.Conf().loot.blinkingDuration));
+		collectionTimeout.Add(new ActionCall(() => lootResolver.GetAllRestLoot()));
 
 		//ожидаем пока лут остануться
 		var waitFirst = new ActionWaitFirst();
 		waitFirst.Add( new DungeonAction_CheckAmountLoot( _ctx ));
-		waitFirst.Add(f);
+		waitFirst.Add(collectionTimeout);
 
 		Add(waitFirst);
 
