@@ -20,7 +20,6 @@ public class ChargeSatelite: EffectSatelite
 
     public override IInfluence MakeTheSame()
     {
-        ChargeSatelite copy = new ChargeSatelite(_prefab, _dummy, _autoFinish){parent = parent};
-        return copy;
+        return new ChargeSatelite(_prefab, _dummy, _autoFinish){parent = parent};
     }
 }
