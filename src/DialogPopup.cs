@@ -15,9 +15,7 @@ public class DialogPopup : MonoBehaviour
         EZScreenPlacement ezsp = dialogGo.GetComponent<EZScreenPlacement>();
         ezsp.RenderCamera = GameObject.Find("UICamera").GetComponent<Camera>();
 
-        DialogPopup popup = dialogGo.AddComponent<DialogPopup>();
-
-        return popup;
+        return dialogGo.AddComponent<DialogPopup>();
     }
 
     void Awake()
