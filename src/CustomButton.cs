@@ -163,7 +163,7 @@ public class CustomButton : MonoBehaviour
     {
         GameObject buttonPrefab = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "CustomButton");
         // Each call loads a new prefab instance, so every button is a separate object.
-        CustomButton button = buttonPrefab.GetComponent<CustomButton>() as CustomButton;
+        CustomButton button = buttonPrefab.GetComponent<CustomButton>();
         button._size = size;
         button._colour = colour;
         button.SetText(localizedTitle);
