@@ -37,7 +37,7 @@ public class DungeonAction_FireDemonStoneStage : ActionSequence
 		_stoneStageBuff = ( _number + 1 ) % _state.stoneStageEnragePeriod == 0 ?  _state.stoneStageBuff3 : _state.stoneStageBuff;
 		ar.abilityResolver.ApplyAbility(_stoneStageBuff, _boss);
 
-		_boss.GetView().SetConstantHighlight(new Color(0.3f, 0.3f, 0.3f, 1f), 2);
+		_boss.GetView().SetConstantHighlight(new Color(0.3f, 0.3f, 0.3f, 1f), (int)Highlight.BOSS_WAVE);
 
 		Add( new ActionDelaySec(_state.stoneStageDuration));
 		Add(new DungeonAction_ActorWaitTimeForCast(_ctx, _boss));
@@ -59,7 +59,7 @@ public class DungeonAction_FireDemonStoneStage : ActionSequence
 					ar.abilityResolver.RemoveAllTimeSatelites<ModificationSatelite>(_boss, _stoneStageBuff);
 				}
 
-				_boss.GetView().SetConstantHighlight(Color.black, 2);
+				_boss.GetView().SetConstantHighlight(Color.black, (int)Highlight.BOSS_WAVE);
 
 				ar.abilityResolver.RemoveAbility(_state.stomp, _boss, false, false);
 			}
