@@ -160,7 +160,7 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 					// Reagent shop items are looked up in shop config group 5; the loop assumes
 					// every entry there is a ReagentShopItem and that one matches each required
 					// currency.
-					ShopConfigGroup group = _uiContext.shopConfig.groups[5];
+					ShopConfigGroup group = _uiContext.shopConfig.groups[ShopConfig.REAGENT_INDEX];
 					foreach (ShopConfigGroup.Reference item in group.itemRefs)
 					{
 						ReagentShopItem reagent = item.item as ReagentShopItem;
@@ -238,7 +238,7 @@ public class CraftingDialog : AbstractClosableButtonsDialog
 
 		CurrencyRef cref = Reference.Find<CurrencyRef>(currency.refId);
 		ReagentShopItem necessaryCurrency = null;
-		ShopConfigGroup group = _uiContext.shopConfig.groups[5];
+		ShopConfigGroup group = _uiContext.shopConfig.groups[ShopConfig.REAGENT_INDEX];
 		foreach (ShopConfigGroup.Reference item in group.itemRefs)
 		{
 			ReagentShopItem reagent = item.item as ReagentShopItem;
