@@ -141,10 +141,10 @@ public class ChallengesPlayersDialog : AbstractClosableButtonsDialog
 		int maxLength = 15;
 		string nameTitle = _app.socialHandler.username;
 		// Keeps 15 characters and adds an ellipsis, so a 20-character name shows as 15 characters
-		// plus "...". The literal 15 in Substring must stay equal to maxLength.
+		// plus "...".
 		if(maxLength< nameTitle.Length)
 		{
-			nameTitle = nameTitle.Substring(0,15)+"...";
+			nameTitle = nameTitle.Substring(0,maxLength)+"...";
 		}
 		playerNameLabel.Text = nameTitle;
 		_friendsList = _app.socialHandler.GetFriendsForChallengeByLeaderboard (leaderboard, leaderboardStars);
