@@ -189,21 +189,21 @@ public class Item : Entity, IEquippable
 		var rarityIndex = (int)GetReference().rarity;
 		foreach ( var c in upgradeRef.currencies[rarityIndex] )
 		{
-			var cr = Reference.Find<CurrencyRef>(c.refId);
-			ReagentShopItem it = null;
-			ShopConfigGroup gr = core.app.uiCtx.shopConfig.groups[5];
-			foreach ( var r in gr.itemRefs )
+			var currencyRef = Reference.Find<CurrencyRef>(c.refId);
+			ReagentShopItem foundReagentItem = null;
+			ShopConfigGroup reagentGroup = core.app.uiCtx.shopConfig.groups[5];
+			foreach ( var r in reagentGroup.itemRefs )
 			{
-				var la = r.item as ReagentShopItem;
-				if ( la.id == cr.id )
+				var reagentItem = r.item as ReagentShopItem;
+				if ( reagentItem.id == currencyRef.id )
 				{
-					it = la;
+					foundReagentItem = reagentItem;
 					break;
 				}
 			}
-			int cost = core.player.GetCurrency(cr.id);
-			int amount = c.amount;
-			if ( cost < amount )
+			int ownedAmount = core.player.GetCurrency(currencyRef.id);
+			int requiredAmount = c.amount;
+			if ( ownedAmount < requiredAmount )
 				return false;
 		}
 
