@@ -191,7 +191,7 @@ public class Item : Entity, IEquippable
 		{
 			var currencyRef = Reference.Find<CurrencyRef>(c.refId);
 			ReagentShopItem foundReagentItem = null;
-			ShopConfigGroup reagentGroup = core.app.uiCtx.shopConfig.groups[5];
+			ShopConfigGroup reagentGroup = core.app.uiCtx.shopConfig.groups[ShopConfig.REAGENT_INDEX];
 			foreach ( var r in reagentGroup.itemRefs )
 			{
 				var reagentItem = r.item as ReagentShopItem;
