@@ -199,8 +199,7 @@ public class ItemsToFuse : MonoBehaviour
 		{
 			progressBar.SetItem(_item.item, _item.coreContext);
 		}
-		RunicItem.UpgradeResult res = progressBar.AddXp(ItemStateCalculator.GetItemXp(metaItem.item));
-		return res;
+		return progressBar.AddXp(ItemStateCalculator.GetItemXp(metaItem.item));
 	}
 	//---------------------------------------------------------------------
 	public void Clear ()
