@@ -296,7 +296,6 @@ public static class ItemStateCalculator
     public static int GetItemXp(Item item)
     {
         // XP is looked up by rarity and upgrade level. Both must be within the configured tables.
-        int xp = Reference.cache.rarityRefs[(int)item.GetReference().rarity].itemXp[(int)item.upgrade];
-        return xp;
+        return Reference.cache.rarityRefs[(int)item.GetReference().rarity].itemXp[(int)item.upgrade];
     }
 }
