@@ -654,9 +654,7 @@ public class ItemsList : MonoBehaviour
 	
 	private bool FilterPassed_CHEAT_Runic(MetaItem metaItem)
 	{
-		bool runic = metaItem.state.Has(MetaItem.State.RUNIC);
-
-		return runic;
+		return metaItem.state.Has(MetaItem.State.RUNIC);
 	}
 	
 	private void Handle_BuyItemPressed(MetaItem metaItem)
