@@ -652,7 +652,7 @@ public class ItemsScreenGui : MonoBehaviour {
                     shopItem = null,
                     item = null,
                 }, _coreCtx));
-                var itemsGroup = this._shopConfigProvider.shopConfig.groups[7];
+                var itemsGroup = this._shopConfigProvider.shopConfig.groups[(int)ShopGroup.ITEMS];
                 foreach (var item in itemsGroup.itemRefs)
                 {
                     ItemShopItem shopItem = item.item as ItemShopItem;
@@ -666,7 +666,7 @@ public class ItemsScreenGui : MonoBehaviour {
                     }, _coreCtx));
                 }
 
-                var boxesGroup = this._shopConfigProvider.shopConfig.groups[6];
+                var boxesGroup = this._shopConfigProvider.shopConfig.groups[(int)ShopGroup.BOXES];
                 foreach (var item in boxesGroup.itemRefs)
                 {
                     BoxShopItem shopItem = item.item as BoxShopItem;
@@ -704,7 +704,7 @@ public class ItemsScreenGui : MonoBehaviour {
                     }, _coreCtx));
                 }
 
-                var itemsRunicGroup = this._shopConfigProvider.shopConfig.groups[11];
+                var itemsRunicGroup = this._shopConfigProvider.shopConfig.groups[(int)ShopGroup.RUNIC_ITEMS];
                 foreach (var item in itemsRunicGroup.itemRefs)
                 {
                     RunicItemShopItem shopItem = item.item as RunicItemShopItem;
