@@ -164,7 +164,7 @@ public class DungeonLootResolver : GameProcess
         // reachable.
         var lootCount = UnityEngine.Random.Range(_ctx.currentBattle.battleRef.minAmount, _ctx.currentBattle.battleRef.maxAmount + 1);
 
-        var tmp = new List<CombatStage>();
+        var stageBag = new List<CombatStage>();
         var combatsForRandomPlacementItems = combats;
         // Fixed items go to the first stage outside the tutorial, so random items are spread only
         // over the later stages whenever fixed items exist and there is more than one stage.
@@ -178,7 +178,7 @@ public class DungeonLootResolver : GameProcess
             var ir = GetItemRef(lootConf);
             if (null != ir)
             {
-                var reward = _lootForCombats[RandomUtils.GetUniqueElement(tmp, combatsForRandomPlacementItems)];
+                var reward = _lootForCombats[RandomUtils.GetUniqueElement(stageBag, combatsForRandomPlacementItems)];
                 reward.items.Add(new DungeonLoot.IItem(ir, false));
             }
         }
@@ -187,9 +187,9 @@ public class DungeonLootResolver : GameProcess
         var posisponedReward = _lootForCombats[combats[posForPostponedItems]];
         if (null != lootConf.items)
         {
-            foreach (var its in lootConf.items) // place all posponed items in separate combat as loot
+            foreach (var itemRef in lootConf.items) // place all posponed items in separate combat as loot
             {
-                posisponedReward.items.Add(new DungeonLoot.IItem(its, false));
+                posisponedReward.items.Add(new DungeonLoot.IItem(itemRef, false));
             }
         }
     }
@@ -277,13 +277,13 @@ public class DungeonLootResolver : GameProcess
         var lootConf = _ctx.currentBattle.battleRef.lootConf;
         var lootCount = UnityEngine.Random.Range(_ctx.currentBattle.battleRef.minBag, _ctx.currentBattle.battleRef.maxBag + 1);
 
-        var tmp = new List<CombatStage>();
+        var stageBag = new List<CombatStage>();
         for (int i = 0; i < lootCount; ++i) // randomly place all currencies into combat stages
         {
             var cr = GetCurrencyRef(lootConf);
             if (null != cr)
             {
-                var reward = _lootForCombats[RandomUtils.GetUniqueElement(tmp, combats)];
+                var reward = _lootForCombats[RandomUtils.GetUniqueElement(stageBag, combats)];
                 // The +1 makes maxInBag reachable. The float overload on the next line then picks
                 // a value between half and the full amount, for example 10 becomes somewhere in
                 // 5..10.
@@ -294,9 +294,9 @@ public class DungeonLootResolver : GameProcess
                 var newAmount = amount * _ctx.app.conf.loot.transitionCurrenciesRewardPart;
                 // The transition bag uses a currency one rarity lower than the dropped one, and
                 // rarity 0 stays at 0.
-                var cur = GetCurrencyRefByRarity(Mathf.Max(0, (int)cr.rarity - 1));
+                var transitionCurrencyRef = GetCurrencyRefByRarity(Mathf.Max(0, (int)cr.rarity - 1));
                 // Each transition bag is worth at least 1 after the multiplier is applied.
-                currenciesForTransition.Add(new DungeonLoot.Currency(cur.id, Mathf.Max(1, Mathf.CeilToInt(newAmount * cur.lootMultiplier)), false));
+                currenciesForTransition.Add(new DungeonLoot.Currency(transitionCurrencyRef.id, Mathf.Max(1, Mathf.CeilToInt(newAmount * transitionCurrencyRef.lootMultiplier)), false));
                 amountCurrenciesForTransition++;
             }
         }
