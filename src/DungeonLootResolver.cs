@@ -113,8 +113,7 @@ public class DungeonLootResolver : GameProcess
         }
         // The int overload of Random.Range excludes Count, so every collected ref can be picked.
         // An empty list gives null.
-        var itemRef = 0 < _tmpLootRefs.Count ? _tmpLootRefs[UnityEngine.Random.Range(0, _tmpLootRefs.Count)] : null;
-        return itemRef;
+        return 0 < _tmpLootRefs.Count ? _tmpLootRefs[UnityEngine.Random.Range(0, _tmpLootRefs.Count)] : null;
     }
 
     private LootTableRewardRef GetPossibleReward(BattleRef.LootConf lootConf)
@@ -243,8 +242,7 @@ public class DungeonLootResolver : GameProcess
 
     private void AddSoftToLoot(CombatStage[] combats)
     {
-        var info = _ctx.currentBattle;
-        var baseDropSoft = info.battleRef.softReward * GetSoftRate() / 100f;
+        var baseDropSoft = _ctx.currentBattle.battleRef.softReward * GetSoftRate() / 100f;
 
         var missionSalary = _ctx.app.conf.loot.missionSoftRewardPart;
         var transitionSalary = _ctx.app.conf.loot.transitionSoftRewardPart;
@@ -320,8 +318,7 @@ public class DungeonLootResolver : GameProcess
         {
             if (ec.GetReference() is EventCurrencyRef)
             {
-                var lo = new DungeonLoot.Currency(ec.refId, Mathf.CeilToInt(ec.amount * eventCurrencyMultiplier), false);
-                lastCombatLoot.currencies.Add(lo);
+                lastCombatLoot.currencies.Add(new DungeonLoot.Currency(ec.refId, Mathf.CeilToInt(ec.amount * eventCurrencyMultiplier), false));
             }
             else
             {
