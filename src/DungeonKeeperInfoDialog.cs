@@ -30,12 +30,12 @@ public class DungeonKeeperInfoDialog : AbstractClosableButtonsDialog
         RewardRef[] rewardRefs = EventRef.GetPossibleRewards(currentEvent.eventRef, currentEvent.GetSpecific().tierStartedWith).ToArray();
         var itemsInventory = new List<RewardRef>();
         
-        var excludedItems = new List<RewardRef>();
+        var rewardBag = new List<RewardRef>();
 		// Draws each reward once, without repeats, skipping hero packs for heroes already owned;
 		// fewer than four may remain.
 		for (int i = 0; i < rewardRefs.Length; i++)
         {
-            RewardRef reward = RandomUtils.GetUniqueElement(excludedItems, rewardRefs);
+            RewardRef reward = RandomUtils.GetUniqueElement(rewardBag, rewardRefs);
             if (reward.type == RewardRef.RewardType.HERO_PACK)
                 if(_app.coreCtx.IsThereHero(reward.rewardId))
                     continue;

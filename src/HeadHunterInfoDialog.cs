@@ -39,13 +39,13 @@ public class HeadHunterInfoDialog : AbstractClosableButtonsDialog
 		var allItems = EventRef.GetPossibleRewards(currentEvent.eventRef, currentEvent.GetSpecific().tierStartedWith).ToArray();
 
 		var shopItems = new List<RewardRef>();
-		var removedRefs = new List<RewardRef>();
+		var rewardBag = new List<RewardRef>();
 
 		// One draw per possible reward; owned hero packs are dropped, so fewer than four may
 		// remain.
 		for (var i = 0; i < allItems.Length; i++)
 		{
-			var shopItem = RandomUtils.GetUniqueElement(removedRefs, allItems);
+			var shopItem = RandomUtils.GetUniqueElement(rewardBag, allItems);
 			if (shopItem.type == RewardRef.RewardType.HERO_PACK && _app.coreCtx.IsThereHero(shopItem.rewardId))
 				continue;
 
