@@ -84,8 +84,8 @@ public class DungeonPathfindingResolver : GameProcess
 
     private PSField GenerateField(Area border, float radius, float size)
     {
-        var tmp = border.GetCfg().location.position;
-        var borderPosition = new Vector2(tmp.x, tmp.z);
+        var borderCenter = border.GetCfg().location.position;
+        var borderPosition = new Vector2(borderCenter.x, borderCenter.z);
         var borderScale = border.GetCfg().location.scale;
 
         var field = _psContext.CalculateField(borderPosition, borderScale, radius, size, currentStaticObstacles);
@@ -419,7 +419,7 @@ public class DungeonPathfindingResolver : GameProcess
         {
             _aoePositions = _flowResolver.GetAOESpawnsForCurrentRoom();
 
-            var tmpList = new List<Area>(_aoePositions);
+            var usableAreas = new List<Area>(_aoePositions);
 
             var field = GetSmallFieldForMinRadius(false, false);
             foreach (var aoeSpawn in _aoePositions)
@@ -427,16 +427,16 @@ public class DungeonPathfindingResolver : GameProcess
                 // Spawns that fall on a wall of the smallest-radius field are dropped.
                 if (field.IsWall(field.VertexByPosition(aoeSpawn.GetCfg().location.position.CutYAxis())))
                 {
-                    tmpList.Remove(aoeSpawn);
+                    usableAreas.Remove(aoeSpawn);
                 }
             }
 
             // The first tag of each area must parse as an integer; it sets the order used by
             // FindOrderedPositionForAOECenter and matches centerNumber in
             // FindPositionByNumberForAOECenter.
-            tmpList = tmpList.OrderBy((Area a) => Convert.ToInt32(a.tags[0])).ToList();
+            usableAreas = usableAreas.OrderBy((Area a) => Convert.ToInt32(a.tags[0])).ToList();
 
-            _aoePositions = tmpList.ToArray();
+            _aoePositions = usableAreas.ToArray();
             _actorsResolver.statistics.ClearAOEBuffers();
             _aoeLastRoom = _flowResolver.currentRoomIndex;
         }
