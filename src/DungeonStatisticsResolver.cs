@@ -34,7 +34,7 @@ public class DungeonStatisticsResolver : GameProcess
 		this.ctx = ctx;
 	}
 	
-	private static Dictionary<string, int> tmpNullDictionary  = new Dictionary<string, int>();
+	private static Dictionary<string, int> emptyAbilityCounts  = new Dictionary<string, int>();
 	
 	/// <summary>
 	/// Time only adds up while checkTime is set, so pauses outside combat can be left out.
@@ -116,7 +116,7 @@ public class DungeonStatisticsResolver : GameProcess
 	public Dictionary<string, int> GetAbilities(string refId)
 	{
 		// One shared empty dictionary is returned for unknown ids, so callers must not add to it.
-		return _abilitiesCast.ContainsKey(refId) ? _abilitiesCast[refId] : tmpNullDictionary;
+		return _abilitiesCast.ContainsKey(refId) ? _abilitiesCast[refId] : emptyAbilityCounts;
 	}
 
 	public bool IsAnyAbilityUsed()
