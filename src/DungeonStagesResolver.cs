@@ -290,7 +290,7 @@ public class DungeonStagesResolver : GameProcess
 	/// </summary>
 	public int GetProgress()
 	{
-		DungeonSpawnResolver unit = ctx.processes.Get<DungeonSpawnResolver>();
+		DungeonSpawnResolver spawnResolver = ctx.processes.Get<DungeonSpawnResolver>();
 
 		float generalAmountOfCombat = 0;
 		float currentProgression = -1;
@@ -312,6 +312,6 @@ public class DungeonStagesResolver : GameProcess
 		}
 		
 		// With 4 combats, the second current and half done: floor(100 * (1 + 0.5) / 4) = 37.
-		return Mathf.FloorToInt(100f * (currentProgression + unit.currentCombatProgress) / generalAmountOfCombat);
+		return Mathf.FloorToInt(100f * (currentProgression + spawnResolver.currentCombatProgress) / generalAmountOfCombat);
 	}
 }
