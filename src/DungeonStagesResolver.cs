@@ -201,7 +201,7 @@ public class DungeonStagesResolver : GameProcess
 				if (!composition.ContainsKey(intro.GetCfg().entryRoomId)){
 					composition.Add(intro.GetCfg().entryRoomId, new List<ClassMonsterRef>());
 				}
-				monsters = composition[intro.GetCfg().entryRoomId] as List<ClassMonsterRef>; 
+				monsters = composition[intro.GetCfg().entryRoomId]; 
 			}
 
 			if (null != transition)
@@ -209,7 +209,7 @@ public class DungeonStagesResolver : GameProcess
 				if (!composition.ContainsKey(transition.GetCfg().targetRoomId)){
 					composition.Add(transition.GetCfg().targetRoomId, new List<ClassMonsterRef>());
 				}
-				monsters = composition[transition.GetCfg().targetRoomId] as List<ClassMonsterRef>; 
+				monsters = composition[transition.GetCfg().targetRoomId]; 
 			}
 			
 			CombatStage combat = stages[i] as CombatStage;
