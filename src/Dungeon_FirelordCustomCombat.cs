@@ -30,7 +30,7 @@ public partial class Dungeon_FirelordCustomCombat : ActionCreator, DungeonSpawnR
 	/// <summary>
 	/// Counts created fire/stone cycles; passed to the stone stage to choose the enrage buff.
 	/// </summary>
-	private int _numberSequence = 0;
+	private int _cycleNumber = 0;
 	private Dungeon_TutorialCustomCombat.CustomCombatState _tutorialState;
 
 
@@ -142,9 +142,9 @@ public partial class Dungeon_FirelordCustomCombat : ActionCreator, DungeonSpawnR
 	{
 		ActionSequence action = new ActionSequence();
 		// Both stages get the same cycle number; it is incremented only after both are built.
-		action.Add(new DungeonAction_FireDemonFireStage(_ctx, _state, _numberSequence));
-		action.Add(new DungeonAction_FireDemonStoneStage(_ctx, _state, _numberSequence));
-		_numberSequence++;
+		action.Add(new DungeonAction_FireDemonFireStage(_ctx, _state, _cycleNumber));
+		action.Add(new DungeonAction_FireDemonStoneStage(_ctx, _state, _cycleNumber));
+		_cycleNumber++;
 		return action;
 	}
 }

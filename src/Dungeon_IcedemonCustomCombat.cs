@@ -24,7 +24,7 @@ public class Dungeon_IcedemonCustomCombat : ActionCreator, DungeonSpawnResolver.
     }
 
     private DungeonContext _ctx;
-    private int _numberSequence = 0;
+    private int _cycleNumber = 0;
 
     private CustomCombatState _state    = new CustomCombatState();
 
@@ -99,9 +99,9 @@ public class Dungeon_IcedemonCustomCombat : ActionCreator, DungeonSpawnResolver.
     public GameAction CreateAction()
     {
         var seq = new ActionSequence();
-        seq.Add( new DungeonAction_IcedemonFireStage(_ctx, _state, _numberSequence ));
-        seq.Add(new DungeonAction_IcedemonStoneStage(_ctx, _state, _numberSequence));
-        _numberSequence++;
+        seq.Add( new DungeonAction_IcedemonFireStage(_ctx, _state, _cycleNumber ));
+        seq.Add(new DungeonAction_IcedemonStoneStage(_ctx, _state, _cycleNumber));
+        _cycleNumber++;
         return seq;
     }
 }
