@@ -62,10 +62,10 @@ public partial class Dungeon_GnollCustomCombat : DungeonSpawnResolver.ICustomCom
 		}));
 		
 		// The boss joins the fight when all its minions die or when it is hurt first.
-		ActionWaitFirst oneSkip = new ActionWaitFirst();
-		oneSkip.Add(new DungeonAction_WaitAllMonstersKilled(_ctx, _state.prespawnMonsters));
-		oneSkip.Add(new DungeonAction_ActorWaitInjuring(_ctx, _state.boss, true));
-		sequence.Add(oneSkip);
+		ActionWaitFirst waitMinionsDeadOrBossHurt = new ActionWaitFirst();
+		waitMinionsDeadOrBossHurt.Add(new DungeonAction_WaitAllMonstersKilled(_ctx, _state.prespawnMonsters));
+		waitMinionsDeadOrBossHurt.Add(new DungeonAction_ActorWaitInjuring(_ctx, _state.boss, true));
+		sequence.Add(waitMinionsDeadOrBossHurt);
 		
 		sequence.Add(new ActionCall(() => {
 			// The boss may already be dead if it was hurt enough during the minion fight.
