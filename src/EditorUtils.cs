@@ -14,7 +14,7 @@ public static class EditorUtils
     {
         // Order is child first, then each parent; within one name, tags are reversed before
         // adding.
-        var nodes = new List<string>();
+        var foundTags = new List<string>();
         var transform = node;
         while ( transform != null )
         {
@@ -25,18 +25,18 @@ public static class EditorUtils
                 // Example: "{a;b}" adds "b" then "a".
                 List<string> tags = new List<string>( LangUtils.ExtractSubtringInBrackets( nm, "{", "}" ).Split( ';' ) );
                 tags.Reverse();//from parent to child, as from specific to general
-                LangUtils.AddArray( nodes, tags.ToArray() );
+                LangUtils.AddArray( foundTags, tags.ToArray() );
             }
 
             if ( nm.Contains( "[" ) && nm.Contains( "]" ) )
             {
                 List<string> tags = new List<string>( LangUtils.ExtractSubtringInBrackets( nm, "[", "]" ).Split( ';' ) );
                 tags.Reverse();//from parent to child, as from specific to general
-                LangUtils.AddArray( nodes, tags.ToArray() );
+                LangUtils.AddArray( foundTags, tags.ToArray() );
             }
             transform = transform.parent;
         }
-        return nodes.ToArray();
+        return foundTags.ToArray();
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public static class EditorUtils
     {
         // Stops at the first object, starting with this one, whose name has { } or [ ]; braces win
         // over brackets on the same name.
-        var nodes = new List<string>();
+        var foundTags = new List<string>();
         var transform = node;
         while ( transform != null )
         {
@@ -61,19 +61,19 @@ public static class EditorUtils
             if ( nm.Contains( "{" ) && nm.Contains( "}" ) )
             {
                 // Unlike GetAllTagsUpward, order is kept as written.
-                LangUtils.AddArray( nodes, LangUtils.ExtractSubtringInBrackets( nm, "{", "}" ).Split( ';' ) );
+                LangUtils.AddArray( foundTags, LangUtils.ExtractSubtringInBrackets( nm, "{", "}" ).Split( ';' ) );
                 break;
             }
 
             if ( nm.Contains( "[" ) && nm.Contains( "]" ) )
             {
-                LangUtils.AddArray( nodes, LangUtils.ExtractSubtringInBrackets( nm, "[", "]" ).Split( ';' ) );
+                LangUtils.AddArray( foundTags, LangUtils.ExtractSubtringInBrackets( nm, "[", "]" ).Split( ';' ) );
                 break;
             }
 
             transform = transform.parent;
         }
-        return nodes.ToArray();
+        return foundTags.ToArray();
     }
 
     /// <summary>
