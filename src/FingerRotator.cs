@@ -52,10 +52,10 @@ public class FingerRotator
     {
         if (!disabled && (evt is TouchMove))
         {
-            var tmEvt = (evt as TouchMove).Position;
+            var touchPosition = (evt as TouchMove).Position;
             // Drags are followed only if they start inside the view area, which is given in screen
             // pixels.
-            if (inputArea.Contains(tmEvt))
+            if (inputArea.Contains(touchPosition))
             {
                 (evt as TouchMove).OnUpdate += Handle_FingerRotation;
             }
@@ -67,10 +67,10 @@ public class FingerRotator
         if (!disabled)
         {
 
-            var rot         = (evt as TouchMove).Delta;
+            var dragDelta   = (evt as TouchMove).Delta;
             // The drag is inverted so the model follows the finger, and it is limited to a
             // magnitude of 3.
-            inertionForce   = -rot.x;
+            inertionForce   = -dragDelta.x;
             if (inertionForce>0)
             {
                 inertionForce = Mathf.Min(3, inertionForce);
