@@ -35,11 +35,11 @@ public class FuseItemPreview : MonoBehaviour
 		
 		UnityUtils.Scale(nameText);
 		
-		var runicMeta = new RunicItem(metaRunic.item);
+		var runicCopy = new RunicItem(metaRunic.item);
 
 		
 		// Zero extra XP: the upgrade result from what the item already holds.
-		var upgradeResult = runicMeta.GetUpgradeResult(_coreContext, 0);
+		var upgradeResult = runicCopy.GetUpgradeResult(_coreContext, 0);
 		
 		UpdateItemDescription(metaRunic, upgradeResult);
 	}
@@ -78,17 +78,17 @@ public class FuseItemPreview : MonoBehaviour
 		{
 			// The upgrade is applied to a new RunicItem so metaRunic keeps its stats for the
 			// "before" side.
-			var fakeMetaRunic = new RunicItem(metaRunic.item);
+			var upgradedRunic = new RunicItem(metaRunic.item);
 			
-			fakeMetaRunic.ApplyUpgradeResult(upgradeResult, _coreContext);
-			var fakeItemProperties = new ItemProperties(fakeMetaRunic, _coreContext);
+			upgradedRunic.ApplyUpgradeResult(upgradeResult, _coreContext);
+			var fakeItemProperties = new ItemProperties(upgradedRunic, _coreContext);
 
 			// E.g. 120.4 after the upgrade against 100 now gives 20.4, shown rounded up as 21.
 			var propertyDiff = fakeItemProperties.mainPropertyValue - metaRunic.itemProperties.mainPropertyValue;
 			
 			// A gain is shown only when the preview reaches a higher level; otherwise the text
 			// without comparison is used.
-			if ((int)fakeMetaRunic.upgrade > (int)metaRunic.item.upgrade)
+			if ((int)upgradedRunic.upgrade > (int)metaRunic.item.upgrade)
 			{
 				descriptionText = Strings.GetStringFormat
 					(
