@@ -188,9 +188,9 @@ public class FuseProgressBar : MonoBehaviour
 	{
 		// The finish handler is removed before Terminate so it cannot edit _actions during the
 		// loop; the list is cleared in one step afterwards.
-		var checkArray = new List<GameAction>(_actions);
+		var actionsSnapshot = new List<GameAction>(_actions);
 
-		checkArray.ForEach(action =>
+		actionsSnapshot.ForEach(action =>
 		                   	{
 		                   		if (action.actionState == ActionState.Started)
 		                   		{
