@@ -47,17 +47,17 @@ public class ActionLoop : GameAction
         {
             // The one-frame gap stops a child that finishes instantly from restarting forever
             // within a single frame.
-            var temp = new ActionWait1Frame();
-            _waitAction = temp;
+            var frameWait = new ActionWait1Frame();
+            _waitAction = frameWait;
             
-            temp.OnFinish += (obj) =>
+            frameWait.OnFinish += (obj) =>
             {
-                if (_waitAction != temp) return;
+                if (_waitAction != frameWait) return;
                 _waitAction = null;
                 StartAction();
             };
 
-            temp.Start();
+            frameWait.Start();
         }
     }
 
