@@ -210,18 +210,18 @@ public class HeadHunterDialog : AbstractEventDialog
 					_rewardsViews[i].SetContentAnimationaly(postponedRewards.list[i]);
 					showAlphaAnimation = false;
 
-					var currencyP = postponedRewards.list[i];
-					if (currencyP.IsItem())
+					var newestReward = postponedRewards.list[i];
+					if (newestReward.IsItem())
 					{
-						var itemRef = Reference.GetIItemRef(currencyP.id);
+						var itemRef = Reference.GetIItemRef(newestReward.id);
 						if (itemRef.IsRunic())
 							BonusDeliveringDialog.ShowDialog(_app, itemRef.GetRunicRef(), 0, Strings.GetString("IDS_HH_BONUS_REWARD_TITLE"), Strings.GetString("IDS_HH_BONUS_REWARD_BUTTON"), Strings.GetString("IDS_HH_BONUS_REWARD_ADDITIONAL"));
 						else
 							BonusDeliveringDialog.ShowDialog(_app, itemRef.GetItemRef(), 0, Strings.GetString("IDS_HH_BONUS_REWARD_TITLE"), Strings.GetString("IDS_HH_BONUS_REWARD_BUTTON"), Strings.GetString("IDS_HH_BONUS_REWARD_ADDITIONAL"));
 					}
-					else if (currencyP.IsCurrency())
+					else if (newestReward.IsCurrency())
 					{
-						BonusDeliveringDialog.ShowDialog(_app, Reference.Get<BaseCurrencyRef>(currencyP.id), currencyP.amount, Strings.GetString("IDS_HH_BONUS_REWARD_TITLE"), Strings.GetString("IDS_HH_BONUS_REWARD_BUTTON"), Strings.GetString("IDS_HH_BONUS_REWARD_ADDITIONAL"));
+						BonusDeliveringDialog.ShowDialog(_app, Reference.Get<BaseCurrencyRef>(newestReward.id), newestReward.amount, Strings.GetString("IDS_HH_BONUS_REWARD_TITLE"), Strings.GetString("IDS_HH_BONUS_REWARD_BUTTON"), Strings.GetString("IDS_HH_BONUS_REWARD_ADDITIONAL"));
 					}
 				}
 				else
