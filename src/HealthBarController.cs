@@ -165,14 +165,14 @@ public class HealthBarController : CachedMonoBehaviour
 
     protected virtual Vector3 MainToUICamera(Vector3 vector)
     {
-        Vector3 vector2         = this._mainCamera.WorldToViewportPoint(vector);
+        Vector3 viewportPoint   = this._mainCamera.WorldToViewportPoint(vector);
         // A point behind the main camera is mirrored so the bar still lands on the side where the
         // target is.
-        if (vector2.z < 0f)
+        if (viewportPoint.z < 0f)
         {
-            vector2             = -vector2;
+            viewportPoint       = -viewportPoint;
         }
-        return this._uiCamera.ViewportToWorldPoint(vector2);
+        return this._uiCamera.ViewportToWorldPoint(viewportPoint);
     }
 
     protected void ConstraintPosition(ref Vector3 pos)
