@@ -71,8 +71,8 @@ public class HeroLevelUpDialog : AbstractDialog {
 
         // The 3D view is a separate prefab parented under this dialog so it is destroyed together
         // with it.
-        GameObject MyPrefab = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
-        _hero3DView = MyPrefab.GetComponent<Hero3DView> ();
+        GameObject heroViewObject = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
+        _hero3DView = heroViewObject.GetComponent<Hero3DView> ();
         _hero3DView.transform.parent = this.transform;
         _hero3DView.SetContent (_app,
             new Hero3DView.Profile () {

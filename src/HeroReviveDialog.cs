@@ -55,8 +55,8 @@ public class HeroReviveDialog : AbstractDialog {
         this.reviveButton.GetComponent<ButtonProcessor> ().OnButtonPressed += OnRevivePressed;
         this.closeButton.GetComponent<ButtonProcessor> ().OnButtonPressed += OnClosePressed;
 
-        GameObject MyPrefab = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
-        _hero3DView = MyPrefab.GetComponent<Hero3DView> ();
+        GameObject heroViewObject = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
+        _hero3DView = heroViewObject.GetComponent<Hero3DView> ();
         _hero3DView.transform.parent = this.hero3DViewBounds.transform;
         _hero3DView.SetContent (_app,
             new Hero3DView.Profile () {

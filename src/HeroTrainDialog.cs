@@ -68,8 +68,8 @@ public class HeroTrainDialog : AbstractDialog {
         this.cancelButton.GetComponent<DialogButton>().ButtonPressed += DialogButtonHandler;
         this.trainButton.GetComponent<DialogButton>().ButtonPressed += DialogButtonHandler;
 
-        GameObject MyPrefab = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
-        _hero3DView = MyPrefab.GetComponent<Hero3DView> ();
+        GameObject heroViewObject = AssetBundlesUtils.LoadAndInstantiatePrefab (App.uiPath + "Hero3DView");
+        _hero3DView = heroViewObject.GetComponent<Hero3DView> ();
         _hero3DView.transform.parent = hero3DViewBounds.transform;
         _hero3DView.SetContent (_app,
             new Hero3DView.Profile () {
