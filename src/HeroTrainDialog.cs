@@ -62,8 +62,8 @@ public class HeroTrainDialog : AbstractDialog {
 
         // timeSec is converted to ticks, 10,000,000 per second, so 90 seconds becomes 900,000,000
         // ticks.
-        TimeSpan trainTimer = new TimeSpan (nextLevel.timeSec * 10000000L);
-        this.trainTimer.Text = GlobalTimers.GetStringByTimeSpan (trainTimer , GlobalTimers.TimeFormat.DD_HH_MM_SS);
+        TimeSpan trainDuration = new TimeSpan (nextLevel.timeSec * 10000000L);
+        this.trainTimer.Text = GlobalTimers.GetStringByTimeSpan (trainDuration , GlobalTimers.TimeFormat.DD_HH_MM_SS);
 
         this.cancelButton.GetComponent<DialogButton>().ButtonPressed += DialogButtonHandler;
         this.trainButton.GetComponent<DialogButton>().ButtonPressed += DialogButtonHandler;
