@@ -39,10 +39,10 @@ public class HeroXpPortrait : MonoBehaviour
 	{
 		// The hero portrait prefab is loaded at runtime and placed at the origin of
 		// portraitOffset, so moving portraitOffset moves the portrait.
-		GameObject gameObject = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "HeroesPortraits/HeroPortrait");
-		gameObject.transform.parent = portraitOffset;
-		gameObject.transform.localPosition = Vector3.zero;
-		portrait = gameObject.GetComponent<HeroPortraitStd>();
+		GameObject portraitObject = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "HeroesPortraits/HeroPortrait");
+		portraitObject.transform.parent = portraitOffset;
+		portraitObject.transform.localPosition = Vector3.zero;
+		portrait = portraitObject.GetComponent<HeroPortraitStd>();
 		portrait.portrait.SetSize(195f, 195f);
 	}
 
@@ -249,9 +249,9 @@ public class HeroXpPortrait : MonoBehaviour
 			Keyframe[] keys = _curves.ColorA.keys;
 			foreach (Keyframe keyframe in keys)
 			{
-				Keyframe keyframe2 = keyframe;
-				keyframe2.value = 1f - keyframe2.value;
-				animationCurve.AddKey(keyframe2);
+				Keyframe invertedKey = keyframe;
+				invertedKey.value = 1f - invertedKey.value;
+				animationCurve.AddKey(invertedKey);
 			}
 			_curves.ColorA = animationCurve;
 			_curves.OnFinish += OnFinished;
@@ -293,15 +293,15 @@ public class HeroXpPortrait : MonoBehaviour
 		{
 			_flashProgress.Update();
 			_flashPortrait.Update();
-			Color white = Color.white;
+			Color labelColor = Color.white;
 			// The XP label fades out linearly over 0.5 seconds and is clamped at zero alpha.
-			float value = 1f - _time / 0.5f;
-			if (value < 0f)
+			float alpha = 1f - _time / 0.5f;
+			if (alpha < 0f)
 			{
-				value = 0f;
+				alpha = 0f;
 			}
-			white.a = value;
-			_portrait.xpLabel.SetColor(white);
+			labelColor.a = alpha;
+			_portrait.xpLabel.SetColor(labelColor);
 		}
 
 		private void OnFinished()
@@ -327,9 +327,9 @@ public class HeroXpPortrait : MonoBehaviour
 		{
 			base.Start();
 			UnityUtils.SetVisible(_portrait.darkOvelay, true);
-			UIAnimationCurves component = _portrait.darkOvelay.GetComponent<UIAnimationCurves>();
-			component.CollectElements();
-			component.Play();
+			UIAnimationCurves overlayCurves = _portrait.darkOvelay.GetComponent<UIAnimationCurves>();
+			overlayCurves.CollectElements();
+			overlayCurves.Play();
 			UnityUtils.SetVisible(_portrait.deadSymbol, true);
 			_deathAppear = _portrait.deadSymbol.GetComponent<UIAnimationCurves>();
 			_deathAppear.OnFinish += OnFinished;
@@ -385,18 +385,18 @@ public class HeroXpPortrait : MonoBehaviour
 			_rightLevelMove.CollectElements();
 			_rightLevelMove.Play();
 			UnityUtils.SetVisible(_portrait.leftLevelPlate, true);
-			UIAnimationCurves componentInChildren = _portrait.leftLevelPlate.GetComponentInChildren<UIAnimationCurves>();
-			componentInChildren.CollectElements();
-			componentInChildren.Play();
+			UIAnimationCurves curves = _portrait.leftLevelPlate.GetComponentInChildren<UIAnimationCurves>();
+			curves.CollectElements();
+			curves.Play();
 			UnityUtils.SetVisible(_portrait.messageText.gameObject, true);
 			_portrait.messageText.Text = Strings.GetString("IDS_NEED_TRAINING_LABEL");
 			_masterCurve = _portrait.messageText.GetComponent<UIAnimationCurves>();
 			_masterCurve.CollectElements();
 			_masterCurve.Play();
 			UnityUtils.SetVisible(_portrait.darkOvelay, true);
-			componentInChildren = _portrait.darkOvelay.GetComponent<UIAnimationCurves>();
-			componentInChildren.CollectElements();
-			componentInChildren.Play();
+			curves = _portrait.darkOvelay.GetComponent<UIAnimationCurves>();
+			curves.CollectElements();
+			curves.Play();
 			// The action ends when the message curve finishes. The plate, left-plate and overlay
 			// curves are expected to finish no later.
 			_masterCurve.OnFinish += OnFinished;
