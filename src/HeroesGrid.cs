@@ -56,8 +56,8 @@ public class HeroesGrid : MonoBehaviour
 	{
 		_coreContext = ctx;
 		_shopConfigProvider = shopConfigProvider;
-		List<ClassHeroRef> list = Reference.GetList<ClassHeroRef>();
-		foreach (ClassHeroRef heroRef in list)
+		List<ClassHeroRef> heroRefs = Reference.GetList<ClassHeroRef>();
+		foreach (ClassHeroRef heroRef in heroRefs)
 		{
 			HeroShopItem heroShopItem;
 			// A hero gets a cell if the store lists it and it is not hidden, or if the player
@@ -90,43 +90,43 @@ public class HeroesGrid : MonoBehaviour
 				}
 			}
 		}
-		using (List<HeroesGridItem>.Enumerator enumerator2 = Items.GetEnumerator())
+		using (List<HeroesGridItem>.Enumerator enumerator = Items.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				enumerator2.Current.UpdateState();
+				enumerator.Current.UpdateState();
 			}
 		}
-		List<HeroesGridItem> list2 = Items.FindAll((HeroesGridItem i) => !i.state.Has(HeroesGridItem.State.OWNED_BY_PLAYER)).ToList();
+		List<HeroesGridItem> notOwned = Items.FindAll((HeroesGridItem i) => !i.state.Has(HeroesGridItem.State.OWNED_BY_PLAYER)).ToList();
 		// Sorted by the absolute shop index, so a negative index orders like its positive value.
-		list2.Sort((HeroesGridItem i, HeroesGridItem j) => Math.Sign(Math.Abs(i.shopIndex) - Math.Abs(j.shopIndex)));
-		List<HeroesGridItem> list3 = Items.FindAll((HeroesGridItem i) => i.state.Has(HeroesGridItem.State.OWNED_BY_PLAYER)).ToList();
-		list3.Sort((HeroesGridItem i, HeroesGridItem j) => Math.Sign(Math.Abs(i.shopIndex) - Math.Abs(j.shopIndex)));
-		List<HeroesGridItem>[] array = new List<HeroesGridItem>[2]
+		notOwned.Sort((HeroesGridItem i, HeroesGridItem j) => Math.Sign(Math.Abs(i.shopIndex) - Math.Abs(j.shopIndex)));
+		List<HeroesGridItem> owned = Items.FindAll((HeroesGridItem i) => i.state.Has(HeroesGridItem.State.OWNED_BY_PLAYER)).ToList();
+		owned.Sort((HeroesGridItem i, HeroesGridItem j) => Math.Sign(Math.Abs(i.shopIndex) - Math.Abs(j.shopIndex)));
+		List<HeroesGridItem>[] rows = new List<HeroesGridItem>[2]
 		{
 			new List<HeroesGridItem>(),
 			new List<HeroesGridItem>()
 		};
-		LangUtils.AddCollection(array[0], list2);
-		LangUtils.AddCollection(array[1], list3);
+		LangUtils.AddCollection(rows[0], notOwned);
+		LangUtils.AddCollection(rows[1], owned);
 		// The rows are balanced to differ by at most one. With counts 7 and 2, two items move from
 		// the tail of the longer row.
-		if (Math.Abs(array[0].Count - array[1].Count) > 1)
+		if (Math.Abs(rows[0].Count - rows[1].Count) > 1)
 		{
-			int num = Mathf.Abs(array[0].Count - array[1].Count) / 2;
-			int num2 = (array[0].Count > array[1].Count) ? 0 : 1;
-			int index = 1 - num2;
-			LangUtils.AddCollection(array[index], array[num2].GetRange(array[num2].Count - num, num));
-			array[num2].RemoveRange(array[num2].Count - num, num);
+			int moveCount = Mathf.Abs(rows[0].Count - rows[1].Count) / 2;
+			int longerRow = (rows[0].Count > rows[1].Count) ? 0 : 1;
+			int shorterRow = 1 - longerRow;
+			LangUtils.AddCollection(rows[shorterRow], rows[longerRow].GetRange(rows[longerRow].Count - moveCount, moveCount));
+			rows[longerRow].RemoveRange(rows[longerRow].Count - moveCount, moveCount);
 		}
 		// Row 0 must be the longer row, because its count sets the number of columns. Row 1 gaps
 		// are then filled with the empty cell.
-		if (array[0].Count < array[1].Count)
+		if (rows[0].Count < rows[1].Count)
 		{
-			array[0].Add(array[1][array[1].Count - 1]);
-			array[1].RemoveAt(array[1].Count - 1);
+			rows[0].Add(rows[1][rows[1].Count - 1]);
+			rows[1].RemoveAt(rows[1].Count - 1);
 		}
-		FillGridContentUsingNormalizedRows(array);
+		FillGridContentUsingNormalizedRows(rows);
 	}
 
 	private bool HeroAvaiableInStore(ClassHeroRef heroRef, out HeroShopItem heroShopItem)
@@ -137,10 +137,10 @@ public class HeroesGrid : MonoBehaviour
 		ShopConfigGroup shopConfigGroup = _shopConfigProvider.shopConfig.groups[0];
 		foreach (ShopConfigGroup.Reference itemRef in shopConfigGroup.itemRefs)
 		{
-			HeroShopItem heroShopItem2 = itemRef.item as HeroShopItem;
-			if (heroShopItem2.id == heroRef.id)
+			HeroShopItem candidate = itemRef.item as HeroShopItem;
+			if (candidate.id == heroRef.id)
 			{
-				heroShopItem = heroShopItem2;
+				heroShopItem = candidate;
 				break;
 			}
 		}
@@ -163,11 +163,11 @@ public class HeroesGrid : MonoBehaviour
 		int count = rows[0].Count;
 		for (int i = 0; i < count; i++)
 		{
-			UIListItemContainer uIListItemContainer = new GameObject("columnContainer").AddComponent<UIListItemContainer>();
-			uIListItemContainer.gameObject.layer = UIContext.UI_LAYER_ID;
+			UIListItemContainer columnContainer = new GameObject("columnContainer").AddComponent<UIListItemContainer>();
+			columnContainer.gameObject.layer = UIContext.UI_LAYER_ID;
 			HeroesGridColumn heroesGridColumn = new GameObject("column").AddComponent<HeroesGridColumn>();
 			heroesGridColumn.gameObject.layer = UIContext.UI_LAYER_ID;
-			heroesGridColumn.transform.parent = uIListItemContainer.transform;
+			heroesGridColumn.transform.parent = columnContainer.transform;
 			heroesGridColumn.transform.localPosition = Vector3.zero;
 			if (i < rows[1].Count)
 			{
@@ -194,14 +194,14 @@ public class HeroesGrid : MonoBehaviour
 			// depends on this.
 			heroesGridColumn.AddItem(rows[0][i].gui);
 			rows[0][i].columnIndexInScrollist = i;
-			uIListItemContainer.ScanChildren();
-			Grid.InsertItem(uIListItemContainer, i);
+			columnContainer.ScanChildren();
+			Grid.InsertItem(columnContainer, i);
 		}
 		Grid.RepositionItems();
-		float num = RewardItemsScrollList.TotalScrollListWidth(Grid);
+		float contentWidth = RewardItemsScrollList.TotalScrollListWidth(Grid);
 		// The visible width never exceeds the content width, so a short grid does not show empty
 		// scroll space.
-		Grid.viewableArea.x = Mathf.Min(UIScreen.GetEZWidth(), num);
+		Grid.viewableArea.x = Mathf.Min(UIScreen.GetEZWidth(), contentWidth);
 		// The camera update waits two frames, letting the repositioned items settle first.
 		new ActionSequence(new ActionWait1Frame(), new ActionWait1Frame(), new ActionCall(delegate
 		{
