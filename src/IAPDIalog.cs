@@ -225,13 +225,13 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
     /// <param name="price">Out param that return maximum of the shop items</param>
     public static void GetPriceByCurrencyShopItem(CurrencyShopItem iap, out string currencyCode, out float price)
     {
-        CInAppPurchaseProduct[] temp = ICInAppPurchase.GetInstance().GetAvailableProducts();
+        CInAppPurchaseProduct[] availableProducts = ICInAppPurchase.GetInstance().GetAvailableProducts();
 
         currencyCode = string.Empty;
         price = 0;
-        if (temp != null && !System.String.IsNullOrEmpty(iap.productId))
+        if (availableProducts != null && !System.String.IsNullOrEmpty(iap.productId))
         {
-            foreach (CInAppPurchaseProduct product in temp)
+            foreach (CInAppPurchaseProduct product in availableProducts)
             {
                 if (product.GetProductIdentifier().Equals(iap.productId))
                 {
@@ -362,16 +362,16 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
             GameObject iapPlate = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "IAP/IAPPlate");
             IAPPlate iapScript = iapPlate.GetComponent<IAPPlate>();
 
-            GameObject ItemContainer = new GameObject("iapPlateContainer");
-            UIListItemContainer iapSamplerItem = ItemContainer.AddComponent<UIListItemContainer>();
+            GameObject plateContainer = new GameObject("iapPlateContainer");
+            UIListItemContainer plateListItem = plateContainer.AddComponent<UIListItemContainer>();
             
             // Parenting plate under its container
-            iapPlate.transform.parent = ItemContainer.transform;
+            iapPlate.transform.parent = plateContainer.transform;
             iapPlate.transform.localPosition = UnityEngine.Vector3.zero;
 
             // Adding the container to the scroll list
-            iapScrollList.InsertItem(iapSamplerItem, 0);
-            iapSamplerItem.ScanChildren();
+            iapScrollList.InsertItem(plateListItem, 0);
+            plateListItem.ScanChildren();
 
             // Adding the plate to the plates list
             iapPlates.Add(iapScript);
@@ -562,8 +562,8 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
         if (_rotateLoader) globalLoading.RotateAroundLocal(new Vector3(0.0f,0.0f,-1.0f), rotationSpeed);
         if (_refreshProducts)
         {
-            CInAppPurchaseProduct[] temp = _icinappPurchase.GetAvailableProducts();
-            if (temp != null)
+            CInAppPurchaseProduct[] availableProducts = _icinappPurchase.GetAvailableProducts();
+            if (availableProducts != null)
             {
                 //Checking if the dialog is opened to refresh the window
                 if (!_opened)
@@ -575,7 +575,7 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
                 }
 
                 List<string> products = new List<string>();
-                foreach(CInAppPurchaseProduct product in temp)
+                foreach(CInAppPurchaseProduct product in availableProducts)
                 {
                     products.Add(product.GetProductIdentifier());
                 }
@@ -584,10 +584,10 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
                 List<CurrencyShopItem> curShopItems = new List<CurrencyShopItem>();
                 foreach (ShopConfigGroup.Reference iapRaw in _shopConfig.groups[curPage].itemRefs)
                 {
-                    CurrencyShopItem tst = iapRaw.item as CurrencyShopItem;
-                    if (tst != null)
+                    CurrencyShopItem currencyItem = iapRaw.item as CurrencyShopItem;
+                    if (currencyItem != null)
                     {
-                        curShopItems.Add(tst);
+                        curShopItems.Add(currencyItem);
                     }
                 }
 
@@ -600,15 +600,15 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
 
                     if (GWalletHelper.IsIAPRecommendationAvailable())
                     {
-                        for (int iii = 0; iii < GWalletHelper.combined_recommendations.Length; iii++)
+                        for (int recommendationIndex = 0; recommendationIndex < GWalletHelper.combined_recommendations.Length; recommendationIndex++)
                         {
-                            if (!GWalletHelper.combined_recommendations[iii].isSubscription)
+                            if (!GWalletHelper.combined_recommendations[recommendationIndex].isSubscription)
                             {
-                                if (GWalletHelper.combined_recommendations[iii].iap.m_itemName.Contains(iap.id))
+                                if (GWalletHelper.combined_recommendations[recommendationIndex].iap.m_itemName.Contains(iap.id))
                                 {
-                                    iap.productId = GWalletHelper.combined_recommendations[iii].iap.m_storeSkuCode;
-                                    iap.discountQuantity = System.Convert.ToInt32(GWalletHelper.combined_recommendations[iii].iap.m_displayUrl);
-                                    iap.defaultPrice = System.Convert.ToDecimal(GWalletHelper.combined_recommendations[iii].iap.m_currencyValue) / 100;
+                                    iap.productId = GWalletHelper.combined_recommendations[recommendationIndex].iap.m_storeSkuCode;
+                                    iap.discountQuantity = System.Convert.ToInt32(GWalletHelper.combined_recommendations[recommendationIndex].iap.m_displayUrl);
+                                    iap.defaultPrice = System.Convert.ToDecimal(GWalletHelper.combined_recommendations[recommendationIndex].iap.m_currencyValue) / 100;
                                     if (iap.quantity > iap.discountQuantity) iap.quantity = iap.discountQuantity;
                                     break;
                                 }
@@ -617,13 +617,13 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
                     }
 
                     //HACK: The store product ids carry extra parts, so both ids are simplified before they are compared.
-                    string first = "";
-                    string sec = "";
+                    string simplifiedStoreId = "";
+                    string simplifiedItemId = "";
                     foreach (string productId in products)
                     {
-                        first = SimplifyProductId(productId);
-                        sec = SimplifyProductId(iap.productId);
-                        if (first.Equals(sec))
+                        simplifiedStoreId = SimplifyProductId(productId);
+                        simplifiedItemId = SimplifyProductId(iap.productId);
+                        if (simplifiedStoreId.Equals(simplifiedItemId))
                         {
                             iap.productId = productId;
                                                         
@@ -784,22 +784,22 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
             }
             break;
         case IAPRewardShopItem.Type.BOX:
-            BoxRef _br = Reference.Find<BoxRef>(rewardShopItem.GetID());
-            Box _b = null;
+            BoxRef boxRef = Reference.Find<BoxRef>(rewardShopItem.GetID());
+            Box rewardBox = null;
             foreach(Box box in _app.coreCtx.boxes)
             {
-                if( box.GetReference() == _br )
+                if( box.GetReference() == boxRef )
                 {
-                    _b = box;
+                    rewardBox = box;
                     break;
                 }
             }
-            if( _b == null )
+            if( rewardBox == null )
             {
-                _b = new Box(_br);
-                _app.coreCtx.entities.Add(_b);
+                rewardBox = new Box(boxRef);
+                _app.coreCtx.entities.Add(rewardBox);
             }
-            ++_b.freePurchases;
+            ++rewardBox.freePurchases;
             _app.coreCtx.app.saveFlags.Set(SaveManager.SaveType.Core);
 
             break;
@@ -902,14 +902,14 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
 
     CurrencyShopItem GetIAPShopItemByProductId(string productId)
     {
-        CInAppPurchaseProduct[] temp = _icinappPurchase.GetAvailableProducts();
-        if (temp == null)
+        CInAppPurchaseProduct[] availableProducts = _icinappPurchase.GetAvailableProducts();
+        if (availableProducts == null)
         {
             return null;
         }
 
         List<string> products = new List<string>();
-        foreach (CInAppPurchaseProduct product in temp)
+        foreach (CInAppPurchaseProduct product in availableProducts)
         {
             products.Add(product.GetProductIdentifier());
         }
@@ -956,11 +956,11 @@ public class IAPDIalog : MonoBehaviour, IShopConfigProvider
     {
         if (hc)
         {
-            int GemsLeft = GWalletHelper.GetBalance();
-            if (GemsLeft >= price)
+            int gemsBalance = GWalletHelper.GetBalance();
+            if (gemsBalance >= price)
                 return Strings.GetString("IDS_BUY_MORE_GEMS_ANDROID");
             else
-                return Strings.GetString("You need") + " " + (price - GemsLeft).ToString() + " " + Strings.GetString("IDS_MORE_GEMS_ANDROID");
+                return Strings.GetString("You need") + " " + (price - gemsBalance).ToString() + " " + Strings.GetString("IDS_MORE_GEMS_ANDROID");
         }
         else
         {
