@@ -100,7 +100,7 @@ public class IAPRewardDialog : AbstractClosableButtonsDialog
             // currency views are built. Iteration order follows whatever GetCurrencies returns.
             case IAPRewardShopItem.Type.CURRENCIES:
                 UnityUtils.SetVisible(ItemAnchor.gameObject, false);
-                int count1 = 0;
+                int shownCurrencies = 0;
                 foreach(KeyValuePair<string, int> kvp in iapRewardShopItem.GetCurrencies())
                 {
                     BaseCurrencyRef currency = Reference.Find<BaseCurrencyRef>(kvp.Key);
@@ -108,8 +108,8 @@ public class IAPRewardDialog : AbstractClosableButtonsDialog
                     multipleItemView.AddObject(go);
                     CurrencyViewSimple currencyView = go.GetComponent<CurrencyViewSimple>();
                     currencyView.SetCurrency(currency, kvp.Value);
-                    ++count1;
-                    if(count1 >= 3)
+                    ++shownCurrencies;
+                    if(shownCurrencies >= 3)
                     {
                         break;
                     }
