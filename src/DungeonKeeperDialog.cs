@@ -113,7 +113,7 @@ public class DungeonKeeperDialog : AbstractEventDialog
             }
         }
         
-        return (MetaBox)null;
+        return null;
     }
     
     public override void CloseDialog()
