@@ -10,7 +10,7 @@ public static class DungeonUtils
     {
         if (vfxRef != null)
         {
-            return AssetBundlesUtils.LoadPrefab(App.dungeonPath + vfxRef.prefabNameHF) as GameObject;
+            return AssetBundlesUtils.LoadPrefab(App.dungeonPath + vfxRef.prefabNameHF);
         }
         return null;
     }
