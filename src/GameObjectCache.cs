@@ -27,7 +27,7 @@ public static class GameObjectCache
             }
         }
 
-        GameObject instance = (GameObject)Object.Instantiate(prefab);
+        GameObject instance = Object.Instantiate(prefab);
         _prefabOf[instance] = prefab;
         return instance;
     }
@@ -87,7 +87,7 @@ public static class GameObjectCache
         int have = _pool.TryGetValue(prefab, out free) ? free.Count : 0;
         for (int i = have; i < amount; ++i)
         {
-            GameObject instance = (GameObject)Object.Instantiate(prefab);
+            GameObject instance = Object.Instantiate(prefab);
             Destroy(prefab, instance);
         }
     }
