@@ -208,7 +208,7 @@ public class HeroesGridCell : MonoBehaviour
 				foreach (HeroPackRef packRef in Reference.GetList<HeroPackRef>()) {
 					if (_heroItem.heroRef.id == packRef.heroRef) {
 						HeroPackShopItem packItem = null;
-						ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[4];
+						ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[(int)ShopGroupIdentifiers.HEROES];
 						foreach (ShopConfigGroup.Reference reference in group.itemRefs) {
 							HeroPackShopItem shopItem = reference.item as HeroPackShopItem;
 							// The cast to HeroPackShopItem is not null-checked, so every item in
@@ -432,7 +432,7 @@ public class HeroesGridCell : MonoBehaviour
 				}
 			}
 		}
-		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[4];
+		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[(int)ShopGroupIdentifiers.HEROES];
 		foreach (ShopConfigGroup.Reference reference in group.itemRefs) {
 			HeroPackShopItem shopItem = reference.item as HeroPackShopItem;
 			// Throws when no pack references this hero, because cheapest stays null.
@@ -493,7 +493,7 @@ public class HeroesGridCell : MonoBehaviour
 	/// overrideTimeLeft wins, and null is returned when none of this hero's packs is on sale.
 	/// </summary>
 	private HeroPackShopItem PackWithLongestSale() {
-		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[4];
+		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[(int)ShopGroupIdentifiers.HEROES];
 		HeroPackShopItem best = null;
 		// Starting at MinValue lets even a zero or negative time left beat the start value.
 		TimeSpan longest = TimeSpan.MinValue;
@@ -518,7 +518,7 @@ public class HeroesGridCell : MonoBehaviour
 	/// Only a pack with a sale amount above 0 can win, and ties keep the earlier pack.
 	/// </summary>
 	private ShopConfigItem PackWithBigestSale() {
-		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[4];
+		ShopConfigGroup group = App.Instance().uiCtx.shopConfig.groups[(int)ShopGroupIdentifiers.HEROES];
 		HeroPackShopItem best = null;
 		int biggest = 0;
 		foreach (ShopConfigGroup.Reference reference in group.itemRefs) {
