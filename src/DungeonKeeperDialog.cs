@@ -79,7 +79,7 @@ public class DungeonKeeperDialog : AbstractEventDialog
     {
         // Reads shop group 6; every item in it is cast to a box item and used without a null
         // check.
-        ShopConfigGroup shopConfig = _app.uiCtx.shopConfig.groups[6];
+        ShopConfigGroup shopConfig = _app.uiCtx.shopConfig.groups[(int)ShopGroup.BOXES];
         foreach (var item in shopConfig.itemRefs)
         {
             BoxShopItem boxShopItem = item.item as BoxShopItem;
