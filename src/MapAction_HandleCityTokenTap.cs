@@ -17,10 +17,10 @@ public class MapAction_HandleCityTokenTap : GameAction
 		base.Start();
 		
 		MapOrdersResolver ordersResolver = ctx.viewProcesses.Get<MapOrdersResolver>();
-		float height = ordersResolver.GetInteractionDistance(cityToken);
+		float distance = ordersResolver.GetInteractionDistance(cityToken);
 		
 		// the distance must be != 0 for scene objects
-		bool isInteracableSceneToken = height.CompareTo(0) != 0;
+		bool isInteracableSceneToken = distance.CompareTo(0) != 0;
 		
 		ActionSequence seq = new ActionSequence();
 		if (isInteracableSceneToken)

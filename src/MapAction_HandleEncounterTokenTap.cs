@@ -14,10 +14,10 @@ public class MapAction_HandleEncounterTokenTap : GameAction
 		base.Start();
 		
 		MapOrdersResolver ordersResolver = ctx.viewProcesses.Get<MapOrdersResolver>();
-		float height = ordersResolver.GetInteractionDistance(encounterToken);
+		float distance = ordersResolver.GetInteractionDistance(encounterToken);
 		
 		// the distance must be != 0 for scene objects
-		bool isInteracableSceneToken = height.CompareTo(0) != 0;
+		bool isInteracableSceneToken = distance.CompareTo(0) != 0;
 		
 		ActionSequence seq = new ActionSequence();
 		if (isInteracableSceneToken)
