@@ -104,8 +104,8 @@ public class MapMine : MapEntity
     public bool CanBeGrabbed(MapContext ctx)
     {
         bool expired = false;
-        bool retVal = ctx.app.globalTimers.CheckTimer(GetGrabTimerId(), out expired) == TimerState.Present;
-        return isOwnedByPlayer && ((expired && retVal) || !retVal);
+        bool timerPresent = ctx.app.globalTimers.CheckTimer(GetGrabTimerId(), out expired) == TimerState.Present;
+        return isOwnedByPlayer && ((expired && timerPresent) || !timerPresent);
     }
 
     public void Conquer(MapContext ctx)
