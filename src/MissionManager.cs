@@ -459,7 +459,7 @@ public class MissionManager
             return false;
         }
 
-        bool registered = false;
+        bool timerFinished = false;
         string trackingTimerId = mission.timerId;
         // A mine mission is gated by the mine's overtake timer instead of its own timer.
         if (mission.isMineMission)
@@ -470,9 +470,9 @@ public class MissionManager
                 trackingTimerId = mine.GetOvertakeTimerId();
             }
         }
-        TimerState timerState = mapCtx.app.globalTimers.CheckTimer(trackingTimerId, out registered);
-        // Playable when the timer has finished and is registered, or when no timer exists at all.
-        bool timerEnded = (timerState == TimerState.Finished && registered) || (timerState == TimerState.NotPresent);
+        TimerState timerState = mapCtx.app.globalTimers.CheckTimer(trackingTimerId, out timerFinished);
+        // Playable when the timer is present and has finished, or when no timer exists at all.
+        bool timerEnded = (timerState == TimerState.Finished && timerFinished) || (timerState == TimerState.NotPresent);
 
         return IsMissionAvailable(mission) && timerEnded;
     }
@@ -634,11 +634,11 @@ public class MissionManager
     {
         foreach (Mission mission in _missionList)
         {
-            bool missionRegistered;
-            bool timerPresent = mapCtx.app.globalTimers.CheckTimer(mission.timerId, out missionRegistered) != TimerState.NotPresent;
+            bool timerFinished;
+            bool timerPresent = mapCtx.app.globalTimers.CheckTimer(mission.timerId, out timerFinished) != TimerState.NotPresent;
 
             // A notification is added only for timers that are present and not yet finished.
-            if (timerPresent && !missionRegistered)
+            if (timerPresent && !timerFinished)
             {
                 TimeSpan missionTime = mapCtx.app.globalTimers.TimeLeft(mission.timerId);
 
