@@ -587,11 +587,11 @@ public class MapContext : Context
 
         foreach (var mine in mines)
         {
-            bool timerPaused;
-            bool timerPresent = (TimerState.NotPresent != app.globalTimers.CheckTimer(mine.GetOvertakeTimerId(), out timerPaused));
-            // Paused or missing timers get no reminder; TimeSpan.MinValue from TimeLeft is treated
+            bool timerFinished;
+            bool timerPresent = (TimerState.NotPresent != app.globalTimers.CheckTimer(mine.GetOvertakeTimerId(), out timerFinished));
+            // Finished or missing timers get no reminder; TimeSpan.MinValue from TimeLeft is treated
             // as no time and skipped.
-            if (timerPresent && !timerPaused)
+            if (timerPresent && !timerFinished)
             {
                 TimeSpan timeSpan = app.globalTimers.TimeLeft(mine.GetOvertakeTimerId());
                 if (timeSpan == TimeSpan.MinValue)
@@ -603,8 +603,8 @@ public class MapContext : Context
                 notifications.Add(notif);
             }
 
-            timerPresent = (TimerState.NotPresent != app.globalTimers.CheckTimer(mine.GetGrabTimerId(), out timerPaused));
-            if (timerPresent && !timerPaused)
+            timerPresent = (TimerState.NotPresent != app.globalTimers.CheckTimer(mine.GetGrabTimerId(), out timerFinished));
+            if (timerPresent && !timerFinished)
             {
                 TimeSpan timeLeft = app.globalTimers.TimeLeft(mine.GetGrabTimerId());
                 // Starting from zero, only mines with positive time left can be picked.
