@@ -328,9 +328,9 @@ public class SpeedUpDialog : AbstractDialog
             OnCloseButtonPressed();
         }
 
-        bool outOfMemory;
+        bool finished;
         GlobalTimers timers = _app.globalTimers;
-        TimerState state = timers.CheckTimer(_timerId, out outOfMemory);
+        TimerState state = timers.CheckTimer(_timerId, out finished);
         if (state == TimerState.STARTED)
         {
             TimeSpan timeLeft = timers.TimeLeft(_timerId);
