@@ -236,9 +236,9 @@ public class SpeedUpDialog : AbstractDialog
     {
         bool isHard = currency == "hard";
 
-        TimeSpan startTime = _app.globalTimers.GetTimerDuration(_timerId);
+        TimeSpan timerDuration = _app.globalTimers.GetTimerDuration(_timerId);
         // A zero or MinValue duration means no usable timer, so nothing is charged.
-        if (startTime.Ticks == 0 || startTime == TimeSpan.MinValue)
+        if (timerDuration.Ticks == 0 || timerDuration == TimeSpan.MinValue)
         {
             return false;
         }
@@ -272,8 +272,8 @@ public class SpeedUpDialog : AbstractDialog
 
     private bool PerformSpeedupByCurrency(TimeSpan time, int amount, string currencyId, bool wasFinishNow)
     {
-        TimeSpan startTime = _app.globalTimers.GetTimerDuration(_timerId);
-        if (startTime.Ticks == 0 || startTime == TimeSpan.MinValue)
+        TimeSpan timerDuration = _app.globalTimers.GetTimerDuration(_timerId);
+        if (timerDuration.Ticks == 0 || timerDuration == TimeSpan.MinValue)
         {
             return false;
         }
