@@ -211,13 +211,13 @@ public class MapInteractiveObject
     /// </summary>
     public void UpdateVisualState()
     {
-        var token = _token.GetGameObject();
-        if (null == token)
+        var tokenObject = _token.GetGameObject();
+        if (null == tokenObject)
         {
             return;
         }
 
-        var viewController = token.GetComponent<MapEntityViewController>();
+        var viewController = tokenObject.GetComponent<MapEntityViewController>();
         if (null == viewController)
         {
             return;
