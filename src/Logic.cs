@@ -346,7 +346,7 @@ public class SkillsTreeCalculator
     public void EstimateUnlockRequirements(TreeSkillInfo skill, out int reqTotalPoints, out int reqPredcessorPoints)
     {
         var predcessor = this.GetSkillPredcessor(skill);
-        var predcessorIsSatisfied = (this.GetTotalSpentPoints() >= skill.pointsRequired);
+        var totalPointsSatisfied = (this.GetTotalSpentPoints() >= skill.pointsRequired);
         var predcessorSkillsIsSatisfied = (predcessor != null && predcessor.curPoints == predcessor.maxPoints);
         var isExtremeRow = (skill.row == 0);
         
@@ -354,7 +354,7 @@ public class SkillsTreeCalculator
         reqPredcessorPoints = 0;
         
         // if we have extreme row
-        if (isExtremeRow && !predcessorIsSatisfied)
+        if (isExtremeRow && !totalPointsSatisfied)
         {
             //  we need only total required. predcessor will be skipped automatically
             reqTotalPoints = skill.pointsRequired;
@@ -362,7 +362,7 @@ public class SkillsTreeCalculator
         }
         else if(!isExtremeRow) // not an extreme row
         {
-            if(!predcessorIsSatisfied){
+            if(!totalPointsSatisfied){
                 reqTotalPoints = skill.pointsRequired;
             }
             if(!predcessorSkillsIsSatisfied && predcessor != null){
