@@ -70,11 +70,11 @@ public class OnMapButtonsBar : MonoBehaviour
     public void UpdateEventsButtonVisibility()
     {
         var mission = _uiCtx.app.coreCtx.missionManager.GetMissionById(_uiCtx.GetConfigItem().eventRequireMissionCompleted);
-        var eventFlag = TimeHelper.GetCurrentTime() > _uiCtx.app.coreCtx.gameEventManager.eventsStart;
+        var eventsStarted = TimeHelper.GetCurrentTime() > _uiCtx.app.coreCtx.gameEventManager.eventsStart;
         // Both conditions are needed: a completed mission before eventsStart still hides the
         // button.
-        bool completed = mission.isCompleted && eventFlag;
-        UnityUtils.SetVisible(eventsButton.gameObject, completed);
+        bool showEventsButton = mission.isCompleted && eventsStarted;
+        UnityUtils.SetVisible(eventsButton.gameObject, showEventsButton);
     }
 
     private void Handle_IntroEventDialogPlayTapped(GameEvent gameEvent)
