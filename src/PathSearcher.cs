@@ -141,31 +141,31 @@ public class PathSearcher
 					int g = currV.g + dist + weight;
 					bool inOpenList = false;
 					bool inClosedList = false;
-					Vertex forked = null;
+					Vertex neighbour = null;
 
 					// Only the key and not the found vertex's stored g is trusted until the lookup
-					// succeeds; forked stays null otherwise.
-					inClosedList = closedList.TryGetValue(v, out forked);
+					// succeeds; neighbour stays null otherwise.
+					inClosedList = closedList.TryGetValue(v, out neighbour);
 					if(!inClosedList)
 					{
-						inOpenList = openListV.TryGetValue(v, out forked);
+						inOpenList = openListV.TryGetValue(v, out neighbour);
 					}
 
 					if(inOpenList || inClosedList)
 					{
 						// Only a strictly cheaper route reopens or updates a known vertex.
-						if(forked.g <= g) continue;
+						if(neighbour.g <= g) continue;
 					}
 					else
 					{
-						forked = ObjectCache.New<Vertex>().Init(v.x, v.y);
+						neighbour = ObjectCache.New<Vertex>().Init(v.x, v.y);
 					}
 					
 					// Parent link used to walk back from finish to start.
-					forked.next = currV;
-					forked.g = g;
-					forked.h = GoalDistEstimate(forked, finish);
-					forked.f = forked.g + forked.h;
+					neighbour.next = currV;
+					neighbour.g = g;
+					neighbour.h = GoalDistEstimate(neighbour, finish);
+					neighbour.f = neighbour.g + neighbour.h;
 					
 					if(inClosedList)
 					{
@@ -176,8 +176,8 @@ public class PathSearcher
 					// its f changed.
 					if(!inOpenList)
 					{
-						openList.Enqueue(forked);
-						openListV.Add(v, forked);
+						openList.Enqueue(neighbour);
+						openListV.Add(v, neighbour);
 						counter++;
 					}
 
@@ -241,20 +241,20 @@ public class PathSearcher
 
 						bool inOpenList = false;
 						bool inClosedList = false;
-						Vertex forked = null;
+						Vertex neighbour = null;
 						
-						inClosedList = closedList.TryGetValue(v, out forked);
+						inClosedList = closedList.TryGetValue(v, out neighbour);
 						if(inClosedList)
 						{
 							continue;
 						}
 
-						inOpenList = openList.TryGetValue(v, out forked);
+						inOpenList = openList.TryGetValue(v, out neighbour);
 						if(!inOpenList)
 						{
-							forked = ObjectCache.New<Vertex>().Init(v.x, v.y);
-							openList.Add(v, forked);
-							if(!resList.ContainsKey(v) && GoalDistEstimate(forked, start) >= minDist)
+							neighbour = ObjectCache.New<Vertex>().Init(v.x, v.y);
+							openList.Add(v, neighbour);
+							if(!resList.ContainsKey(v) && GoalDistEstimate(neighbour, start) >= minDist)
 							{
 								resList.Add(v, true);
 							}
@@ -320,26 +320,26 @@ public class PathSearcher
 
 						bool inOpenList = false;
 						bool inClosedList = false;
-						Vertex forked = null;
+						Vertex neighbour = null;
 						
-						inClosedList = closedList.TryGetValue(v, out forked);
+						inClosedList = closedList.TryGetValue(v, out neighbour);
 						if(inClosedList)
 						{
 							continue;
 						}
 
-						inOpenList = openList.TryGetValue(v, out forked);
+						inOpenList = openList.TryGetValue(v, out neighbour);
 						if(!inOpenList)
 						{
-							forked = ObjectCache.New<Vertex>().Init(v.x, v.y);
-							openList.Add(v, forked);
+							neighbour = ObjectCache.New<Vertex>().Init(v.x, v.y);
+							openList.Add(v, neighbour);
 							if(!isWall && !resList.ContainsKey(v))
 							{
 								// f holds the squared distance so Vertex.CompareTo orders the
 								// result by it when sortByDist is set.
-								forked.f = GoalDistEstimate(forked, start);
-								if(forked.f >= minDist) 
-									resList.Add(v, forked);
+								neighbour.f = GoalDistEstimate(neighbour, start);
+								if(neighbour.f >= minDist) 
+									resList.Add(v, neighbour);
 							}
 						}
 					}
