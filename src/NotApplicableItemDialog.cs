@@ -84,8 +84,8 @@ public class NotApplicableItemDialog : AbstractClosableButtonsDialog
             // screen stays open on its default hero.
             if (itemToShow.visibility != HeroShopItem.Visibility.OUT_OF_STORE)
             {
-                var isLural = itemToShow.visibility != HeroShopItem.Visibility.STORE;
-                scr.SetCurrentHero(item.GetClassRef().id, isLural);
+                var infoOnly = itemToShow.visibility != HeroShopItem.Visibility.STORE;
+                scr.SetCurrentHero(item.GetClassRef().id, infoOnly);
             }
         }
 
