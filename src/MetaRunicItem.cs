@@ -123,7 +123,7 @@ public class MetaRunicItem
 			{
 				// True only at the last rarity in the cache and at or past that rarity's evolution
 				// upgrade count, e.g. with 5 rarities, rarity 4 and upgrade at the threshold.
-				return (item.rarity >= (int)Reference.cache.rarityRefs.Count - 1 &&
+				return (item.rarity >= Reference.cache.rarityRefs.Count - 1 &&
 					item.upgrade >= Reference.cache.rarityRefs[(int)item.rarity].runicItemUpgradeForEvolution);
 			}
 			return false;

@@ -45,7 +45,7 @@ public class NotApplicableItemDialog : AbstractClosableButtonsDialog
             // built the portrait and button that SetContent fills.
             heroesList.AddObject(prefab);
             
-            var comp = prefab.GetComponent<NotApplicableItemDialogItem>() as NotApplicableItemDialogItem;
+            var comp = prefab.GetComponent<NotApplicableItemDialogItem>();
             comp.SetContent(heroRef, hero);
             
             comp.OnBuyPressed+=OnBuyHeroPressed;
