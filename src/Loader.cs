@@ -141,9 +141,7 @@ public class Loader : GameAction
 
         float progress = (sceneProgress + contextProgress) / 2.0f;
 
-        float displayedProgress = progress;
-
-        _loading.SetLoadingProgress(displayedProgress);
+        _loading.SetLoadingProgress(progress);
     }
 
     #endregion
