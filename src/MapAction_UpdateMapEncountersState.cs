@@ -60,8 +60,7 @@ public class MapAction_UpdateMapEncountersState : GameAction
         if (mission != null)
         {
             var timerOk = false;
-			GlobalTimers gt = ctx.app.globalTimers;
-            var ts = gt.CheckTimer(mission.timerId, out timerOk);
+            var ts = ctx.app.globalTimers.CheckTimer(mission.timerId, out timerOk);
 
             // A timer that is present but not yet ok shows a countdown; otherwise the stars
             // appear.
