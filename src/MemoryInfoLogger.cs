@@ -15,8 +15,7 @@ public class MemoryInfoLogger : LoggerSingleton<MemoryInfoLogger>
         {
             RemoveHandler(GetHandler(i));
         }
-        string temporaryCachePath = Application.temporaryCachePath;
-        string memoryLogFile = Path.Combine(temporaryCachePath, "memory_log.txt");
+        string memoryLogFile = Path.Combine(Application.temporaryCachePath, "memory_log.txt");
         // FileMode.Create truncates the previous log each time the logger is built.
         IHandler memoryFileHandler = new FileHandler(memoryLogFile, FileMode.Create);
         SimpleFormatter memoryFileHandlerFormatter = new SimpleFormatter();
