@@ -276,8 +276,7 @@ public class Mission
 
     public int GetBattleIndex(MissionDifficulty difficulty, bool isReplay)
     {
-        int retVal = (int)difficulty + (isReplay ? 4 : 0);
-        return retVal;
+        return (int)difficulty + (isReplay ? 4 : 0);
     }
 
     public BattleRef Battles(MissionDifficulty difficulty, bool isReplay)
