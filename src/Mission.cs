@@ -261,7 +261,7 @@ public class Mission
 
     public bool isCompleted
     {
-        get { return (int)_maxCompletedDifficulty > -1; }
+        get { return _maxCompletedDifficulty > MissionDifficulty.Uncompleted; }
     }
 
     public bool isElite
