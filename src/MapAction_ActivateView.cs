@@ -15,8 +15,8 @@ public class MapAction_ActivateView : ActionSequence, IContextAsyncOperation
 	
 	public bool isDone
 	{
-		// Any action state numbered above 2 counts as done.
-		get { return (int)actionState > 2; }
+		// Any action state after Finished counts as done.
+		get { return actionState > ActionState.Finished; }
 	}
 		
 	public float progress
