@@ -196,8 +196,7 @@ public class MissionManager
 	/// the search list is the "_activeMissions" (but should be initially cleared and always actual)
     public Mission GetMarkedMission()
     {
-        Mission mission = _activeMissions.Find(x => x.isCityMission && !x.isCompleted);
-        return mission;
+        return _activeMissions.Find(x => x.isCityMission && !x.isCompleted);
     }
 
 	/// <summary>
