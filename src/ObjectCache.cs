@@ -68,8 +68,7 @@ public class ObjectCache {
 
     ICachedObject Instantiate (Type type, params object[] args) {
         EnsureEntryIsPresent (type);
-        ICachedObject obj = _objects [type].Create (args);
-        return obj;
+        return _objects [type].Create (args);
     }
 
     void Destroy (ICachedObject obj) {
