@@ -46,7 +46,6 @@ public class PermanentAOE : PermanentActionDelegate, IInfluence
 
     public virtual IInfluence MakeTheSame()
     {
-        PermanentAOE ret = new PermanentAOE(_position, _aoe);
-        return ret;
+        return new PermanentAOE(_position, _aoe);
     }
 }

@@ -46,7 +46,6 @@ public class PermanentAOESatelite : PermanentActionDelegate, IInfluence, IInflue
 
     public virtual IInfluence MakeTheSame()
     {
-        PermanentAOESatelite ret = new PermanentAOESatelite(_aoe);
-        return ret;
+        return new PermanentAOESatelite(_aoe);
     }
 }
