@@ -67,8 +67,7 @@ public class PartyLevelUpDialog : AbstractClosableButtonsDialog
         ReferenceView.CreateMoney(true, _reward, gemsIconPlaceholder);
 
         MessageLabel.Text = Strings.GetString("IDS_PARTY_LEVEL_UP_DIALOG_MESSAGE");
-        string titleLabelStr = Strings.GetString("IDS_PARTY_LEVEL_UP_DIALOG_TITLE");
-        TitleLabel.Text = string.Format(titleLabelStr, _level);
+        TitleLabel.Text = string.Format(Strings.GetString("IDS_PARTY_LEVEL_UP_DIALOG_TITLE"), _level);
         titleScale.Scale();
         StartAnimationIn();
     }
