@@ -278,25 +278,25 @@ public class RewardDeliveredDialog : AbstractDialog
         // already picked; the list stops early if the box has fewer candidates.
         while ((_rewardItems.Count < 3) && (previewRewards.Count > 0))
         {
-            int index1 = Random.Range(0, previewRewards.Count);
-            int index2 = Random.Range(0, _rewardItems.Count + 1);
-            _rewardItems.Insert(index2, previewRewards[index1]);
-            previewRewards.RemoveAt(index1);
+            int pickIndex = Random.Range(0, previewRewards.Count);
+            int insertIndex = Random.Range(0, _rewardItems.Count + 1);
+            _rewardItems.Insert(insertIndex, previewRewards[pickIndex]);
+            previewRewards.RemoveAt(pickIndex);
         }
 
         // Non-preview rewards fill the strip up to 9 entries in total, so with the won reward
         // prepended the roulette holds at most 10 items.
         while ((_rewardItems.Count < 9) && (otherRewards.Count > 0))
         {
-            int index1 = Random.Range(0, otherRewards.Count);
-            int index2 = Random.Range(0, _rewardItems.Count + 1);
-            _rewardItems.Insert(index2, otherRewards[index1]);
-            otherRewards.RemoveAt(index1);
+            int pickIndex = Random.Range(0, otherRewards.Count);
+            int insertIndex = Random.Range(0, _rewardItems.Count + 1);
+            _rewardItems.Insert(insertIndex, otherRewards[pickIndex]);
+            otherRewards.RemoveAt(pickIndex);
         }
 
         // Reference.FindIItemRef is dereferenced without a null check, so every ITEM reward on the
         // box must resolve to an item ref.
-        RewardRef aresRuneItem = _rewardItems.Find(a =>
+        RewardRef rareItem = _rewardItems.Find(a =>
         {
             if (a.type == RewardRef.RewardType.ITEM)
             {
@@ -312,15 +312,15 @@ public class RewardDeliveredDialog : AbstractDialog
 
         // The first runic or legendary-or-better item found is moved to either the very front or
         // the very end of the candidates, chosen by a coin flip.
-        if (aresRuneItem != null)
+        if (rareItem != null)
         {
-            _rewardItems.Remove(aresRuneItem);
+            _rewardItems.Remove(rareItem);
             int randomPosition = 0;
             if (Random.Range(0, 2) == 0)
             {
                 randomPosition = _rewardItems.Count;
             }
-            _rewardItems.Insert(randomPosition, aresRuneItem);
+            _rewardItems.Insert(randomPosition, rareItem);
         }
 
         // The reward actually won is always placed at index 0, so roulette item 0 displays it and
@@ -637,24 +637,24 @@ public class RewardDeliveredDialog : AbstractDialog
     void ScrollToIndex(float index)
     {
         float sampleDelta = .1f;
-        float startIndex = 0.5f + index * sampleDelta;
+        float startTime = 0.5f + index * sampleDelta;
 
         // Items more than 119 units inside either edge of the viewable half-width get the clipping
         // rect. Items more than 119 units beyond it are deactivated altogether. With the default
         // width of 820, that gives 291 and 529.
-        float clipWidth = ViewableArea.x / 2f - 119f; // - UI_border
-        float clipWidth2 = ViewableArea.x / 2 + 119f; // + UI_border
+        float clipHalfWidth = ViewableArea.x / 2f - 119f; // - UI_border
+        float visibleHalfWidth = ViewableArea.x / 2 + 119f; // + UI_border
 
 
         // first sample anim & set clipping rect
         foreach (RouletteItem item in _rouletteItems)
         {
-            float sampleTime = startIndex - item.index * sampleDelta;
+            float sampleTime = startTime - item.index * sampleDelta;
             item.curves.Sample(sampleTime);
 
 
-            bool clip = (item.transform.localPosition.x < -clipWidth || item.transform.localPosition.x > clipWidth);
-            bool visible = (item.transform.localPosition.x >= -clipWidth2 && item.transform.localPosition.x <= clipWidth2);
+            bool clip = (item.transform.localPosition.x < -clipHalfWidth || item.transform.localPosition.x > clipHalfWidth);
+            bool visible = (item.transform.localPosition.x >= -visibleHalfWidth && item.transform.localPosition.x <= visibleHalfWidth);
 
             // SetActive is called only when visibility changes, so items that stay hidden or shown
             // cost nothing each frame.
