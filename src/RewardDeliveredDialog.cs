@@ -188,14 +188,14 @@ public class RewardDeliveredDialog : AbstractDialog
 
         BuildAnimationIn();
 
-        speedUpButton.OnButtonPressed += Handle_ModalButtonPressed;
+        speedUpButton.OnButtonPressed += Handle_SpeedUpButtonPressed;
     }
 
     /// <summary>
     /// A tap sets a global 10x animation speed. Every sequence resets it to 1 at its end, so the
     /// speed-up only lasts for the current roll.
     /// </summary>
-    private void Handle_ModalButtonPressed()
+    private void Handle_SpeedUpButtonPressed()
     {
         if (animationSpeedUpPossible)
         {
