@@ -398,8 +398,8 @@ public class RewardDeliveredDialog : AbstractDialog
     void BuildAnimationOut()
     {
         ActionSequence sequence = new ActionSequence();
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, true); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, true); }));
 
         sequence.Add(new ActionCall(() =>
         {
@@ -450,10 +450,10 @@ public class RewardDeliveredDialog : AbstractDialog
 
         sequence.Add(new Action_RealtimeCurves(CurvesBackground));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, false); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, false); }));
         
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { CloseDialog(); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { CloseDialog(); }));
         
         sequence.Start();
     }
@@ -513,22 +513,22 @@ public class RewardDeliveredDialog : AbstractDialog
         
         // The rolling overlay stays visible for the whole sequence and is hidden only near the
         // end.
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, true); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, true); }));
 
         sequence.Add(new Action_RealtimeCurves(CurvesBackground));
         // The strip is positioned at index 0 after the background appears and before the box
         // appears, so the first frame already shows the won reward.
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             ScrollToIndex(0);
-        })));
+        }));
         sequence.Add(new Action_RealtimeCurves(CurvesBoxAppear));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             UpdateClippingRect();
-        })));
+        }));
 
         sequence.Add(new Action_Roll(this));
 
@@ -562,15 +562,15 @@ public class RewardDeliveredDialog : AbstractDialog
             )
         ));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             UpdateClippingRect();
-        })));
+        }));
 
         sequence.Add(new ActionCall(() => { UnityUtils.SetVisible(titleLabel.gameObject, true); }));
         sequence.Add(new Action_RealtimeCurves(CurvesTitle));
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, false); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, false); }));
 
         sequence.Add(new ActionCall(() =>
         {
@@ -860,8 +860,8 @@ public class RewardDeliveredDialog : AbstractDialog
             animationSpeedUpPossible = true;
         }));
         
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, true); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, true); }));
 
         sequence.Add(new ActionAccord(
             new Action_RealtimeCurves(CurvesBlueSelection),
@@ -871,10 +871,10 @@ public class RewardDeliveredDialog : AbstractDialog
                                   ));
 
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             UpdateClippingRect();
-        })));
+        }));
 
         sequence.Add(new Action_Roll(this));
         
@@ -885,49 +885,49 @@ public class RewardDeliveredDialog : AbstractDialog
             new Action_RealtimeCurves(CurvesBoxScale)
         ));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             SoundManager.PlaySound("RuletEnd");
-        })));
+        }));
         
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
                 UpdateClippingRect();
-        })));
+        }));
 
         // The reward element is rewritten while its move curve is at time 0. Its elements are then
         // recollected and the curve set back to 1, so the move plays from the end pose with the
         // new content.
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             CurvesRewardItemMove.SetRelativeTime(0);
             rewardElement.SetContent(_currentReward.rewardRef, _app.coreCtx);
             CurvesRewardItemMove.CollectElements();
             CurvesRewardItemMove.SetRelativeTime(1);
-        })));
+        }));
 
         sequence.Add(new Action_RealtimeCurves(CurvesRewardItemMove));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() => { UnityUtils.SetVisible(
-            CurvesRollingOverlay.gameObject, false); })));
+        sequence.Add(new Action_CallCompleteOnTerminate(() => { UnityUtils.SetVisible(
+            CurvesRollingOverlay.gameObject, false); }));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             CheckForBonus();
-        })));
+        }));
 
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             UnityUtils.SetVisible(titleLabel.gameObject, true);
-        })));
+        }));
         // Collect becomes available only once no free rewards remain to be opened.
-        sequence.Add(new Action_CallCompleteOnTerminate((System.Action)(() =>
+        sequence.Add(new Action_CallCompleteOnTerminate(() =>
         {
             if (CountWithoutBonuses(_rewardRefs) == 0)
             {
                 ButtonCollect.GetComponent<ButtonProcessor>().buttonEnebled = true;
             }
-        })));
+        }));
 
         sequence.Add(new ActionCall(() =>
         {
