@@ -66,24 +66,24 @@ public partial class RewardPlate : MonoBehaviour
 		if (passedDifficulty >= selfDifficulty)
 		{
 			GameObject questionMarkObject = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "ItemView");
-			ItemView questionMarkAction = questionMarkObject.GetComponent<ItemView>();	
-			questionMarkAction.SetSpecialContent(ItemView.SpecialContent.QUESTION);
+			ItemView questionMarkView = questionMarkObject.GetComponent<ItemView>();	
+			questionMarkView.SetSpecialContent(ItemView.SpecialContent.QUESTION);
 			
-			questionMarkAction.transform.localScale = new Vector3(_itemScale, _itemScale, 1);
+			questionMarkView.transform.localScale = new Vector3(_itemScale, _itemScale, 1);
 			rewardAlligner.AddObject(questionMarkObject);
 
             GameObject questionMarkObject2 = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "ItemView");
-            ItemView questionMarkAction2 = questionMarkObject2.GetComponent<ItemView>();
-            questionMarkAction2.SetSpecialContent(ItemView.SpecialContent.QUESTION);
+            ItemView secondQuestionMarkView = questionMarkObject2.GetComponent<ItemView>();
+            secondQuestionMarkView.SetSpecialContent(ItemView.SpecialContent.QUESTION);
 
-            questionMarkAction2.transform.localScale = new Vector3(_itemScale, _itemScale, 1);
+            secondQuestionMarkView.transform.localScale = new Vector3(_itemScale, _itemScale, 1);
             rewardAlligner.AddObject(questionMarkObject2);
         }
 		else
 		{
 			GameObject starObject = AssetBundlesUtils.LoadAndInstantiatePrefab(App.uiPath + "ItemView");
-			ItemView starAction = starObject.GetComponent<ItemView>();	
-			starAction.SetSpecialContent(ItemView.SpecialContent.STAR);
+			ItemView starView = starObject.GetComponent<ItemView>();	
+			starView.SetSpecialContent(ItemView.SpecialContent.STAR);
 
 			starObject.transform.localScale = new Vector3(_itemScale, _itemScale, 1);
 			rewardAlligner.AddObject(starObject);
