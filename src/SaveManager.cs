@@ -197,12 +197,12 @@ public class SaveManager
             //completing tutorial
             if (_core.isTutorial == false || (int)_core.tutorial.stageCompleted >= (int)Tutorial.Stage.STAGE_4_DUNGEON)
             {
-                Mission m = _core.missionManager.FindMissionByBattleId(_core.app.conf.tutorial.secondBattleId);
-                BattleRef ref_b = Reference.Get<BattleRef>(_core.app.conf.tutorial.secondBattleId);
+                Mission secondBattleMission = _core.missionManager.FindMissionByBattleId(_core.app.conf.tutorial.secondBattleId);
+                BattleRef secondBattleRef = Reference.Get<BattleRef>(_core.app.conf.tutorial.secondBattleId);
                 //killing goons
-                if (m != null && ref_b != null)
+                if (secondBattleMission != null && secondBattleRef != null)
                 {
-                    m.HandleBattleResult(ref_b, BattleResult.Win);
+                    secondBattleMission.HandleBattleResult(secondBattleRef, BattleResult.Win);
                 }
             }
             _data.fowData = null;
