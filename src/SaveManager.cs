@@ -252,15 +252,15 @@ public class SaveManager
 		// Strings of four characters or fewer are returned unchanged.
 		if(str.Length <= 4) return str;
 		
-		int beg1 = str.IndexOf('>');	// <?xml version="1.0" encoding="us-ascii"?>
-		if(beg1 > 0) beg1 = str.IndexOf('>', beg1 + 1); // <Map>
-		int beg2 = str.LastIndexOf('<'); // </Data>
+		int contentStart = str.IndexOf('>');	// <?xml version="1.0" encoding="us-ascii"?>
+		if(contentStart > 0) contentStart = str.IndexOf('>', contentStart + 1); // <Map>
+		int contentEnd = str.LastIndexOf('<'); // </Data>
 		
 		// If no valid outer tags are found, the whole text is returned untrimmed.
-		if(beg1 > 0 && beg2 > 0 && beg1 < beg2)
+		if(contentStart > 0 && contentEnd > 0 && contentStart < contentEnd)
 		{
-			str = str.Remove(0, beg1 + 1);
-			str = str.Remove(beg2 - (beg1 + 1));
+			str = str.Remove(0, contentStart + 1);
+			str = str.Remove(contentEnd - (contentStart + 1));
 			str = str.Trim();		
 		}
 		
