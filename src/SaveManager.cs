@@ -426,8 +426,8 @@ public class SaveManager
             // older. It is overwritten only if backup2 is over 40 s old.
             double deltaFiles = ageFile1 - ageFile2;
 
-            bool file1Newest = deltaFiles > 0.0; 
-            if (file1Newest && ageFile2 > MAX_DELTA_BETWEEN_FILES)
+            bool backup1IsOlder = deltaFiles > 0.0; 
+            if (backup1IsOlder && ageFile2 > MAX_DELTA_BETWEEN_FILES)
             {
                 string destFile3 = Path.Combine(AJavaTools.GameInfo.GetFilesPath(), App.saveFileName_backup1);
                
@@ -435,7 +435,7 @@ public class SaveManager
 
                 StorageManager.WriteToLocation(destFile4, destFile3, buffer);
             }
-            else if (file1Newest == false && ageFile1 > MAX_DELTA_BETWEEN_FILES)
+            else if (backup1IsOlder == false && ageFile1 > MAX_DELTA_BETWEEN_FILES)
             {
                 string destFile3 = Path.Combine(AJavaTools.GameInfo.GetFilesPath(), App.saveFileName_backup2);
                
