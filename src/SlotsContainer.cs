@@ -144,34 +144,34 @@ public class SlotsContainer : MonoBehaviour
 					_slotsButtons[slot].SetHided(true);
 				}
 			}
-			foreach (var iters in core.EquipedItems(hero.refId))
+			foreach (var equipped in core.EquipedItems(hero.refId))
 			{
 				MetaItem.Profile profile = new MetaItem.Profile();
 				// An equipped entry is either a plain item or a runic one; the runic case is
 				// wrapped in its own meta object.
-				if (iters.Value is Item)
+				if (equipped.Value is Item)
 				{
-					profile.itemRef = Reference.Get<ItemRef>(iters.Value.refId);
-					profile.item = iters.Value as Item;
+					profile.itemRef = Reference.Get<ItemRef>(equipped.Value.refId);
+					profile.item = equipped.Value as Item;
 				}
-				else if (iters.Value is RunicItem)
+				else if (equipped.Value is RunicItem)
 				{
 					profile.runicItem = new MetaRunicItem(new MetaRunicItem.Profile
 					{
-						runicItem = iters.Value as RunicItem,
-						runicItemRef = Reference.Get<RunicRef>(iters.Value.refId)
+						runicItem = equipped.Value as RunicItem,
+						runicItemRef = Reference.Get<RunicRef>(equipped.Value.refId)
 					}, core);
 				}
 				MetaItem item = new MetaItem(profile, core);
 
 				// One equip position can map to several GUI slots, and each of them shows the same
 				// item.
-				List<ItemSlotGUI> slotType = EquipingSlot.AccordingSlots(iters.Key);
-				foreach (var data in slotType)
+				List<ItemSlotGUI> guiSlots = EquipingSlot.AccordingSlots(equipped.Key);
+				foreach (var guiSlot in guiSlots)
 				{
-					if (_slotsButtons.ContainsKey(data))
+					if (_slotsButtons.ContainsKey(guiSlot))
 					{
-						_slotsButtons[data].item = item;
+						_slotsButtons[guiSlot].item = item;
 					}
 				}
 			}
