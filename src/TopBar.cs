@@ -62,21 +62,21 @@ public class TopBar : MonoBehaviour
 		UpdateContent(_application.coreCtx);
 
         // The search includes this object itself and stops at the first match named "TopLeft".
-        var compts=GetComponentsInChildren<Transform>();
+        var transforms=GetComponentsInChildren<Transform>();
         Transform topLeftComponent = null;
-        for(int i = 0; i < compts.Length; i++)
+        for(int i = 0; i < transforms.Length; i++)
         {
-            if(compts[i].gameObject && compts[i].gameObject.name == "TopLeft")
+            if(transforms[i].gameObject && transforms[i].gameObject.name == "TopLeft")
             {
-                topLeftComponent = compts[i];
+                topLeftComponent = transforms[i];
                 break;
             }
         }
 
         if(topLeftComponent && !Properties.IsBuildAmazon())
         {
-            var g = Resources.Load("Android/Prefabs/GPGSButton") as GameObject;
-            GPGSMenuButton = Instantiate(g) as GameObject;
+            var gpgsButtonPrefab = Resources.Load("Android/Prefabs/GPGSButton") as GameObject;
+            GPGSMenuButton = Instantiate(gpgsButtonPrefab) as GameObject;
             if(GPGSMenuButton)
             {
                 // Assigning parent keeps the world position, so the prefab's local position is
@@ -92,8 +92,8 @@ public class TopBar : MonoBehaviour
                 }
             }
 
-            var g1 = Resources.Load("Android/Prefabs/GPGSButtonSignedIn") as GameObject;
-            GPGSMenuButtonSignedIn = Instantiate(g1) as GameObject;
+            var gpgsSignedInButtonPrefab = Resources.Load("Android/Prefabs/GPGSButtonSignedIn") as GameObject;
+            GPGSMenuButtonSignedIn = Instantiate(gpgsSignedInButtonPrefab) as GameObject;
             if(GPGSMenuButtonSignedIn)
             {
                 var vec = GPGSMenuButtonSignedIn.transform.localPosition;
@@ -109,8 +109,8 @@ public class TopBar : MonoBehaviour
                 GPGSMenuButtonSignedIn.SetActiveRecursively(false);
             }
 
-            var g2 = Resources.Load("Android/Prefabs/AAdsGiftButton") as GameObject;
-            GiftingButton = Instantiate(g2) as GameObject;
+            var giftButtonPrefab = Resources.Load("Android/Prefabs/AAdsGiftButton") as GameObject;
+            GiftingButton = Instantiate(giftButtonPrefab) as GameObject;
             if(GiftingButton)
             {
                 var vec = GiftingButton.transform.localPosition;
