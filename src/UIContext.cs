@@ -189,9 +189,9 @@ public class UIContext : Context, IShopConfigProvider, IContextAsyncOperation
 
 		// Items the player already owns are excluded only if at least one unowned candidate
 		// exists, so an owned item can still be featured rather than none.
-		List<ItemShopItem> removeRepeatedItem = new List<ItemShopItem>(featuredItems);
-		removeRepeatedItem.RemoveAll(shopItem => app.coreCtx.GetItemByID(shopItem.id) != null);
-		if (removeRepeatedItem.Count > 0)
+		List<ItemShopItem> unownedItems = new List<ItemShopItem>(featuredItems);
+		unownedItems.RemoveAll(shopItem => app.coreCtx.GetItemByID(shopItem.id) != null);
+		if (unownedItems.Count > 0)
 			featuredItems.RemoveAll(shopItem => app.coreCtx.GetItemByID(shopItem.id) != null);
 
 		if (featuredItems.Count > 0)
@@ -561,7 +561,7 @@ public class UIContext : Context, IShopConfigProvider, IContextAsyncOperation
 												   if (!String.IsNullOrEmpty(startUpProfile.currentClassHeroId))
 												   {
 													   List<Hero> heroes = app.coreCtx.heroes.Get();
-													   Hero heroToEnable = heroes.Find(_ => (_.GetReference().id == startUpProfile.currentClassHeroId));
+													   Hero heroToEnable = heroes.Find(hero => (hero.GetReference().id == startUpProfile.currentClassHeroId));
 													   if (heroToEnable != null)
 													   {
 														   currentHero = heroToEnable;
