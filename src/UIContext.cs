@@ -388,8 +388,7 @@ public class UIContext : Context, IShopConfigProvider, IContextAsyncOperation
 				ShopOverride shopOverride = ShopOverride.Load(streamOverride);
 				streamOverride.Close();
 
-				ShopConfig tempShopConfig = _shopConfig.Override(shopOverride);
-				_shopConfig = tempShopConfig;
+				_shopConfig = _shopConfig.Override(shopOverride);
 			}
 			else
 			{
