@@ -571,9 +571,9 @@ public static class Reference {
 	}
 	
 	public static float[] ParseFloatValues(string strValues, int limit) {
-		var rpgValue = new float[limit];
+		var values = new float[limit];
 		for (var i = 0; i < limit; i++) {
-			rpgValue[i] = 0;
+			values[i] = 0;
 		}
 		
 		if (!string.IsNullOrEmpty(strValues)) {
@@ -582,7 +582,7 @@ public static class Reference {
 			foreach (var scValue in split) {
 				var value = scValue.Trim();
 			    if (!string.IsNullOrEmpty(value)) {
-					rpgValue[index] = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
+					values[index] = (float)Convert.ToDouble(value, CultureInfo.InvariantCulture);
 					++index;
 				}
 				if (limit == index) {
@@ -591,7 +591,7 @@ public static class Reference {
 			}
 		}
 		
-		return rpgValue;
+		return values;
 	}
 
     /// <summary>
