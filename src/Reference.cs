@@ -291,18 +291,18 @@ public static class Reference {
 		foreach (var nv in attributes) {
             var field = refClass.GetField(nv.Key);
 			if (field != null) {
-				var paramsValues = DeserializeAttribute(nv.Value, field.FieldType, refId);
-				if (paramsValues != null) {
-					field.SetValue(refEntity, paramsValues);
+				var value = DeserializeAttribute(nv.Value, field.FieldType, refId);
+				if (value != null) {
+					field.SetValue(refEntity, value);
 				} else {
 					throw new Exception(string.Format("Cannot import field/property value in {0}.{1}={2}", refId, nv.Key, nv.Value));
 				}
 			} else {
 				var prop = refClass.GetProperty(nv.Key);
 				if (prop != null) {
-					var paramsValues = DeserializeAttribute(nv.Value, prop.PropertyType, refId);
-					if (paramsValues != null) {
-						prop.SetValue(refEntity, paramsValues, null);	
+					var value = DeserializeAttribute(nv.Value, prop.PropertyType, refId);
+					if (value != null) {
+						prop.SetValue(refEntity, value, null);	
 					} else {
 						throw new Exception(string.Format("Cannot import field/property value in {0}.{1}={2}", refId, nv.Key, nv.Value));
 					}
