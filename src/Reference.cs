@@ -523,8 +523,7 @@ public static class Reference {
 			if (string.IsNullOrEmpty(strAttributeValue))
 				return _xmlElementsEmpty;
 			
-			var elem= (XmlElement) null;
-			elem= _xmlElements.CreateElement("element");
+			var elem= _xmlElements.CreateElement("element");
 			
 			// Malformed XML is logged, and an empty element is still returned, so the build
 			// continues.
