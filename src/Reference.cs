@@ -169,8 +169,7 @@ public static class Reference {
 	}
 	
 	public static IItemRef GetIItemRef(string itemId) {
-		var ir= Reference.FindIItemRef(itemId);
-		return ir;
+		return Reference.FindIItemRef(itemId);
 	}
 
 	/// <summary>
