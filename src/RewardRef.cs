@@ -116,8 +116,8 @@ public class RewardRef : ReferenceItem
 			break;
 		case RewardRef.RewardType.MONEY:
 		{
-			string text = reward.reward as string;
-			if (text == "hard")
+			string moneyId = reward.reward as string;
+			if (moneyId == "hard")
 			{
 				GWalletHelper.SubtractCurrency(reward.amount, "DEBIT_IN_APP_PURCHASE", "Rob Reward");
 			}
