@@ -32,14 +32,14 @@ public class PriorityQueue<T> : IEnumerable<T> where T : System.IComparable<T>
 			return;
 		}
 		
-		LinkedListNode<T> itRes = _items.First;
-		while(itRes != null)
+		LinkedListNode<T> node = _items.First;
+		while(node != null)
 		{
 			// A new item goes before the first one that is not smaller, so among equal keys the
 			// newest comes first.
-			if(itRes.Value.CompareTo(item) < 0)
+			if(node.Value.CompareTo(item) < 0)
 			{
-				itRes = itRes.Next;
+				node = node.Next;
 			}
 			else
 			{
@@ -47,10 +47,10 @@ public class PriorityQueue<T> : IEnumerable<T> where T : System.IComparable<T>
 			}
 		}
 		
-		if(itRes == null)
+		if(node == null)
 			_items.AddLast(item);
 		else
-			_items.AddBefore(itRes, item);
+			_items.AddBefore(node, item);
 	}
 	
 	/// <summary>
