@@ -65,8 +65,7 @@ public class PriorityQueue<T> : IEnumerable<T> where T : System.IComparable<T>
 	
 	public T Top()
 	{
-		T retval = _items.First.Value;
-		return retval;
+		return _items.First.Value;
 	}
 
 	public IEnumerator<T> GetEnumerator()
