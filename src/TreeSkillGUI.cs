@@ -72,7 +72,7 @@ public class TreeSkillGUI : MonoBehaviour
         // The fraction of the icon shown in colour. For example, 2 of 4 points gives 0.5. A
         // maxPoints of 0 would divide by zero.
         this.skillMaterial.SetFloat("_GrayLineX", (float)this.skill.curPoints / (float)this.skill.maxPoints);
-        this.skillMaterial.SetFloat("_GrayLineY", (float)0.0f);
+        this.skillMaterial.SetFloat("_GrayLineY", 0f);
         this.skillMaterial.SetFloat("_GrayLevel", isAvailableInView ? 0.9f : 0.5f);
     }
     
