@@ -52,7 +52,6 @@ public class PermanentActionDot : PermanentActionDelegate, IInfluence, IInfluenc
 
     public virtual IInfluence MakeTheSame()
     {
-        PermanentActionDot ret = new PermanentActionDot(_attacker, _profile);
-        return ret;
+        return new PermanentActionDot(_attacker, _profile);
     }
 }

@@ -13,9 +13,7 @@ public partial class StandardDialog
         List<DialogButtonData> buttonsData = new List<DialogButtonData>();
         buttonsData.Add(new DialogButtonData("ok", Strings.GetString("Ok"),CustomButton.Colour.GREEN,CustomButton.Size.large));
 
-        StandardDialog dialog = StandardDialog.ShowDialog (app, buttonsData, title, text, false);
-
-        return dialog;
+        return StandardDialog.ShowDialog (app, buttonsData, title, text, false);
     }
 	
 	/// <summary>
@@ -26,9 +24,7 @@ public partial class StandardDialog
         List<DialogButtonData> buttonsData = new List<DialogButtonData>();
         buttonsData.Add(new DialogButtonData("ok", Strings.GetString("Ok"),CustomButton.Colour.GREEN,CustomButton.Size.large));
 
-        StandardDialog dialog = StandardDialog.ShowDialog (app, buttonsData, title, text, false, true);
-
-        return dialog;
+        return StandardDialog.ShowDialog (app, buttonsData, title, text, false, true);
     }
 
     /// <summary>
