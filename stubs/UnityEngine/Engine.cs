@@ -309,10 +309,10 @@ namespace UnityEngine
             dst.tag = src.tag;
             dst.layer = src.layer;
             dst.hideFlags = src.hideFlags;
-            Transform st = src.transform, dt = dst.transform;
-            dt._localPosition = st._localPosition;
-            dt._localRotation = st._localRotation;
-            dt._localScale = st._localScale;
+            Transform srcTransform = src.transform, dstTransform = dst.transform;
+            dstTransform._localPosition = srcTransform._localPosition;
+            dstTransform._localRotation = srcTransform._localRotation;
+            dstTransform._localScale = srcTransform._localScale;
             foreach (Component c in src._components)
             {
                 if (c is Transform || c._destroyed) continue;
@@ -323,12 +323,12 @@ namespace UnityEngine
                 if ((object)mb != null) s_behaviours.Add(mb);
                 map[c] = copy;
             }
-            foreach (Transform child in st._children)
+            foreach (Transform child in srcTransform._children)
             {
                 if (child.gameObject._destroyed) continue;
-                GameObject cc = CloneHierarchy(child.gameObject, map);
-                cc.transform._parent = dt;
-                dt._children.Add(cc.transform);
+                GameObject childCopy = CloneHierarchy(child.gameObject, map);
+                childCopy.transform._parent = dstTransform;
+                dstTransform._children.Add(childCopy.transform);
             }
             return dst;
         }
