@@ -263,8 +263,7 @@ namespace UnityEngine
             if ((object)srcGo == null && (object)srcComp != null) srcGo = srcComp.gameObject;
             if ((object)srcGo == null)
             {
-                Object copy = (Object)CloneAsset(original);
-                return copy;
+                return (Object)CloneAsset(original);
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneHierarchy(srcGo, map);
