@@ -37,11 +37,11 @@ namespace UnityEngine
             Vector3 o = toLocal.MultiplyPoint3x4(ray.origin);
             Vector3 d = toLocal.MultiplyVector(ray.direction);
             Bounds b = new Bounds(center, size);
-            float tl;
+            float localDistance;
             distance = 0f;
             if (d.sqrMagnitude == 0f) return false;
-            if (!b.IntersectRay(new Ray(o, d), out tl)) return false;
-            Vector3 localHit = o + d.normalized * tl;
+            if (!b.IntersectRay(new Ray(o, d), out localDistance)) return false;
+            Vector3 localHit = o + d.normalized * localDistance;
             Vector3 worldHit = t.TransformPoint(localHit);
             distance = Vector3.Distance(ray.origin, worldHit);
             return true;
