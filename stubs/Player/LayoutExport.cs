@@ -25,7 +25,7 @@ public static class LayoutExport
     public static ConfigurationExporter Open(string layout)
     {
         GameObject prefab = (GameObject)Resources.Load(layout, typeof(GameObject));
-        GameObject level = (GameObject)Object.Instantiate(prefab);
+        GameObject level = Object.Instantiate(prefab);
         level.name = prefab.name;
         return level.GetComponent<ConfigurationExporter>();
     }
