@@ -103,10 +103,9 @@ namespace UnityEngine
 
         internal override void OnCloned()
         {
-            Material src = this;
-            _colors = new Dictionary<string, Color>(src._colors);
-            _floats = new Dictionary<string, float>(src._floats);
-            _textures = new Dictionary<string, Texture>(src._textures);
+            _colors = new Dictionary<string, Color>(this._colors);
+            _floats = new Dictionary<string, float>(this._floats);
+            _textures = new Dictionary<string, Texture>(this._textures);
         }
 
         public void CopyPropertiesFromMaterial(Material m)
