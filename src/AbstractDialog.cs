@@ -40,12 +40,12 @@ public abstract class AbstractDialog : MonoBehaviour
     protected void CloseDialogImpl()
     {
          _app.dialogsQueue.Close(this);
+        _app.popUpShown = false;
 
-        // Subscribers run before popUpShown resets; the event is then cleared so each close
-        // notifies listeners once.
+        // popUpShown resets before subscribers run, so a dialog they open keeps it set; the event
+        // is then cleared so each close notifies listeners once.
         LangUtils.InvokeEvent(OnDialogClosed);
 
-        _app.popUpShown = false;
         OnDialogClosed = null;
     }
 

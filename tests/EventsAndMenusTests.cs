@@ -117,6 +117,29 @@ public class EventsAndMenusTests : SaveTests
     }
 
     [Fact]
+    public void TheBackKeyClosesTheDifficultiesThatFollowTheHowToPlayWithoutTheExitPrompt()
+    {
+        BootOn(EventsOpen, 600);
+        Press("UICamera/OnMapButtonsBar(Clone)/Buttons/EventsButton");
+        Press("UICamera/DungeonKeeperInfoDialog(Clone)/CloseButton");
+
+        int exitPrompts = 0;
+        UnityEngine.Application.RegisterLogCallback((text, stackTrace, type) => { if (text.Contains("exit prompt")) exitPrompts++; });
+        try
+        {
+            Input.ReleaseKey(KeyCode.Escape);
+            EngineLoop.RunFrames(30);
+        }
+        finally
+        {
+            UnityEngine.Application.RegisterLogCallback(null);
+        }
+
+        Assert.Null(GameObject.Find("UICamera/EventDifficultySelectionDialog(Clone)"));
+        Assert.Equal(0, exitPrompts);
+    }
+
+    [Fact]
     public void AReportCompletesAnAchievementOnceAndItsToastShowsOnce()
     {
         BootOn(EventsOpen, 600);
