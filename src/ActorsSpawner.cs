@@ -156,7 +156,7 @@ public class ActorsSpawner : GameProcess {
 		oneHand.attackSoundId = reference.attackSoundId;
 		oneHand.mainDamageType = reference.damageType;
 		profile.mainHand = oneHand;
-		// Returned to the cache right after assignment while still referenced by the profile.
+		// The setter copies it into the profile's own hand, so the temporary goes back to the cache.
 		ObjectCache.Delete(oneHand);
 
 		// only monsters have offHand animation	
