@@ -263,6 +263,8 @@ public class SaveManager
 			str = str.Remove(contentEnd - (contentStart + 1));
 			str = str.Trim();		
 		}
+		// A self-closing root (an empty or null list) holds nothing to splice in.
+		else if(str.TrimEnd().EndsWith("/>")) str = string.Empty;
 		
 		return str;
 	}
