@@ -21,10 +21,6 @@ public class ActorAOEProfile
     public int preparationEffect = -1;
     public ActorAOECenterSelection centerSelectionType = ActorAOECenterSelection.UNDEF;
     public ActorAOEDirectionSelection directionSelectionType = ActorAOEDirectionSelection.UNDEF;
-    /// <summary>
-    /// useRandomPosition and useScreenCenter are never copied by this constructor and keep their -1
-    /// defaults.
-    /// </summary>
     public int useRandomPosition = -1;
     public int useScreenCenter = -1;
     public int useTaunt = -1;
@@ -96,6 +92,14 @@ public class ActorAOEProfile
         if (other.preparationEffect != -1)
         {
             preparationEffect = other.preparationEffect;
+        }
+        if (other.useRandomPosition != -1)
+        {
+            useRandomPosition = other.useRandomPosition;
+        }
+        if (other.useScreenCenter != -1)
+        {
+            useScreenCenter = other.useScreenCenter;
         }
         if (other.useTaunt != -1)
         {
