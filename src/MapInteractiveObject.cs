@@ -244,6 +244,7 @@ public class MapInteractiveObject
                 break;
             }
             case MapEntityVisualState.Attractive:
+            case MapEntityVisualState.Highlighted:
             {
                 viewController.SwitchState("aidle");
                 break;
