@@ -68,8 +68,9 @@ public class MissionManager
     /// </summary>
 	public void Init(MapContext mapCtx)
     {
-		// Both totals restart at zero so that calling Init again does not add the config stars a
-		// second time.
+		// The list and both totals restart empty so that calling Init again does not add the
+		// missions and their config stars a second time.
+		_missionList.Clear();
 		_starsCollected = 0;
 		_totalStarsPresent = 0;
 		
