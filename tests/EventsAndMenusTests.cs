@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -17,7 +16,7 @@ public class EventsAndMenusTests : SaveTests
         // The runic items the won mission unlocks were already shown.
         save = BonusTaken(save).Replace("<featureVersions />",
             "<featureVersions><FeatureVersion><name>runicItem</name><version>1</version></FeatureVersion></featureVersions>");
-        return Regex.Replace(save, @"(<Id>mission_encounter_1</Id>\s*<StarsUnlockedManually>false</StarsUnlockedManually>\s*<MaxDifficultyCompleted>)Uncompleted", "${1}Easy");
+        return EncounterWon(save);
     }
 
     /// <summary>Moves the event's dates; the other event is put in the past.</summary>

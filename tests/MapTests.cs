@@ -54,9 +54,7 @@ public class MapTests : SaveTests
     public void AMineWonBeforeWithItsGoldWaitingShowsTheAttractingHighlight()
     {
         // The encounter is won, so the mine's mission is open; the mine was won and not grabbed.
-        BootOnTheMap(save => Regex.Replace(BonusTaken(save),
-                @"(<Id>mission_encounter_1</Id>\s*<StarsUnlockedManually>false</StarsUnlockedManually>\s*<MaxDifficultyCompleted>)Uncompleted", "${1}Easy")
-            .Replace("<isOwnedByPlayer>false</isOwnedByPlayer>", "<isOwnedByPlayer>true</isOwnedByPlayer>"));
+        BootOnTheMap(save => EncounterWon(BonusTaken(save)).Replace("<isOwnedByPlayer>false</isOwnedByPlayer>", "<isOwnedByPlayer>true</isOwnedByPlayer>"));
 
         Assert.True(GameObject.Find("Map_mine(Clone)").GetComponent<Animation>().IsPlaying("aidle"));
     }

@@ -66,6 +66,12 @@ public abstract class SaveTests : IDisposable
             "<lastDBSavedTime>" + DateTime.Now.ToString("s") + "</lastDBSavedTime>");
     }
 
+    /// <summary>The save with mission_encounter_1 won at the easy difficulty.</summary>
+    protected static string EncounterWon(string save)
+    {
+        return Regex.Replace(save, @"(<Id>mission_encounter_1</Id>\s*<StarsUnlockedManually>false</StarsUnlockedManually>\s*<MaxDifficultyCompleted>)Uncompleted", "${1}Easy");
+    }
+
     /// <summary>One finger down on the world object's collider, lifted the next frame.</summary>
     protected static void Tap(string name)
     {
